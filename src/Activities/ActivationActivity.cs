@@ -940,12 +940,12 @@ namespace SydeNex.Droid.Activities
                 }
                 #region Pushing the values in Shared Preferences
 
-                // The configuration flags are stored as strings, and the sound flag is later
-                // compared with ConfigEntity.UISwitchValues. These values are saved for every mode
-                // after the mode-specific rows are written.
-                sharedPreferences.Edit().PutString("EPConfigurationSetting_ContinueScan", (string)jobject["configuration"]["continuous_scan"]).Commit();
-                sharedPreferences.Edit().PutString("EPConfigurationSetting_QualifierState", (string)jobject["configuration"]["force_qualifiers"]).Commit();
-                sharedPreferences.Edit().PutString("EPConfigurationSetting_SoundState", (string)jobject["configuration"]["sound"]).Commit();
+                // The configuration flags are stored as the ConfigEntity.UISwitchValues strings
+                // ("ON"/"OFF") that every reader compares with. These values are saved for every
+                // mode after the mode-specific rows are written.
+                sharedPreferences.Edit().PutString("EPConfigurationSetting_ContinueScan", ConfigEntity.UISwitchValues.ElementAt((bool)jobject["configuration"]["continuous_scan"] ? 0 : 1)).Commit();
+                sharedPreferences.Edit().PutString("EPConfigurationSetting_QualifierState", ConfigEntity.UISwitchValues.ElementAt((bool)jobject["configuration"]["force_qualifiers"] ? 0 : 1)).Commit();
+                sharedPreferences.Edit().PutString("EPConfigurationSetting_SoundState", ConfigEntity.UISwitchValues.ElementAt((bool)jobject["configuration"]["sound"] ? 0 : 1)).Commit();
                 sharedPreferences.Edit().PutString("EPConfigurationSetting_default_flash", (string)jobject["configuration"]["default_flash"]).Commit();
 
                 #region adding handeling if the configuration key is not there in the response(Display Show Address : If Display Address is not there in the API Response)

@@ -314,7 +314,7 @@ namespace SydeNex.Droid.Activities
                 leadScanMaster.LeadKey = txtAccessKey.Text;
                 leadScanMaster.LeadPLink = string.Empty;
                 leadScanMaster.LeadShowName = showName;
-                leadScanMaster.LeadActCode = ActivationActivity.sharedPreferences.GetString("SelectShowInfoEntity_ActivationCode", null);
+                leadScanMaster.LeadActCode = ActivationActivity.sharedPreferences.GetString("ActivationInfo_ActivationCode", null);
                 leadScanMaster.LeadExbhitorName = string.Empty;
                 // LeadNotes is the one text field left null instead of empty.
                 leadScanMaster.LeadNotes = null;

@@ -237,7 +237,7 @@ namespace SydeNex.Droid.Activities
                 leadscanmaster.LeadKey = string.Empty;
                 leadscanmaster.LeadPLink = string.Empty;
                 leadscanmaster.LeadShowName = currentShowName;
-                leadscanmaster.LeadActCode = ActivationActivity.sharedPreferences.GetString("SelectShowInfoEntity_ActivationCode", null);
+                leadscanmaster.LeadActCode = ActivationActivity.sharedPreferences.GetString("ActivationInfo_ActivationCode", null);
                 leadscanmaster.LeadExbhitorName = retrievalDetails.ExhibitorName;
                 leadscanmaster.LeadNotes = null;
                 leadscanmaster.LeadCreatedOn = DateTime.Now;

@@ -8,7 +8,6 @@ using SQLite;
 using Android.Graphics;
 using Android.Support.V4.Content;
 using Android.Views;
-using SydeNex.Droid.Interfaces;
 using SydeNex.Droid.Model;
 using System.Collections.Generic;
 using SydeNex.Droid.Helpers;

@@ -389,7 +389,7 @@ namespace SydeNex.Droid.Activities
 
                 }) == ConfigEntity.LstEvMode.ElementAt(0).ToString())
                 {
-                    readyforReset = await leadRetrieval.ResetDeviceLeadRetrieval(this);
+                    readyforReset = await leadRetrieval.ResetDevice(this);
                 }
                 //ST
                 else if (await System.Threading.Tasks.Task.Factory.StartNew(() =>
@@ -398,7 +398,7 @@ namespace SydeNex.Droid.Activities
 
                 }) == ConfigEntity.LstEvMode.ElementAt(1).ToString())
                 {
-                    readyforReset = await leadRetrieval.ResetDeviceSessionTracking();
+                    readyforReset = await leadRetrieval.ResetDeviceAterKLM();
                 }
 
                 //AC
@@ -408,7 +408,7 @@ namespace SydeNex.Droid.Activities
 
                 }) == ConfigEntity.LstEvMode.ElementAt(2).ToString())
                 {
-                    readyforReset = await leadRetrieval.ResetDeviceAccessControl();
+                    readyforReset = await leadRetrieval.AddDeviceDataAPI();
                 }
                 
 
@@ -737,18 +737,18 @@ namespace SydeNex.Droid.Activities
                 progressDialogConfiguration.Show();
 
                 // Lead-retrieval data is pushed in a fixed order: distribution, then profiles,
-                // then leads, each finishing before the next starts. In other modes nothing is
-                // pushed, but the sync time is still recorded.
+                // then leads, each finishing before the next starts. Session scans are pushed in
+                // session mode; in access control nothing is pushed, but the sync time is still recorded.
                 if (mode == ConfigEntity.LstEvMode.ElementAt(0).ToString())
                 {
-                    await leadRetrievalTasks.ForceSyncDistribution();
-                    await leadRetrievalTasks.ForceSyncProfile();
-                    await leadRetrievalTasks.ForceSyncLeadData();
+                    await leadRetrievalTasks.LeadRetrievalTask();
+                    await leadRetrievalTasks.UploadDeviceProfileDataAPI();
+                    await leadRetrievalTasks.PostLeadScannedJson();
                 }
 
                 else if (mode == ConfigEntity.LstEvMode.ElementAt(1).ToString())
                 {
-                    await leadRetrievalTasks.ForcePostSynAttendeeData();
+                    await leadRetrievalTasks.PostSessionPendingLeadDataToServer();
                 }
 
 

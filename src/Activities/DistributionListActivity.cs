@@ -65,7 +65,7 @@ namespace SydeNex.Droid.Activities
             GetAPIDistributionListIntoDatabaseList();
             var count = db.Table<LeadRetrieval>().Select(a => a).Count();
             LeadRetrievalAPITask leadRetrievalAPITask = new LeadRetrievalAPITask();
-            leadRetrievalAPITask.PostDistriubtionData();
+            leadRetrievalAPITask.LeadRetrievalTask();
             // Status bar colouring needs API level 21 or higher; older devices keep the default
             // bar.
             if ((int)Android.OS.Build.VERSION.SdkInt >= 21)

@@ -161,9 +161,9 @@ namespace SydeNex.Droid.Activities
                 pd.Show();
 
                 // SYNC DATA.
-                await lp.ForceSyncDistribution();
-                await lp.ForceSyncProfile();
-                await lp.ForceSyncLeadData();
+                await lp.LeadRetrievalTask();
+                await lp.UploadDeviceProfileDataAPI();
+                await lp.PostLeadScannedJson();
 
                 var editor = ActivationActivity.sharedPreferences.Edit();
                 var monthnameString = ToMonthName();

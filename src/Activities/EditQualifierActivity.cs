@@ -230,9 +230,9 @@ namespace SydeNex.Droid.Activities
                     db = new SQLiteConnection(utility.GetDBPath(databaseName));
                     // The syncs run one after another; if one throws, the later ones, the time
                     // stamp and navigation are skipped.
-                    await lp.ForceSyncDistribution();
-                    await lp.ForceSyncProfile();
-                    await lp.ForceSyncLeadData();
+                    await lp.LeadRetrievalTask();
+                    await lp.UploadDeviceProfileDataAPI();
+                    await lp.PostLeadScannedJson();
                     // 12-hour time with the leading zero removed, e.g. 9:05 PM on 3 March 2024
                     // gives "March 3, 2024" + TimeFormatAt + "9:05PM". DateTime.Now is read
                     // several times, so the parts can straddle a minute change.

@@ -474,9 +474,8 @@ namespace SydeNex.Droid.Activities
                     profileMaster.Phone = txtEditCellPhone.Text;
                     profileMaster.DeviceName = txtEditDeviceName.Text;
                     profileMaster.ActivationCode = string.Empty;
-                    // New rows are stored with an empty ShowName, while GetProfileDetails loads
-                    // the row whose ShowName equals the current show.
-                    profileMaster.ShowName = string.Empty;
+                    // New rows are stored under the current show, the one GetProfileDetails loads.
+                    profileMaster.ShowName = currentShowName;
                     profileMaster.CreatedOn = DateTime.Now.ToString();
                     profileMaster.Flag = 1;
                     profileMaster.DeviceNumber = txtEditDeviceNumber.Text;

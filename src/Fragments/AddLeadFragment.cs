@@ -476,7 +476,7 @@ namespace SydeNex.Droid.Fragments
                             leadScanMasterObj.LeadShowName = currentShowName;
                             // The activation code can be null when the preference is missing, and
                             // the lead is stored with a null code.
-                            leadScanMasterObj.LeadActCode = ActivationActivity.sharedPreferences.GetString("SelectShowInfoEntity_ActivationCode", null);
+                            leadScanMasterObj.LeadActCode = ActivationActivity.sharedPreferences.GetString("ActivationInfo_ActivationCode", null);
                             // The exhibitor name is copied from the label. It is empty unless
                             // GetCurrentShowNameAndLastAddedLeadDetails has filled it.
                             leadScanMasterObj.LeadExbhitorName = txtViewExhibitorName.Text;
@@ -536,7 +536,7 @@ namespace SydeNex.Droid.Fragments
                         leadScanMasterObj.LeadKey = result.Text;
                         leadScanMasterObj.LeadPLink = string.Empty;
                         leadScanMasterObj.LeadShowName = currentShowName;
-                        leadScanMasterObj.LeadActCode = ActivationActivity.sharedPreferences.GetString("SelectShowInfoEntity_ActivationCode", null);
+                        leadScanMasterObj.LeadActCode = ActivationActivity.sharedPreferences.GetString("ActivationInfo_ActivationCode", null);
                         leadScanMasterObj.LeadExbhitorName = txtViewExhibitorName.Text;
                         leadScanMasterObj.LeadNotes = null;
                         leadScanMasterObj.LeadCreatedOn = DateTime.Now;
@@ -640,9 +640,9 @@ namespace SydeNex.Droid.Fragments
                 // logs the error and the spinner stays shown.
                 pd.SetCancelable(false);
                 pd.Show();
-                await lp.ForceSyncDistribution();
-                await lp.ForceSyncProfile();
-                await lp.ForceSyncLeadData();
+                await lp.LeadRetrievalTask();
+                await lp.UploadDeviceProfileDataAPI();
+                await lp.PostLeadScannedJson();
                 // The hour goes through int.Parse so that a 12-hour value like "03" loses its
                 // leading zero, while the minutes keep theirs.
                 var lastSyncDateAndTime = ToMonthName() + " " + DateTime.Now.Day + ", " + DateTime.Now.Year + AppResource.TimeFormatAt + int.Parse(DateTime.Now.ToString("hh")) + ":" + DateTime.Now.ToString("mm") + DateTime.Now.ToString("tt");

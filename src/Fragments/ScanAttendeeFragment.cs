@@ -13,7 +13,6 @@ using SQLite;
 using System.Globalization;
 using System.Threading;
 using Android.Support.V7.App;
-using SydeNex.Resources.Strings;
 using ZXing.Mobile;
 using Fragment = Android.Support.V4.App.Fragment;
 using AlertDialog = Android.Support.V7.App.AlertDialog;

@@ -96,7 +96,7 @@ namespace SydeNex.Droid.Helper
                         string strLeadId = ld.LeadId.ToString();
                         string strPath =
                             Android.OS.Environment.GetExternalStoragePublicDirectory(string.Empty).ToString() +
-                            "/Android/data/com.galtavel.epScanner/files/LeadVoiceNote/";
+                            "/Android/data/" + Application.Context.PackageName + "/files/LeadVoiceNote/";
                         // Voice memo and photo files are keyed by the numeric LeadId, not the
                         // GUID, so renumbering leads would detach their media.
                         var strFileName = String.Format("{0}" + AppResource.VoiceMemoExtension, strLeadId);
@@ -140,7 +140,7 @@ namespace SydeNex.Droid.Helper
                         leadObj.qualifiers = listQualifier;
                         var strLeadPhotoDirectory =
                             Android.OS.Environment.GetExternalStoragePublicDirectory(string.Empty).ToString() +
-                            "/Android/data/com.galtavel.epScanner/files/LeadPhoto/";
+                            "/Android/data/" + Application.Context.PackageName + "/files/LeadPhoto/";
                         string strLeadPhotoFileName = strLeadPhotoDirectory + ld.LeadId.ToString() +
                                                       AppResource.pngExtension;
                         string pngBase64FileNameWithPrifex = null;

@@ -82,9 +82,8 @@ namespace SydeNex.Droid.Helper
                             var lead = new Lead();
                             lead.guid = item.AttendeeGUId;
                             lead.access_key = item.AttendeeKey;
-                            // This tests the freshly created lead's scan_time, not the stored
-                            // AttendeeCreatedOn value.
-                            if (lead.scan_time != null)
+                            // A row without a stored AttendeeCreatedOn is sent without a scan_time.
+                            if (!string.IsNullOrEmpty(item.AttendeeCreatedOn))
                             {
                                 // Attaches the device's local UTC offset in effect at the scan
                                 // moment, so "o" gives a round-trip string such as

@@ -91,7 +91,7 @@ namespace SydeNex.Droid.Helper
                         var filId = ld.LeadId.ToString();
                         //Path to save the file in local folder
                         var voicepath = Android.OS.Environment.GetExternalStoragePublicDirectory(string.Empty).ToString() +
-                            "/Android/data/com.galtavel.epScanner/files/" +
+                            "/Android/data/" + Application.Context.PackageName + "/files/" +
                             "LeadVoiceNote/";
 
                         // Voice memos are stored under the lead's numeric LeadId, not its GUID, so
@@ -129,7 +129,7 @@ namespace SydeNex.Droid.Helper
 
                         //File to Base 64
                         var ph_path = Android.OS.Environment.GetExternalStoragePublicDirectory(string.Empty).ToString() +
-                            "/Android/data/com.galtavel.epScanner/files/" +
+                            "/Android/data/" + Application.Context.PackageName + "/files/" +
                             "LeadPhoto/" + ld.LeadId + AppResource.pngExtension;
 
                         string base64String = null;
@@ -286,59 +286,5 @@ namespace SydeNex.Droid.Helper
             Application.Context.SendBroadcast(broadcastIntentLeadSyncd);
 
         }
-
-        /// <summary>
-        /// Posts each session not yet sent to "login_by_session" and marks it posted only when the
-        /// reply carries a session_id.
-        /// </summary>
-        private async Task SessionTracking()
-        {
-            List<SessionTracking> sessions;
-            try
-            {
-                if (CheckTableExistorNot("SessionTracking"))
-                {
-                    using (var conn = new SQLiteConnection(utility.GetDBPath(databaseName), true))
-                    {
-                        // A failed post leaves the row at remoteNotPosted, so it is retried on the
-                        // next call.
-                        sessions = conn.Table<SessionTracking>().Where(x => x.IsPosted == remoteNotPosted).ToList();
-                    }
-
-                    foreach (SessionTracking session in sessions)
-                    {
-                        // The local row Id is kept apart from SessionId because the update below
-                        // is keyed on the row Id.
-                        string strsessionid = session.Id;
-                        var loginData = new APILoginBySessionData();
-                        loginData.session_id = session.SessionId;
-                        loginData.custom_values = session.CustomValues;
-                        loginData.scan_datetime = string.Format("{0:s}", session.ScanTime);
-
-                        var loginjsonstr = JsonConvert.SerializeObject(loginData);
-                        var ServiceHelper = new ServiceHelper();
-                        var res = await ServiceHelper.PostRequest(loginjsonstr, "login_by_session", true);
-                        // The same failure tests as the lead sync; one exception stops the loop,
-                        // and sessions after it wait for a later call.
-                        if (res != null && !(res == string.Empty) && !res.Contains(AppResource.ErrorPageNotFound) && !res.Contains(AppResource.ErrorInternalServerError))
-                        {
-                            var obj_res = Newtonsoft.Json.Linq.JObject.Parse(res);
-
-                            if (obj_res["session_id"] != null)
-                            {
-                                using (var conn = new SQLiteConnection(utility.GetDBPath(databaseName), true))
-                                {
-                                    conn.Query<SessionTracking>("update SessionTracking set IsPosted = ? WHERE Id = ?", remotePosted, strsessionid);
-                                }
-                            }
-                        }//end login api call
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                utility.LogError(DateTime.Now.ToString(), ex.Message.ToString(), this.ToString() + " " + ex.TargetSite.ToString(), ex);
-            }
-        }//end session login
     }
 }

@@ -50,9 +50,9 @@ namespace SydeNex.Droid.Helpers
                          LeadRetrievalAPITask objLeadRetrivalAPITask = new LeadRetrievalAPITask();
                         // The three posts run in this order. An exception that escapes one skips
                         // the rest and the timestamp, because the catch is outside.
-                        await objLeadRetrivalAPITask.PostSynLeadData();
-                        await objLeadRetrivalAPITask.PostDeviceProfileData();
-                        await objLeadRetrivalAPITask.PostDistriubtionData();
+                        await objLeadRetrivalAPITask.PostLeadScannedJson();
+                        await objLeadRetrivalAPITask.UploadDeviceProfileDataAPI();
+                        await objLeadRetrivalAPITask.LeadRetrievalTask();
 
                         // The text is month name, day, year, the TimeFormatAt text, then a 12-hour
                         // hour, minutes and the AM/PM marker. Parsing drops the hour's leading
@@ -70,9 +70,9 @@ namespace SydeNex.Droid.Helpers
                             return;
 
                          LeadRetrievalAPITask objLeadRetrivalAPITask = new LeadRetrievalAPITask();
-                        // PostSynAttendeeData catches its own errors, so the last-sync time below
+                        // PostSessionPendingLeadDataToServer catches its own errors, so the last-sync time below
                         // is written even when that upload failed.
-                        await objLeadRetrivalAPITask.PostSynAttendeeData();
+                        await objLeadRetrivalAPITask.PostSessionPendingLeadDataToServer();
 
                         lastSyncDateTime = ToMonthName() + " " + DateTime.Now.Day.ToString() + ", " + DateTime.Now.Year.ToString() + AppResource.TimeFormatAt + (int.Parse(DateTime.Now.ToString("hh"))).ToString() + ":" + DateTime.Now.ToString("mm") + DateTime.Now.ToString("tt");
                         ActivationActivity.sharedPreferences.Edit().PutString("EP_LastSyncDateTime", lastSyncDateTime).Commit();
@@ -87,7 +87,7 @@ namespace SydeNex.Droid.Helpers
                             return;
 
                          LeadRetrievalAPITask objLeadRetrivalAPITask = new LeadRetrievalAPITask();
-                        await objLeadRetrivalAPITask.PostSynAccessAttendeeData();
+                        await objLeadRetrivalAPITask.PostAccessPendingLeadDataToServer();
 
                         lastSyncDateTime = ToMonthName() + " " + DateTime.Now.Day.ToString() + ", " + DateTime.Now.Year.ToString() + AppResource.TimeFormatAt + (int.Parse(DateTime.Now.ToString("hh"))).ToString() + ":" + DateTime.Now.ToString("mm") + DateTime.Now.ToString("tt");
                         ActivationActivity.sharedPreferences.Edit().PutString("EP_LastSyncDateTime", lastSyncDateTime).Commit();

@@ -28,6 +28,8 @@ namespace SydeNex.Droid.Helpers
         private string db;
 
         public static int LeadId = 0;
+        public static int LeadsReturnTypeId = 0;
+        public static List<int> LeadIDList = new List<int>();
         #region Public
 
         public static string pageName = string.Empty;
@@ -147,7 +149,7 @@ namespace SydeNex.Droid.Helpers
                 var mediaPlayer1 = new MediaPlayer();
                 // The package segment must match the installed app's package, or SetDataSource
                 // fails and the error is only logged.
-                var path = "android.resource://com.galtavel.renroZo/" + Resource.Raw.Beep;
+                var path = "android.resource://" + context.PackageName + "/" + Resource.Raw.Beep;
                 var uri = Android.Net.Uri.Parse(path);
                 mediaPlayer1.SetDataSource(context, uri);
                 mediaPlayer1.SetAudioStreamType(Android.Media.Stream.Music);
@@ -184,7 +186,7 @@ namespace SydeNex.Droid.Helpers
             try
             {
                 var mediaPlayer1 = new MediaPlayer();
-                var path = "android.resource://com.galtavel.renroZo/" + Resource.Raw.BerenroZoNoise;
+                var path = "android.resource://" + context.PackageName + "/" + Resource.Raw.BerenroZoNoise;
                 var uri = Android.Net.Uri.Parse(path);
                 mediaPlayer1.SetDataSource(context, uri);
                 mediaPlayer1.SetAudioStreamType(Android.Media.Stream.Music);

@@ -33,5 +33,10 @@ namespace SydeNex.Droid.Model
         public string AttendeeShowName { get; set; }
         public string AttendeeNote { get; set; }
         public int Flag { get; set; }
+        public int AttendeeTypeId { get; set; }
+        public string AttendeeRegGroup { get; set; }
+        public string AttendeeRegType { get; set; }
+        public int LeadId { get; set; }
+        public int LeadIdAssignFlag { get; set; }
     }
 }

@@ -21,6 +21,17 @@ namespace SydeNex.Droid.Model
     }
 
 
+    public class DeviceInfo
+    {
+        public string device_name { get; set; }
+        public string fname { get; set; }
+        public string lname { get; set; }
+        public string company { get; set; }
+        public string email { get; set; }
+        public string mobile { get; set; }
+        public string device_number { get; set; }
+    }
+
     public class DeviceProfileRootObject
     {
         public string device_key { get; set; }
@@ -43,6 +54,22 @@ namespace SydeNex.Droid.Model
     {
         public int question_id { get; set; }
         public string answer { get; set; }
+    }
+    public class ContactInfo
+    {
+        public string fname { get; set; }
+        public string lname { get; set; }
+        public string company { get; set; }
+        public string job_title { get; set; }
+        public string email { get; set; }
+        public string phone { get; set; }
+        public string mobile { get; set; }
+        public string address { get; set; }
+        public string address2 { get; set; }
+        public string city { get; set; }
+        public string state { get; set; }
+        public string zip { get; set; }
+        public string country { get; set; }
     }
     public class Lead
     {

@@ -45,7 +45,9 @@ namespace SydeNex.Droid.Model
         public bool AccessControlAllowOffListAccess { get; set; }
         public string DisableDate { get; set; }
         public string ScanOptions { get; set; }
-        
+        public string RegGroup { get; set; }
+        public string RegType { get; set; }
+
     }
 
 }

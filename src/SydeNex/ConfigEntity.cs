@@ -5,7 +5,7 @@ namespace SydeNex
 {
     public class ConfigEntity
     {
-        public static string strApiUrl = "https://tools.example/lru/";
+        public static string strApiUrl = Environment.GetEnvironmentVariable("SYDENEX_API_URL") ?? "https://tools.example/lru/";
         public static string username = "YOUR_API_USERNAME";
         public static string password = "YOUR_API_PASSWORD";
 
@@ -16,6 +16,11 @@ namespace SydeNex
         public static string app_type_iOS_Enterprise = "iOS Enterprise";
         public static string appCenter_iOS_Key = "YOUR_APPCENTER_IOS_KEY";
         public static string scan_options_standard_qr = "standard_qr";
+
+        public static string SharedPreferences_EPMode = "APIResponseEntity_EPMode";
+        public static string SharedPreferences_Show_Name = "APIResponseEntity_Show_Name";
+        public static string SharedPreferences_SessionID = "APIResponseEntity_SessionID";
+        public static string SharedPreferences_AccessSessionID = "APIResponseEntity_AccessSessionID";
 
         public static IList<string> LstEvMode = new List<string>
         {

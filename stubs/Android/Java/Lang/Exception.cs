@@ -1,0 +1,39 @@
+// Stand-in of the Java.Lang exception types (Throwable, Exception, RuntimeException, IllegalArgumentException) for the device host.
+namespace Java.Lang
+{
+    public class Throwable : System.Exception
+    {
+        public Throwable()
+        {
+        }
+
+        public Throwable(string message) : base(message)
+        {
+        }
+    }
+
+    public class Exception : Throwable
+    {
+        public Exception()
+        {
+        }
+
+        public Exception(string message) : base(message)
+        {
+        }
+    }
+
+    public class RuntimeException : Exception
+    {
+        public RuntimeException(string message) : base(message)
+        {
+        }
+    }
+
+    public class IllegalArgumentException : RuntimeException
+    {
+        public IllegalArgumentException(string message) : base(message)
+        {
+        }
+    }
+}

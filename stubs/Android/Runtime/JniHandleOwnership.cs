@@ -1,0 +1,10 @@
+// Stand-in of Android.Runtime.JniHandleOwnership for the device host.
+namespace Android.Runtime
+{
+    public enum JniHandleOwnership
+    {
+        DoNotTransfer = 0,
+        TransferLocalRef = 1,
+        TransferGlobalRef = 2
+    }
+}
