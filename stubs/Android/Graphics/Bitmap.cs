@@ -1,5 +1,6 @@
 // Stand-in of Android.Graphics.Bitmap: a picture in memory, backed by System.Drawing (libgdiplus on Mono).
 using System;
+using System.Runtime.InteropServices;
 using Gdi = System.Drawing;
 using GdiImaging = System.Drawing.Imaging;
 
@@ -18,6 +19,9 @@ namespace Android.Graphics
             width = image.Width;
             height = image.Height;
         }
+
+        // Maps a point of the new picture back to the source picture.
+        internal delegate void Inverse(double x, double y, out double sourceX, out double sourceY);
 
         // The size stays readable after Dispose, so a view can still tell what it shows.
         public int Width
@@ -42,20 +46,16 @@ namespace Android.Graphics
             }
         }
 
-        // The whole picture of (x, y, width, height) of the source, mapped through the matrix and moved so
-        // that its bounds start at 0,0, as Android does.
+        // The part (x, y, width, height) of the source mapped through the matrix and moved so that its bounds
+        // start at 0,0, as Android does. Pixels are sampled nearest-neighbour (filter is only a quality hint),
+        // so quarter turns are exact.
         public static Bitmap CreateBitmap(Bitmap source, int x, int y, int width, int height, Matrix m, bool filter)
         {
             if (x < 0 || y < 0 || width <= 0 || height <= 0 || x + width > source.Width || y + height > source.Height)
             {
                 throw new Java.Lang.IllegalArgumentException("x + width and y + height must be within the bitmap");
             }
-            Gdi.Bitmap part = source.Image.Clone(new Gdi.Rectangle(x, y, width, height), GdiImaging.PixelFormat.Format32bppArgb);
-            if (m == null)
-            {
-                return new Bitmap(part);
-            }
-            return new Bitmap(m.Apply(part, filter));
+            return new Bitmap((m ?? new Matrix()).Apply(source.Image, x, y, width, height));
         }
 
         public static Bitmap CreateScaledBitmap(Bitmap src, int dstWidth, int dstHeight, bool filter)
@@ -64,7 +64,9 @@ namespace Android.Graphics
             {
                 throw new Java.Lang.IllegalArgumentException("width and height must be > 0");
             }
-            return new Bitmap(Scale(src.Image, dstWidth, dstHeight, filter));
+            double sx = (double)src.Width / dstWidth, sy = (double)src.Height / dstHeight;
+            return new Bitmap(Sample(src.Image, 0, 0, src.Width, src.Height, dstWidth, dstHeight,
+                (double px, double py, out double qx, out double qy) => { qx = px * sx; qy = py * sy; }));
         }
 
         // Writes the picture in the format to the stream; the quality is not used for PNG.
@@ -89,20 +91,41 @@ namespace Android.Graphics
             return "Bitmap " + width + "x" + height;
         }
 
-        // A new picture of the given size; nearest neighbour without filter, bilinear with it.
-        internal static Gdi.Bitmap Scale(Gdi.Bitmap source, int dstWidth, int dstHeight, bool filter)
+        // A new picture whose pixel centres are mapped back into the part (x, y, w, h) of the source; what falls
+        // outside it stays transparent.
+        internal static Gdi.Bitmap Sample(Gdi.Bitmap source, int x, int y, int w, int h, int newWidth, int newHeight, Inverse inverse)
         {
-            var result = new Gdi.Bitmap(dstWidth, dstHeight, GdiImaging.PixelFormat.Format32bppArgb);
-            using (var g = Gdi.Graphics.FromImage(result))
-            using (var attributes = new GdiImaging.ImageAttributes())
+            int[] from = ReadPixels(source);
+            var to = new int[newWidth * newHeight];
+            for (int row = 0; row < newHeight; row++)
             {
-                g.InterpolationMode = filter ? Gdi.Drawing2D.InterpolationMode.HighQualityBilinear : Gdi.Drawing2D.InterpolationMode.NearestNeighbor;
-                g.PixelOffsetMode = Gdi.Drawing2D.PixelOffsetMode.Half;
-                g.CompositingMode = Gdi.Drawing2D.CompositingMode.SourceCopy;
-                attributes.SetWrapMode(Gdi.Drawing2D.WrapMode.TileFlipXY);
-                g.DrawImage(source, new Gdi.Rectangle(0, 0, dstWidth, dstHeight), 0, 0, source.Width, source.Height, Gdi.GraphicsUnit.Pixel, attributes);
+                for (int column = 0; column < newWidth; column++)
+                {
+                    double sourceX, sourceY;
+                    inverse(column + 0.5, row + 0.5, out sourceX, out sourceY);
+                    int ix = (int)Math.Floor(sourceX), iy = (int)Math.Floor(sourceY);
+                    if (ix >= 0 && iy >= 0 && ix < w && iy < h)
+                    {
+                        to[row * newWidth + column] = from[(y + iy) * source.Width + x + ix];
+                    }
+                }
             }
+            var result = new Gdi.Bitmap(newWidth, newHeight, GdiImaging.PixelFormat.Format32bppArgb);
+            var area = new Gdi.Rectangle(0, 0, newWidth, newHeight);
+            GdiImaging.BitmapData data = result.LockBits(area, GdiImaging.ImageLockMode.WriteOnly, GdiImaging.PixelFormat.Format32bppArgb);
+            Marshal.Copy(to, 0, data.Scan0, to.Length);
+            result.UnlockBits(data);
             return result;
+        }
+
+        private static int[] ReadPixels(Gdi.Bitmap source)
+        {
+            var area = new Gdi.Rectangle(0, 0, source.Width, source.Height);
+            GdiImaging.BitmapData data = source.LockBits(area, GdiImaging.ImageLockMode.ReadOnly, GdiImaging.PixelFormat.Format32bppArgb);
+            var pixels = new int[source.Width * source.Height];
+            Marshal.Copy(data.Scan0, pixels, 0, pixels.Length);
+            source.UnlockBits(data);
+            return pixels;
         }
 
         public sealed class CompressFormat

@@ -1,4 +1,4 @@
-// Stand-in of Android.Graphics.Matrix: a 2D affine transform that Bitmap.CreateBitmap applies with System.Drawing.
+// Stand-in of Android.Graphics.Matrix: a 2D affine transform (rotate, scale) that Bitmap.CreateBitmap applies to the pixels.
 using System;
 using Gdi = System.Drawing;
 
@@ -54,66 +54,33 @@ namespace Android.Graphics
             return "Matrix{[" + a + ", " + c + ", " + e + "][" + b + ", " + d + ", " + f + "]}";
         }
 
-        // The picture mapped through the transform, moved so that its bounds start at 0,0, at the rounded size
-        // of those bounds. Quarter turns and flips are exact; takes ownership of source.
-        internal Gdi.Bitmap Apply(Gdi.Bitmap source, bool filter)
+        // The part (x, y, w, h) of the source mapped through the transform and moved so that its bounds start
+        // at 0,0, at the rounded size of those bounds (as Android computes it).
+        internal Gdi.Bitmap Apply(Gdi.Bitmap source, int x, int y, int w, int h)
         {
-            int w = source.Width, h = source.Height;
             double left = double.MaxValue, top = double.MaxValue, right = double.MinValue, bottom = double.MinValue;
             foreach (var corner in new[] { new[] { 0, 0 }, new[] { w, 0 }, new[] { 0, h }, new[] { w, h } })
             {
-                double x = a * corner[0] + c * corner[1] + e;
-                double y = b * corner[0] + d * corner[1] + f;
-                left = Math.Min(left, x);
-                right = Math.Max(right, x);
-                top = Math.Min(top, y);
-                bottom = Math.Max(bottom, y);
+                double mappedX = a * corner[0] + c * corner[1] + e;
+                double mappedY = b * corner[0] + d * corner[1] + f;
+                left = Math.Min(left, mappedX);
+                right = Math.Max(right, mappedX);
+                top = Math.Min(top, mappedY);
+                bottom = Math.Max(bottom, mappedY);
             }
             int newWidth = (int)Math.Floor(right - left + 0.5);
             int newHeight = (int)Math.Floor(bottom - top + 0.5);
-            if (newWidth <= 0 || newHeight <= 0)
+            double det = a * d - b * c;
+            if (newWidth <= 0 || newHeight <= 0 || det == 0)
             {
-                source.Dispose();
                 throw new Java.Lang.IllegalArgumentException("width and height must be > 0");
             }
-
-            const double tiny = 1e-9;
-            Gdi.RotateFlipType? turn = null;
-            if (Math.Abs(b) < tiny && Math.Abs(c) < tiny)
+            return Bitmap.Sample(source, x, y, w, h, newWidth, newHeight, (double px, double py, out double qx, out double qy) =>
             {
-                turn = a > 0 ? (d > 0 ? Gdi.RotateFlipType.RotateNoneFlipNone : Gdi.RotateFlipType.RotateNoneFlipY)
-                             : (d > 0 ? Gdi.RotateFlipType.RotateNoneFlipX : Gdi.RotateFlipType.RotateNoneFlipXY);
-            }
-            else if (Math.Abs(a) < tiny && Math.Abs(d) < tiny)
-            {
-                // x' = c * y, y' = b * x
-                turn = c < 0 ? (b > 0 ? Gdi.RotateFlipType.Rotate90FlipNone : Gdi.RotateFlipType.Rotate270FlipX)
-                             : (b > 0 ? Gdi.RotateFlipType.Rotate90FlipX : Gdi.RotateFlipType.Rotate270FlipNone);
-            }
-            if (turn != null)
-            {
-                source.RotateFlip(turn.Value);
-                if (source.Width == newWidth && source.Height == newHeight)
-                {
-                    return source;
-                }
-                using (source)
-                {
-                    return Bitmap.Scale(source, newWidth, newHeight, filter);
-                }
-            }
-
-            var result = new Gdi.Bitmap(newWidth, newHeight, Gdi.Imaging.PixelFormat.Format32bppArgb);
-            using (source)
-            using (var g = Gdi.Graphics.FromImage(result))
-            using (var transform = new Gdi.Drawing2D.Matrix((float)a, (float)b, (float)c, (float)d, (float)(e - left), (float)(f - top)))
-            {
-                g.InterpolationMode = filter ? Gdi.Drawing2D.InterpolationMode.HighQualityBilinear : Gdi.Drawing2D.InterpolationMode.NearestNeighbor;
-                g.PixelOffsetMode = Gdi.Drawing2D.PixelOffsetMode.Half;
-                g.Transform = transform;
-                g.DrawImage(source, new Gdi.Rectangle(0, 0, w, h), 0, 0, w, h, Gdi.GraphicsUnit.Pixel);
-            }
-            return result;
+                double u = px + left - e, v = py + top - f;
+                qx = (d * u - c * v) / det;
+                qy = (a * v - b * u) / det;
+            });
         }
     }
 }

@@ -37,3 +37,13 @@ namespace Java.Lang
         }
     }
 }
+
+namespace Java.Lang
+{
+    public class IndexOutOfBoundsException : RuntimeException
+    {
+        public IndexOutOfBoundsException(string message) : base(message)
+        {
+        }
+    }
+}

@@ -32,10 +32,5 @@ namespace Java.Lang
         {
             return value == null ? null : new String(value);
         }
-
-        public static explicit operator string(Object value)
-        {
-            return value?.ToString();
-        }
     }
 }

@@ -6,7 +6,6 @@ namespace Java.Lang
 {
     public interface ICharSequence : IEnumerable<char>
     {
-        char CharAt(int index);
         int Length();
         string ToString();
     }
@@ -18,11 +17,6 @@ namespace Java.Lang
         public String(string original)
         {
             value = original ?? string.Empty;
-        }
-
-        public char CharAt(int index)
-        {
-            return value[index];
         }
 
         public int Length()

@@ -1,0 +1,194 @@
+// Stand-in of Android.Support.V7.Widget (Toolbar, RecyclerView, LinearLayoutManager, CardView) for the device host.
+using System.Collections.Generic;
+using System.Linq;
+using Android.Content;
+using Android.OS;
+using Android.Views;
+using Android.Widget;
+
+namespace Android.Support.V7.Widget
+{
+    public class Toolbar : ViewGroup
+    {
+        public Toolbar(Context context) : base(context)
+        {
+        }
+
+        internal Android.Support.V7.App.ActionBarDrawerToggle NavigationToggle { get; set; }
+
+        internal int NavigationIcon { get; private set; }
+
+        public string Title { get; set; }
+
+        public virtual void SetNavigationIcon(int resId)
+        {
+            NavigationIcon = resId;
+        }
+
+        // A tap on the toolbar presses its navigation button (the drawer toggle).
+        internal override void UserTap()
+        {
+            if (NavigationToggle != null)
+            {
+                NavigationToggle.Toggle();
+            }
+            else
+            {
+                base.UserTap();
+            }
+        }
+    }
+
+    public class CardView : FrameLayout
+    {
+        public CardView(Context context) : base(context)
+        {
+        }
+    }
+
+    public class RecyclerView : ViewGroup
+    {
+        private readonly List<ViewHolder> holders = new List<ViewHolder>();
+        private Adapter adapter;
+        private bool layoutPosted;
+
+        public RecyclerView(Context context) : base(context)
+        {
+        }
+
+        internal List<View> Rows
+        {
+            get { return holders.Select(h => h.ItemView).ToList(); }
+        }
+
+        public virtual void SetLayoutManager(LayoutManager layout)
+        {
+        }
+
+        public virtual void SetAdapter(Adapter adapter)
+        {
+            if (this.adapter != null)
+            {
+                this.adapter.Views.Remove(this);
+            }
+            this.adapter = adapter;
+            foreach (ViewHolder h in holders)
+            {
+                h.ItemView.ParentGroup = null;
+            }
+            holders.Clear();
+            adapter?.Views.Add(this);
+            RequestLayout();
+        }
+
+        internal void RequestLayout()
+        {
+            if (layoutPosted)
+            {
+                return;
+            }
+            layoutPosted = true;
+            Looper.MainLooper.Post(() =>
+            {
+                layoutPosted = false;
+                Layout();
+            });
+        }
+
+        // Creates a holder per item (reusing those there are) and binds it, as scrolling through the whole list would.
+        private void Layout()
+        {
+            int count = adapter == null ? 0 : adapter.ItemCount;
+            while (holders.Count > count)
+            {
+                holders[holders.Count - 1].ItemView.ParentGroup = null;
+                holders.RemoveAt(holders.Count - 1);
+            }
+            for (int i = 0; i < count; i++)
+            {
+                if (i >= holders.Count)
+                {
+                    ViewHolder created = adapter.OnCreateViewHolder(this, adapter.GetItemViewType(i));
+                    created.ItemView.ParentGroup?.RemoveView(created.ItemView);
+                    created.ItemView.ParentGroup = this;
+                    holders.Add(created);
+                }
+                holders[i].Position = i;
+                adapter.OnBindViewHolder(holders[i], i);
+            }
+        }
+
+        internal override IEnumerable<View> Children
+        {
+            get { return Rows; }
+        }
+
+        public override void RemoveView(View view)
+        {
+            ViewHolder holder = holders.FirstOrDefault(h => h.ItemView == view);
+            if (holder != null)
+            {
+                holders.Remove(holder);
+                view.ParentGroup = null;
+            }
+        }
+
+        internal override string Describe()
+        {
+            return "(" + holders.Count + " rows)";
+        }
+
+        public abstract class Adapter : Java.Lang.Object
+        {
+            internal readonly List<RecyclerView> Views = new List<RecyclerView>();
+
+            protected Adapter()
+            {
+            }
+
+            public abstract int ItemCount { get; }
+
+            public abstract void OnBindViewHolder(ViewHolder holder, int position);
+
+            public abstract ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType);
+
+            public virtual int GetItemViewType(int position)
+            {
+                return 0;
+            }
+
+            public void NotifyDataSetChanged()
+            {
+                foreach (RecyclerView view in Views.ToList())
+                {
+                    view.RequestLayout();
+                }
+            }
+
+        }
+
+        public abstract class ViewHolder : Java.Lang.Object
+        {
+            internal int Position = -1;
+
+            protected ViewHolder(View itemView)
+            {
+                ItemView = itemView;
+            }
+
+            public View ItemView { get; set; }
+
+        }
+
+        public abstract class LayoutManager : Java.Lang.Object
+        {
+        }
+    }
+
+    public class LinearLayoutManager : RecyclerView.LayoutManager
+    {
+        public LinearLayoutManager(Context context)
+        {
+        }
+    }
+}

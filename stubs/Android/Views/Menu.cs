@@ -1,0 +1,50 @@
+// Stand-in of Android.Views.IMenu and IMenuItem for the device host (the app's options menu stays empty).
+using System.Collections.Generic;
+
+namespace Android.Views
+{
+    public interface IMenu
+    {
+        int Size();
+        IMenuItem GetItem(int index);
+    }
+
+    public interface IMenuItem
+    {
+        int ItemId { get; }
+        IMenuItem SetVisible(bool visible);
+    }
+
+    internal sealed class Menu : Java.Lang.Object, IMenu
+    {
+        private readonly List<IMenuItem> items = new List<IMenuItem>();
+
+        public int Size()
+        {
+            return items.Count;
+        }
+
+        public IMenuItem GetItem(int index)
+        {
+            return items[index];
+        }
+    }
+
+    internal sealed class MenuItem : Java.Lang.Object, IMenuItem
+    {
+        internal MenuItem(int id)
+        {
+            ItemId = id;
+        }
+
+        public int ItemId { get; private set; }
+
+        internal bool Visible { get; private set; } = true;
+
+        public IMenuItem SetVisible(bool visible)
+        {
+            Visible = visible;
+            return this;
+        }
+    }
+}
