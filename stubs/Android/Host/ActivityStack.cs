@@ -31,7 +31,7 @@ namespace Android.Host
         private static readonly List<Launch> pending = new List<Launch>();
         private static readonly object sync = new object();
         private static bool scheduled;
-        private static CameraRequest camera;
+        private static volatile CameraRequest camera;
 
         internal static Activity Top
         {

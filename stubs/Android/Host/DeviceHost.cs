@@ -25,7 +25,7 @@ namespace Android.Host
   check ID          tap the check box, switch or radio button ID (or TEXT)
   select ID N       choose item N of the spinner ID (or set the seek bar ID to N)
   item ID N         tap row N of the list ID (rows are printed as [N]; list headers count)
-  dialog TEXT       press the button (or pick the item) with that text in the open dialog
+  dialog TEXT       press the button with that text in the open dialog
   back              press Back (closes a dialog, drawer, scanner or camera first)
   scan FILE         show the picture FILE to the open barcode scanner
   camera FILE       answer the camera's picture request with the picture FILE
@@ -66,7 +66,17 @@ then the toasts and notes since the last screen.";
             get { return looper.Ended; }
         }
 
+        // The console device: returns (ends the process) on quit, end of input, or when the app has ended.
         public static int Main(Assembly app)
+        {
+            int code = Console(app);
+            // As on a phone, leaving kills the app's process, with its own threads still running.
+            System.Console.Out.Flush();
+            System.Environment.Exit(code);
+            return code;
+        }
+
+        private static int Console(Assembly app)
         {
             DeviceHost host;
             try
@@ -75,28 +85,28 @@ then the toasts and notes since the last screen.";
             }
             catch (Exception ex)
             {
-                Console.WriteLine("error: the app could not start: " + ex);
+                System.Console.WriteLine("error: the app could not start: " + ex);
                 return 2;
             }
             using (host)
             {
-                Console.Write(host.Screen());
+                System.Console.Write(host.Screen());
                 string line;
-                while (!host.Ended && (line = Console.ReadLine()) != null)
+                while (!host.Ended && (line = System.Console.ReadLine()) != null)
                 {
                     line = line.Trim();
                     if (line.Length == 0 || line.StartsWith("#"))
                     {
                         continue;
                     }
-                    Console.WriteLine("> " + line);
+                    System.Console.WriteLine("> " + line);
                     if (line == "quit" || line == "exit")
                     {
                         break;
                     }
                     if (line == "help")
                     {
-                        Console.WriteLine(HelpText);
+                        System.Console.WriteLine(HelpText);
                         continue;
                     }
                     try
@@ -105,16 +115,12 @@ then the toasts and notes since the last screen.";
                     }
                     catch (ArgumentException ex)
                     {
-                        Console.WriteLine("error: " + ex.Message);
+                        System.Console.WriteLine("error: " + ex.Message);
                     }
-                    Console.Write(host.Screen());
+                    System.Console.Write(host.Screen());
                 }
-                if (host.Ended)
-                {
-                    return 1;
-                }
+                return host.Ended ? 1 : 0;
             }
-            return 0;
         }
 
         public static DeviceHost Start(Assembly app)
@@ -244,9 +250,10 @@ then the toasts and notes since the last screen.";
                 // The UI thread has stopped: what it left on screen can be read here.
                 text = Windows.Print();
             }
-            else
+            else if (!looper.Invoke(() => text = Windows.Print(), 60000))
             {
-                looper.Invoke(() => text = Windows.Print());
+                // The UI thread is stuck in the app's code: show what it left, as best it can be read.
+                text = "(the UI thread does not answer)" + System.Environment.NewLine + Windows.Print();
             }
             List<string> pending;
             lock (Device.Lock)

@@ -82,13 +82,14 @@ namespace Android.OS
             }
         }
 
-        // Runs the action on the UI thread and waits for it (inline when already there).
-        internal void Invoke(Action action)
+        // Runs the action on the UI thread and waits for it (inline when already there); false when the UI
+        // thread did not get to it in time (or has ended).
+        internal bool Invoke(Action action, int timeoutMillis = Timeout.Infinite)
         {
             if (IsCurrentThread)
             {
                 action();
-                return;
+                return true;
             }
             System.Exception error = null;
             var done = new ManualResetEventSlim();
@@ -107,17 +108,19 @@ namespace Android.OS
                     done.Set();
                 }
             });
+            DateTime deadline = timeoutMillis == Timeout.Infinite ? DateTime.MaxValue : DateTime.UtcNow.AddMilliseconds(timeoutMillis);
             while (!done.Wait(50))
             {
-                if (Ended)
+                if (Ended || DateTime.UtcNow > deadline)
                 {
-                    return;
+                    return false;
                 }
             }
             if (error != null)
             {
                 System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();
             }
+            return true;
         }
 
         // True when nothing is queued (due within the given time) and no message is running.

@@ -46,7 +46,6 @@ namespace Android.Views
             set { enabled = value; }
         }
 
-
         public virtual Java.Lang.Object Tag { get; set; }
 
         public virtual string TransitionName { get; set; }
