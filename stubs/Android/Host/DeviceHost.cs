@@ -40,6 +40,9 @@ then the toasts and notes since the last screen.";
 
         private static readonly TimeSpan IdleCap = TimeSpan.FromSeconds(60);
         private readonly Looper looper;
+        // Screens the app showed on its way while a command ran (e.g. a confirmation that moves on by itself).
+        private readonly List<KeyValuePair<Activity, string>> passed = new List<KeyValuePair<Activity, string>>();
+        private Activity shown;
 
         private DeviceHost(Looper looper)
         {
@@ -69,15 +72,20 @@ then the toasts and notes since the last screen.";
         // The console device: returns (ends the process) on quit, end of input, or when the app has ended.
         public static int Main(Assembly app)
         {
+            TextWriter output = System.Console.Out;
             int code = Console(app);
             // As on a phone, leaving kills the app's process, with its own threads still running.
-            System.Console.Out.Flush();
+            output.Flush();
             System.Environment.Exit(code);
             return code;
         }
 
         private static int Console(Assembly app)
         {
+            // The screens go to standard output; what the app itself writes to the console goes to
+            // standard error, as an app's log does on a phone.
+            TextWriter output = System.Console.Out;
+            System.Console.SetOut(System.Console.Error);
             DeviceHost host;
             try
             {
@@ -85,12 +93,12 @@ then the toasts and notes since the last screen.";
             }
             catch (Exception ex)
             {
-                System.Console.WriteLine("error: the app could not start: " + ex);
+                output.WriteLine("error: the app could not start: " + ex);
                 return 2;
             }
             using (host)
             {
-                System.Console.Write(host.Screen());
+                output.Write(host.Screen());
                 string line;
                 while (!host.Ended && (line = System.Console.ReadLine()) != null)
                 {
@@ -99,14 +107,14 @@ then the toasts and notes since the last screen.";
                     {
                         continue;
                     }
-                    System.Console.WriteLine("> " + line);
+                    output.WriteLine("> " + line);
                     if (line == "quit" || line == "exit")
                     {
                         break;
                     }
                     if (line == "help")
                     {
-                        System.Console.WriteLine(HelpText);
+                        output.WriteLine(HelpText);
                         continue;
                     }
                     try
@@ -115,9 +123,9 @@ then the toasts and notes since the last screen.";
                     }
                     catch (ArgumentException ex)
                     {
-                        System.Console.WriteLine("error: " + ex.Message);
+                        output.WriteLine("error: " + ex.Message);
                     }
-                    System.Console.Write(host.Screen());
+                    output.Write(host.Screen());
                 }
                 return host.Ended ? 1 : 0;
             }
@@ -244,16 +252,18 @@ then the toasts and notes since the last screen.";
         // The screen as text, with the toasts and notes since the last screen.
         public string Screen()
         {
-            string text = string.Empty;
+            string text = string.Concat(passed.Where(p => p.Key != Activity).Select(p => p.Value));
+            passed.Clear();
+            shown = Activity;
             if (Ended)
             {
                 // The UI thread has stopped: what it left on screen can be read here.
-                text = Windows.Print();
+                text += Windows.Print();
             }
-            else if (!looper.Invoke(() => text = Windows.Print(), 60000))
+            else if (!looper.Invoke(() => text += Windows.Print(), 60000))
             {
                 // The UI thread is stuck in the app's code: show what it left, as best it can be read.
-                text = "(the UI thread does not answer)" + System.Environment.NewLine + Windows.Print();
+                text += "(the UI thread does not answer)" + System.Environment.NewLine + Windows.Print();
             }
             List<string> pending;
             lock (Device.Lock)
@@ -595,6 +605,15 @@ then the toasts and notes since the last screen.";
             {
                 bool quiet = looper.IsQuiet(TimeSpan.FromSeconds(5)) && !Dialogs.Showing.Any(d => d is ProgressDialog)
                     && (looper.Context.Operations <= 0 || WaitingForUser());
+                if (!quiet && looper.IsQuiet(TimeSpan.Zero) && Activity != null && Activity != shown)
+                {
+                    string screen = null;
+                    if (looper.Invoke(() => screen = Windows.Print(), 1000))
+                    {
+                        passed.Add(new KeyValuePair<Activity, string>(Activity, screen));
+                    }
+                    shown = Activity;
+                }
                 if (quiet)
                 {
                     quietSince = quietSince ?? DateTime.UtcNow;
