@@ -14,7 +14,7 @@ namespace SydeNex.Tests
     {
         protected static readonly LeadServer.Server Server = StartServer();
         protected static string ServerUrl;
-        protected readonly DeviceHost Host;
+        protected DeviceHost Host { get; private set; }
 
         static LeadServer.Server StartServer()
         {
@@ -46,10 +46,10 @@ namespace SydeNex.Tests
         }
 
         /// <summary>Starts the app again on the same device.</summary>
-        protected DeviceHost Restart()
+        protected void Restart()
         {
             Host.Dispose();
-            return DeviceHost.Start(typeof(MainApplication).Assembly);
+            Host = DeviceHost.Start(typeof(MainApplication).Assembly);
         }
 
         /// <summary>A QR picture of the text, as a badge or an activation code would print it.</summary>
