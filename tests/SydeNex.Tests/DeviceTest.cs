@@ -48,6 +48,7 @@ namespace SydeNex.Tests
         /// <summary>Starts the app again on the same device.</summary>
         protected DeviceHost Restart()
         {
+            StopUploadTimer();
             Host.Dispose();
             return DeviceHost.Start(typeof(MainApplication).Assembly);
         }
@@ -80,7 +81,15 @@ namespace SydeNex.Tests
 
         public void Dispose()
         {
+            StopUploadTimer();
             Host.Dispose();
+        }
+
+        /// <summary>Stops the five-minute upload timer of the running app, so that it does not upload a later test's data.</summary>
+        protected static void StopUploadTimer()
+        {
+            var timer = typeof(MainApplication).GetField("_timer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Android.App.Application.Context) as System.Timers.Timer;
+            timer?.Stop();
         }
     }
 }
