@@ -77,6 +77,7 @@ namespace SydeNex.Tests
         public void L14_AddRecipientValidatesStoresAndPostsIt()
         {
             ActivateLead();
+            ScanBadge("A1001");
             Menu(2);
             Host.Tap("btnAdd");
             Host.Tap("btnDone");
@@ -94,10 +95,12 @@ namespace SydeNex.Tests
             Assert.Equal(AppResource.ContactMessage, Host.Toasts.Last());
             Assert.Equal(1, Rows<DistributionList>().Single(d => d.Email == "kim@acme.com").Flag);
 
-            Menu(2);
-            Assert.Contains("\"Kim Park\"", Host.Screen());
+            // Sync now posts it (opening the list would too, without waiting for the reply).
+            Host.Tap("txtViewSyncingStatus");
             Assert.Contains(ServerDevice(DeviceKey(Alpha)).distribution, r => r.email == "kim@acme.com" && r.fname == "Kim");
             Assert.Equal(0, Rows<DistributionList>().Single(d => d.Email == "kim@acme.com").Flag);
+            Menu(2);
+            Assert.Contains("\"Kim Park\"", Host.Screen());
         }
 
         [Fact]
@@ -326,8 +329,10 @@ namespace SydeNex.Tests
             Menu(2);
             Assert.Equal(2, Rows<DistributionList>().Count);
             AddRecipient("Kim", "Park", "kim@acme.com");
+            Host.Tap("txtViewSyncingStatus");
+            ScanBadge("A1002");
             Menu(2);
-            Assert.Equal(3, Rows<DistributionList>().Count(r => r.Flag == 0));
+            Assert.Equal(3, Rows<DistributionList>().Count);
 
             // The same e-mail in another case: the server keeps one entry per e-mail, and its list replaces the local one.
             AddRecipient("Kimberly", "Park", "KIM@ACME.COM");
