@@ -505,7 +505,8 @@ namespace LeadServer
                     .ToList();
             }
 
-            if (device.mode == Modes.AccessControl && record.entry_time == null)
+            // A reset sends the device's whole list, also the attendees who never entered (no scan_time): those are no entries.
+            if (device.mode == Modes.AccessControl && record.entry_time == null && (source != "reset_device" || record.scan_time != null))
             {
                 record.entry_time = ParseLocal(record.scan_time) ?? now.LocalDateTime;
             }
