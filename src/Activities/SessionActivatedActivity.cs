@@ -121,6 +121,7 @@ namespace SydeNex.Droid.Activities
                     AccessControl accessControl = db.Table<AccessControl>().Where(x => x.SessionId == accessID).FirstOrDefault();
                     if (accessControl != null)
                     {
+                        txtViewShowName.Text = accessControl.ShowName;
                         txtViewSessionName.Text = accessControl.SessionName;
                         txtViewRoom.Text = accessControl.SessionRoom;
                     }

@@ -55,7 +55,7 @@ namespace SydeNex.Tests
             Assert.Equal("Northwind Traders", Host.View<TextView>("txtViewCompany").Text);
             var jane = Row("A1001");
             Assert.Equal(1, jane.Flag);
-            Assert.Equal("jane.doe@northwind.example.com", jane.AttendeeEmail);
+            Assert.Equal("jane.doe@northwind.com", jane.AttendeeEmail);
             Assert.True(DateTime.Now - DateTime.Parse(jane.AttendeeCreatedOn) < TimeSpan.FromMinutes(1));
 
             ScanBadge("A1001");

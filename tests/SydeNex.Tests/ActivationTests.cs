@@ -74,19 +74,24 @@ namespace SydeNex.Tests
             Activate("ACA400004");
             var screen = Host.Screen();
             Assert.Contains("== SessionActivatedActivity ==", screen);
+            Assert.Contains("txtViewShowName TextView \"Gamma Leadership Forum\"", screen);
             Assert.Contains("txtViewSessionName TextView \"Executive Lounge\"", screen);
             Assert.IsType<HomeActivity>(Host.Activity);
             Assert.NotNull(Host.View<Android.Views.View>("txtCheckedValue"));
+            var key = LastDeviceKey();
             using (var db = Db())
-                Assert.Equal(2, db.Table<AccessControl>().Count(a => a.DeviceKey == LastDeviceKey()));
+                Assert.Equal(2, db.Table<AccessControl>().Count(a => a.DeviceKey == key));
             Assert.Equal("401", Pref("APIResponseEntity_AccessSessionID"));
         }
 
         [Fact]
         public void ScanningACodePictureActivatesAndAPictureWithoutCodeIsRefused()
         {
+            var blank = Path.Combine(Path.GetTempPath(), "blank-" + Guid.NewGuid() + ".png");
+            using (var picture = new System.Drawing.Bitmap(200, 200))
+                picture.Save(blank, System.Drawing.Imaging.ImageFormat.Png);
             Host.Tap("imgbtnScan");
-            Host.Scan(QrPicture(""));
+            Host.Scan(blank);
             Assert.Contains(AppResource.BarCodeErrorMessage, Host.Toasts);
             Host.Tap("imgbtnScan");
             Host.Scan(QrPicture("STA-300-003"));

@@ -73,6 +73,7 @@ namespace SydeNex.Tests
             using (var process = Process.Start(start))
             {
                 process.StandardInput.Write(input);
+                process.StandardInput.Close();
                 var output = process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
                 return (process.ExitCode, output);

@@ -16,8 +16,8 @@ namespace SydeNex.Tests
     /// <summary>Lead retrieval jobs L1–L11: capturing leads and working on them.</summary>
     public class LeadCaptureTests : DeviceTest
     {
-        const string Jane = "Jane|Doe|Northwind Traders|Purchasing Manager|555-0101|jane.doe@northwind.example.com|555-0111|A1001";
-        const string John = "John|Smith|Contoso Ltd|CTO|555-0102|john.smith@contoso.example.com|555-0112|A1002";
+        const string Jane = "Jane|Doe|Northwind Traders|Purchasing Manager|555-0101|jane.doe@northwind.com|555-0111|A1001";
+        const string John = "John|Smith|Contoso Ltd|CTO|555-0102|john.smith@contoso.com|555-0112|A1002";
 
         // L1
         [Fact]
@@ -178,7 +178,7 @@ namespace SydeNex.Tests
             Host.Tap("btnLeadCount");
             Host.Tap("imgButton_HomeHeader");
             Assert.StartsWith("Acme Scanner ", Text("txtViewDeviceName"));
-            Assert.Equal(new[] { "Alpha Tech Expo", "Acme Robotics", "Jane Doe", "Northwind Traders", "jane.doe@northwind.example.com", "555-0111", "555-0101" },
+            Assert.Equal(new[] { "Alpha Tech Expo", "Acme Robotics", "Jane Doe", "Northwind Traders", "jane.doe@northwind.com", "555-0111", "555-0101" },
                 new[] { "txtView", "txtViewExhibitorName", "txtViewName", "txtViewCorpName", "txtViewEmailId", "txtViewMobNo", "txtViewPhoneNo" }.Select(Text));
             Assert.Equal(new[] { "1", "1", "1" }, new[] { "txtNoteNotification", "txtVoiceNoteNotification", "txtQualifierNotification" }.Select(Text));
             Assert.Contains("ImgViewPhoto ImageView image=bitmap 200x200", Host.Screen());

@@ -108,7 +108,7 @@ namespace SydeNex.Tests
         {
             ActivateLead();
             Menu(3);
-            Assert.Equal("alex.rivera@acme-robotics.example.com", Text("txtProfileEmail"));
+            Assert.Equal("alex.rivera@acme-robotics.com", Text("txtProfileEmail"));
             Host.Tap("btnSendLeads");
             Assert.Equal(AppResource.SendLeadsSuccess, Host.Toasts.Last());
             OutboxEntry mail;
@@ -116,7 +116,7 @@ namespace SydeNex.Tests
                 mail = Server.Store.outbox.Last();
             Assert.Equal(DeviceKey(Alpha), mail.device_key);
             Assert.Equal(AppResource.AlertBoxSendLeadOptionOwner, mail.send_to);
-            Assert.Equal("alex.rivera@acme-robotics.example.com", mail.recipient);
+            Assert.Equal("alex.rivera@acme-robotics.com", mail.recipient);
 
             Host.Tap("txtNotMyEmail");
             Assert.IsType<ProfileActivity>(Host.Activity);
@@ -211,7 +211,7 @@ namespace SydeNex.Tests
             Assert.Equal("Pat", Text("profile_txtEditFirstName"));
             Assert.Equal("Morgan", Text("profile_txtEditLastName"));
             Assert.Equal("Acme Robotics", Text("profile_txtEditCompany"));
-            Assert.Equal("pat.morgan@acme-robotics.example.com", Text("profile_txtEditEmail"));
+            Assert.Equal("pat.morgan@acme-robotics.com", Text("profile_txtEditEmail"));
             Assert.Equal("555-0121", Text("profile_txtEditCellPhone"));
             Assert.Equal("Alex", Rows<ProfileMaster>().Single().FirstName);
         }
