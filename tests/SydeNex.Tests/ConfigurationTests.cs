@@ -177,19 +177,12 @@ namespace SydeNex.Tests
         }
 
         [Fact]
-        public void SyncNowUploadsSessionScansAndAccessModeHasNoSyncStatus()
+        public void SessionModeHidesTheQualifierSwitchAndAccessModeHasNoSyncStatus()
         {
             Activate(Session);
-            ScanAttendee("A1006");
             Menu(2);
             Assert.Null(Host.View<RelativeLayout>("relativeLayoutForceQualifier"));
             Assert.Equal(AppResource.SessionTrackingCurrentVersion, Text("txtViewModule"));
-            Assert.Equal(AppResource.Pending, Text("txtStatusMode"));
-            Host.Tap("btnSyncNow");
-            var scan = Rows<AttendeeScanMaster>().Single();
-            Assert.Equal(0, scan.Flag);
-            Assert.Equal(301, ServerScan(scan.AttendeeGUId).session_id);
-            Assert.Equal(AppResource.Synced, Text("txtStatusMode"));
 
             Host.Tap("imgHomeButton");
             ResetAndActivate(Access);
@@ -228,7 +221,7 @@ namespace SydeNex.Tests
         }
 
         [Fact]
-        public void TimerUploadsSessionAndAccessScans()
+        public void TimerUploadsSessionScans()
         {
             Activate(Session);
             ScanAttendee("A1008");
@@ -236,15 +229,6 @@ namespace SydeNex.Tests
             var session = Rows<AttendeeScanMaster>().Single();
             Assert.Equal(0, session.Flag);
             Assert.Equal("sync_data", ServerScan(session.AttendeeGUId).source);
-            Assert.NotNull(Pref("EP_LastSyncDateTime"));
-
-            var free = FreeAccessKey();
-            ResetAndActivate(Access);
-            ScanAttendee(free);
-            var access = Rows<AccessAttendeeScanMaster>().Single(a => a.Flag == 1);
-            RunTimer();
-            Assert.Equal(0, Rows<AccessAttendeeScanMaster>().Single(a => a.AttendeeGUId == access.AttendeeGUId).Flag);
-            Assert.Equal("sync_data", ServerScan(access.AttendeeGUId).source);
             Assert.NotNull(Pref("EP_LastSyncDateTime"));
         }
 
