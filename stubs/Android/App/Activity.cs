@@ -54,7 +54,7 @@ namespace Android.App
 
         public virtual Window Window
         {
-            get { return window ?? (window = new Window(this)); }
+            get { return window ?? (window = new Window()); }
         }
 
         public virtual LayoutInflater LayoutInflater
@@ -244,12 +244,6 @@ namespace Android.App
             LayoutInflater.From(this).Inflate(layoutResID, Content, true);
         }
 
-        public virtual void SetContentView(View view)
-        {
-            Content.RemoveAllViews();
-            Content.AddView(view);
-        }
-
         public View FindViewById(int id)
         {
             return Content.FindViewById(id);
@@ -260,25 +254,9 @@ namespace Android.App
             return (T)Content.FindViewById(id);
         }
 
-        public void StartActivityForResult(Type activityType, int requestCode)
-        {
-            StartActivityForResult(new Intent(this, activityType), requestCode);
-        }
-
         public virtual void StartActivityForResult(Intent intent, int requestCode)
         {
             ActivityStack.Start(this, intent, requestCode);
-        }
-
-        public void SetResult(Result resultCode)
-        {
-            ResultCode = resultCode;
-        }
-
-        public void SetResult(Result resultCode, Intent data)
-        {
-            ResultCode = resultCode;
-            ResultData = data;
         }
 
         public virtual void Finish()

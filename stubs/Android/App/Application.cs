@@ -78,9 +78,6 @@ namespace Android.App
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ApplicationAttribute : Attribute
     {
-        public string Label { get; set; }
-        public string Icon { get; set; }
-        public string Theme { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -100,7 +97,6 @@ namespace Android.App
     public enum Result
     {
         Canceled = 0,
-        Ok = -1,
-        FirstUser = 1
+        Ok = -1
     }
 }

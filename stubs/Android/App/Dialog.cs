@@ -15,7 +15,6 @@ namespace Android.App
         internal sealed class DialogButton
         {
             public string Text;
-            public int Which;
             public EventHandler<DialogClickEventArgs> Handler;
         }
 
@@ -42,7 +41,7 @@ namespace Android.App
 
         public virtual Window Window
         {
-            get { return window ?? (window = new Window(this)); }
+            get { return window ?? (window = new Window()); }
         }
 
         internal bool Cancelable { get; private set; } = true;
@@ -59,31 +58,15 @@ namespace Android.App
         {
         }
 
-        public virtual void SetTitle(string title)
-        {
-            TitleText = title;
-        }
-
         public void SetContentView(int layoutResID)
         {
             Content.RemoveAllViews();
             LayoutInflater.From(Context).Inflate(layoutResID, Content, true);
         }
 
-        public void SetContentView(View view)
-        {
-            Content.RemoveAllViews();
-            Content.AddView(view);
-        }
-
         public View FindViewById(int id)
         {
             return Content.FindViewById(id);
-        }
-
-        public T FindViewById<T>(int id) where T : View
-        {
-            return (T)Content.FindViewById(id);
         }
 
         public void Show()
@@ -146,7 +129,7 @@ namespace Android.App
             {
                 return false;
             }
-            button.Handler?.Invoke(this, new DialogClickEventArgs(button.Which));
+            button.Handler?.Invoke(this, new DialogClickEventArgs());
             Dismiss();
             return true;
         }
@@ -164,68 +147,9 @@ namespace Android.App
         {
         }
 
-        protected AlertDialog(Context context, int themeResId) : base(context, themeResId)
-        {
-        }
-
         public void SetMessage(string message)
         {
             MessageText = message;
-        }
-
-        public class Builder : Java.Lang.Object
-        {
-            private readonly AlertDialog dialog;
-
-            public Builder(Context context) : this(context, 0)
-            {
-            }
-
-            public Builder(Context context, int themeResId)
-            {
-                dialog = new AlertDialog(context, themeResId);
-            }
-
-            public Builder SetTitle(string title)
-            {
-                dialog.TitleText = title;
-                return this;
-            }
-
-            public Builder SetMessage(string message)
-            {
-                dialog.MessageText = message;
-                return this;
-            }
-
-            public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler)
-            {
-                dialog.Buttons.Add(new DialogButton { Text = text, Which = -1, Handler = handler });
-                return this;
-            }
-
-            public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler)
-            {
-                dialog.Buttons.Add(new DialogButton { Text = text, Which = -2, Handler = handler });
-                return this;
-            }
-
-            public Builder SetCancelable(bool cancelable)
-            {
-                dialog.SetCancelable(cancelable);
-                return this;
-            }
-
-            public AlertDialog Create()
-            {
-                return dialog;
-            }
-
-            public AlertDialog Show()
-            {
-                dialog.Show();
-                return dialog;
-            }
         }
     }
 
@@ -239,8 +163,6 @@ namespace Android.App
 
         public int Progress { get; set; }
 
-        public int Max { get; set; } = 100;
-
         public void SetProgressStyle(ProgressDialogStyle style)
         {
         }
@@ -253,7 +175,6 @@ namespace Android.App
 
     public enum ProgressDialogStyle
     {
-        Spinner = 0,
-        Horizontal = 1
+        Spinner = 0
     }
 }

@@ -39,21 +39,6 @@ namespace Android.Content
             get { return ContentResolver.Instance; }
         }
 
-        public virtual Context ApplicationContext
-        {
-            get { return (Context)Android.App.Application.Context ?? this; }
-        }
-
-        public virtual Java.IO.File FilesDir
-        {
-            get
-            {
-                string path = Path.Combine(Device.Home, "files");
-                Directory.CreateDirectory(path);
-                return new Java.IO.File(path);
-            }
-        }
-
         public virtual Java.IO.File GetExternalFilesDir(string type)
         {
             string path = Path.Combine(Device.ExternalRoot, "Android", "data", Device.PackageName, "files");

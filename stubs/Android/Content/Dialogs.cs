@@ -5,8 +5,6 @@ namespace Android.Content
 {
     public interface IDialogInterface
     {
-        void Cancel();
-        void Dismiss();
     }
 
     public interface IDialogInterfaceOnDismissListener
@@ -16,11 +14,5 @@ namespace Android.Content
 
     public class DialogClickEventArgs : EventArgs
     {
-        public DialogClickEventArgs(int which)
-        {
-            Which = which;
-        }
-
-        public int Which { get; private set; }
     }
 }

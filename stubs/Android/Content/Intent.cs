@@ -1,7 +1,6 @@
 // Stand-in of Android.Content.Intent, IntentFilter and ActivityFlags for the device host.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Android.OS;
 
 namespace Android.Content
@@ -141,9 +140,7 @@ namespace Android.Content
     public enum ActivityFlags
     {
         NewTask = 0x10000000,
-        ClearTop = 0x04000000,
-        ClearTask = 0x00008000,
-        NoHistory = 0x40000000
+        ClearTop = 0x04000000
     }
 
     public class IntentFilter : Java.Lang.Object
@@ -152,11 +149,6 @@ namespace Android.Content
 
         public IntentFilter()
         {
-        }
-
-        public IntentFilter(string action)
-        {
-            Actions.Add(action);
         }
 
         public void AddAction(string action)

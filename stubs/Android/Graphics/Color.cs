@@ -14,14 +14,6 @@ namespace Android.Graphics
 
         internal int ToArgb { get; private set; }
 
-        public byte A { get { return (byte)(ToArgb >> 24); } }
-
-        public byte R { get { return (byte)(ToArgb >> 16); } }
-
-        public byte G { get { return (byte)(ToArgb >> 8); } }
-
-        public byte B { get { return (byte)ToArgb; } }
-
         public static Color White { get { return new Color(255, 255, 255); } }
 
         public static Color Black { get { return new Color(0, 0, 0); } }
@@ -43,11 +35,6 @@ namespace Android.Graphics
                 value |= 0xFF000000;
             }
             return new Color(unchecked((int)value));
-        }
-
-        public static implicit operator int(Color color)
-        {
-            return color.ToArgb;
         }
 
         public override string ToString()

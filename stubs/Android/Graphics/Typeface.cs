@@ -6,29 +6,19 @@ namespace Android.Graphics
 {
     public class Typeface : Java.Lang.Object
     {
-        private Typeface(string name)
-        {
-            Name = name;
-        }
-
-        internal string Name { get; private set; }
-
-
         public static Typeface CreateFromAsset(AssetManager mgr, string path)
         {
             if (!File.Exists(mgr.PathOf(path)))
             {
                 throw new Java.Lang.RuntimeException("Font asset not found " + path);
             }
-            return new Typeface(path);
+            return new Typeface();
         }
     }
 
     public enum TypefaceStyle
     {
         Normal = 0,
-        Bold = 1,
-        Italic = 2,
-        BoldItalic = 3
+        Bold = 1
     }
 }

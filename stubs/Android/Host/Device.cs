@@ -10,16 +10,13 @@ namespace Android.Host
 {
     internal static class Device
     {
-        internal static Assembly App;
         internal static string AppDir = AppDomain.CurrentDomain.BaseDirectory;
         internal static string PackageName = "com.example.app";
         internal static string VersionName = "1.0";
-        internal static int VersionCode = 1;
 
         // kind ("layout", "id", ...) -> name -> id, and id -> name
         private static readonly Dictionary<string, Dictionary<string, int>> byName = new Dictionary<string, Dictionary<string, int>>(StringComparer.OrdinalIgnoreCase);
         private static readonly Dictionary<int, string> names = new Dictionary<int, string>();
-        private static readonly Dictionary<int, string> kinds = new Dictionary<int, string>();
         private static Dictionary<string, string> strings;
         private static Dictionary<string, string> colors;
 
@@ -35,14 +32,12 @@ namespace Android.Host
 
         internal static void Load(Assembly app)
         {
-            App = app;
             if (!string.IsNullOrEmpty(app.Location))
             {
                 AppDir = Path.GetDirectoryName(app.Location);
             }
             byName.Clear();
             names.Clear();
-            kinds.Clear();
             strings = null;
             colors = null;
             Type resource = app.GetTypes().FirstOrDefault(t => t.Name == "Resource" && t.GetNestedType("Layout") != null);
@@ -62,7 +57,6 @@ namespace Android.Host
                         if (!names.ContainsKey(id))
                         {
                             names[id] = f.Name;
-                            kinds[id] = kind.Name.ToLowerInvariant();
                         }
                     }
                     byName[kind.Name] = map;
@@ -75,11 +69,6 @@ namespace Android.Host
                 XNamespace android = "http://schemas.android.com/apk/res/android";
                 PackageName = (string)root.Attribute("package") ?? PackageName;
                 VersionName = (string)root.Attribute(android + "versionName") ?? VersionName;
-                int code;
-                if (int.TryParse((string)root.Attribute(android + "versionCode"), out code))
-                {
-                    VersionCode = code;
-                }
             }
         }
 
@@ -100,12 +89,6 @@ namespace Android.Host
             return names.TryGetValue(id, out name) ? name : null;
         }
 
-        internal static string Kind(int id)
-        {
-            string kind;
-            return kinds.TryGetValue(id, out kind) ? kind : null;
-        }
-
         internal static string ResourcePath(params string[] parts)
         {
             return Path.Combine(new[] { AppDir, "Resources" }.Concat(parts).ToArray());
@@ -120,12 +103,6 @@ namespace Android.Host
                 return Values("strings.xml", "string", ref strings).TryGetValue(value.Substring(8), out s) ? s : value;
             }
             return value;
-        }
-
-        internal static string String(string name)
-        {
-            string s;
-            return Values("strings.xml", "string", ref strings).TryGetValue(name, out s) ? s : null;
         }
 
         internal static string Color(string name)

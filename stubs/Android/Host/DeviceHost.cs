@@ -345,7 +345,7 @@ then the toasts and notes since the last screen.";
             }
             else if (seek != null)
             {
-                Act(() => seek.SetProgress(n, true));
+                Act(() => seek.Progress = n);
             }
             else
             {

@@ -11,12 +11,10 @@ namespace Android.OS
         {
             public Action Action;
             public DateTime Due;
-            public long Seq;
         }
 
         private readonly List<Message> queue = new List<Message>();
         private readonly object sync = new object();
-        private long seq;
         private bool running;      // a message is being handled
         private bool quit;
         private Thread thread;
@@ -71,7 +69,7 @@ namespace Android.OS
                 {
                     return;
                 }
-                var m = new Message { Action = action, Due = DateTime.UtcNow.AddMilliseconds(Math.Max(0, delayMillis)), Seq = seq++ };
+                var m = new Message { Action = action, Due = DateTime.UtcNow.AddMilliseconds(Math.Max(0, delayMillis)) };
                 int i = queue.Count;
                 while (i > 0 && (queue[i - 1].Due > m.Due))
                 {

@@ -1,5 +1,4 @@
 // Stand-in of Android.OS's small types (Bundle, IParcelable, IBinder, Build, BuildVersionCodes, Environment, Vibrator, StrictMode) for the device host.
-using System.Collections.Generic;
 using System.IO;
 using Android.Host;
 
@@ -23,16 +22,6 @@ namespace Android.OS
 
     public class Build : Java.Lang.Object
     {
-        public static string Manufacturer
-        {
-            get { return "DeviceHost"; }
-        }
-
-        public static string Model
-        {
-            get { return "Mono"; }
-        }
-
         public static class VERSION
         {
             public static BuildVersionCodes SdkInt
@@ -49,26 +38,13 @@ namespace Android.OS
 
     public enum BuildVersionCodes
     {
-        Kitkat = 19,
         Lollipop = 21,
-        M = 23,
-        N = 24,
-        O = 26,
         P = 28
     }
 
     // The device's shared storage is $HOME/sdcard.
     public class Environment : Java.Lang.Object
     {
-        public static Java.IO.File ExternalStorageDirectory
-        {
-            get
-            {
-                Directory.CreateDirectory(Device.ExternalRoot);
-                return new Java.IO.File(Device.ExternalRoot);
-            }
-        }
-
         public static Java.IO.File GetExternalStoragePublicDirectory(string type)
         {
             string path = string.IsNullOrEmpty(type) ? Device.ExternalRoot : Path.Combine(Device.ExternalRoot, type);

@@ -48,21 +48,6 @@ namespace Android.Text
 
     public class TextChangedEventArgs : EventArgs
     {
-        public TextChangedEventArgs(Java.Lang.ICharSequence text, int start, int beforeCount, int afterCount)
-        {
-            Text = text;
-            Start = start;
-            BeforeCount = beforeCount;
-            AfterCount = afterCount;
-        }
-
-        public IEnumerable<char> Text { get; private set; }
-
-        public int Start { get; private set; }
-
-        public int BeforeCount { get; private set; }
-
-        public int AfterCount { get; private set; }
     }
 
 }

@@ -16,26 +16,16 @@ namespace Android.Views
         NoGravity = 0,
         Left = 3,
         Right = 5,
-        Top = 48,
         Bottom = 80,
         CenterVertical = 16,
-        CenterHorizontal = 1,
-        Center = 17,
-        Start = 8388611,
-        End = 8388613
+        Start = 8388611
     }
 
     [Flags]
     public enum SoftInput
     {
-        StateUnspecified = 0,
-        StateUnchanged = 1,
         StateHidden = 2,
-        StateAlwaysHidden = 3,
-        StateVisible = 4,
-        StateAlwaysVisible = 5,
-        AdjustResize = 16,
-        AdjustPan = 32
+        StateAlwaysVisible = 5
     }
 
     public enum WindowFeatures
@@ -46,20 +36,12 @@ namespace Android.Views
     [Flags]
     public enum WindowManagerFlags
     {
-        KeepScreenOn = 0x80,
-        Fullscreen = 0x400,
-        TranslucentStatus = 0x4000000,
         DrawsSystemBarBackgrounds = int.MinValue
     }
 
     [Flags]
     public enum FocusSearchDirection
     {
-        Backward = 1,
-        Forward = 2,
-        Left = 17,
-        Up = 33,
-        Right = 66,
-        Down = 130
+        Right = 66
     }
 }

@@ -29,22 +29,4 @@ namespace Android.Views
             return items[index];
         }
     }
-
-    internal sealed class MenuItem : Java.Lang.Object, IMenuItem
-    {
-        internal MenuItem(int id)
-        {
-            ItemId = id;
-        }
-
-        public int ItemId { get; private set; }
-
-        internal bool Visible { get; private set; } = true;
-
-        public IMenuItem SetVisible(bool visible)
-        {
-            Visible = visible;
-            return this;
-        }
-    }
 }

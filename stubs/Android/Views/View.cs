@@ -54,8 +54,6 @@ namespace Android.Views
 
         internal int BackgroundResource { get; private set; }
 
-        internal Color? BackgroundColor { get; private set; }
-
         public virtual IBinder WindowToken
         {
             get { return windowToken ?? (windowToken = new Binder()); }
@@ -78,14 +76,12 @@ namespace Android.Views
 
         public virtual void SetBackgroundColor(Color color)
         {
-            BackgroundColor = color;
             BackgroundResource = 0;
         }
 
         public virtual void SetBackgroundResource(int resid)
         {
             BackgroundResource = resid;
-            BackgroundColor = null;
         }
 
         public virtual void SetPadding(int left, int top, int right, int bottom)
@@ -125,10 +121,11 @@ namespace Android.Views
             get { return Touch != null; }
         }
 
+        // A tap is a touch down and a touch up: the listener hears both.
         internal void PerformTouch()
         {
-            Touch?.Invoke(this, new TouchEventArgs(true, new MotionEvent(MotionEventActions.Down)));
-            Touch?.Invoke(this, new TouchEventArgs(true, new MotionEvent(MotionEventActions.Up)));
+            Touch?.Invoke(this, new TouchEventArgs());
+            Touch?.Invoke(this, new TouchEventArgs());
         }
 
         // What the user's tap does: overridden by widgets that change state first (check boxes, radio buttons).
@@ -260,34 +257,7 @@ namespace Android.Views
 
         public sealed class TouchEventArgs : EventArgs
         {
-            public TouchEventArgs(bool handled, MotionEvent e)
-            {
-                Handled = handled;
-                Event = e;
-            }
-
-            public bool Handled { get; set; }
-
-            public MotionEvent Event { get; private set; }
         }
 
-    }
-
-    public sealed class MotionEvent : Java.Lang.Object
-    {
-        internal MotionEvent(MotionEventActions action)
-        {
-            Action = action;
-        }
-
-        public MotionEventActions Action { get; private set; }
-    }
-
-    public enum MotionEventActions
-    {
-        Down = 0,
-        Up = 1,
-        Move = 2,
-        Cancel = 3
     }
 }

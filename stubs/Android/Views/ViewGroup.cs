@@ -93,13 +93,7 @@ namespace Android.Views
 
             public LayoutParams(int width, int height)
             {
-                Width = width;
-                Height = height;
             }
-
-            public int Width { get; set; }
-
-            public int Height { get; set; }
         }
 
         public class MarginLayoutParams : LayoutParams

@@ -15,7 +15,6 @@ namespace Android.Widget
         internal readonly List<bool> HeaderSelectable = new List<bool>();
         internal readonly List<View> Rows = new List<View>();
         private IAdapter adapter;
-        private BaseAdapter observed;
         private bool layoutPosted;
         private int selected = -1;
 
@@ -31,16 +30,7 @@ namespace Android.Widget
             get { return adapter; }
             set
             {
-                if (observed != null)
-                {
-                    observed.DataSetChanged -= RequestLayout;
-                }
                 adapter = value;
-                observed = value as BaseAdapter;
-                if (observed != null)
-                {
-                    observed.DataSetChanged += RequestLayout;
-                }
                 selected = value != null && value.Count > 0 ? 0 : -1;
                 RequestLayout();
             }
@@ -145,20 +135,6 @@ namespace Android.Widget
             return index < 0 ? -1 : Headers.Count + index;
         }
 
-        internal View RowAt(int position)
-        {
-            if (position < 0)
-            {
-                return null;
-            }
-            if (position < Headers.Count)
-            {
-                return Headers[position];
-            }
-            int index = position - Headers.Count;
-            return index < Rows.Count ? Rows[index] : null;
-        }
-
         // The user taps row `position` (headers count, as ItemClick reports it).
         internal virtual void UserItemClick(int position)
         {
@@ -177,14 +153,12 @@ namespace Android.Widget
                     return;
                 }
             }
-            long id = position < Headers.Count ? -1 : adapter.GetItemId(position - Headers.Count);
-            ItemClick?.Invoke(this, new ItemClickEventArgs(this, RowAt(position), position, id));
+            ItemClick?.Invoke(this, new ItemClickEventArgs(position));
         }
 
-        internal void RaiseItemSelected(int position)
+        internal void RaiseItemSelected()
         {
-            long id = position < Headers.Count || adapter == null ? -1 : adapter.GetItemId(position - Headers.Count);
-            ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, RowAt(position), position, id));
+            ItemSelected?.Invoke(this, new ItemSelectedEventArgs());
         }
 
         internal override string Describe()
@@ -194,48 +168,22 @@ namespace Android.Widget
 
         public class ItemClickEventArgs : EventArgs
         {
-            public ItemClickEventArgs(AdapterView parent, View view, int position, long id)
+            public ItemClickEventArgs(int position)
             {
-                Parent = parent;
-                View = view;
                 Position = position;
-                Id = id;
             }
 
-            public AdapterView Parent { get; private set; }
-
-            public View View { get; private set; }
-
             public int Position { get; private set; }
-
-            public long Id { get; private set; }
         }
 
         public class ItemSelectedEventArgs : EventArgs
         {
-            public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id)
-            {
-                Parent = parent;
-                View = view;
-                Position = position;
-                Id = id;
-            }
-
-            public AdapterView Parent { get; private set; }
-
-            public View View { get; private set; }
-
-            public int Position { get; private set; }
-
-            public long Id { get; private set; }
         }
 
     }
 
     public class ListView : AdapterView
     {
-        private int checkedPosition = -1;
-
         public ListView(Context context) : base(context)
         {
         }
@@ -252,11 +200,6 @@ namespace Android.Widget
 
         public int DividerHeight { get; set; }
 
-        public virtual void AddHeaderView(View v)
-        {
-            AddHeaderView(v, null, true);
-        }
-
         public virtual void AddHeaderView(View v, Java.Lang.Object data, bool isSelectable)
         {
             v.ParentGroup?.RemoveView(v);
@@ -267,14 +210,6 @@ namespace Android.Widget
 
         public virtual void SetItemChecked(int position, bool value)
         {
-            if (value)
-            {
-                checkedPosition = position;
-            }
-            else if (checkedPosition == position)
-            {
-                checkedPosition = -1;
-            }
         }
     }
 
@@ -318,7 +253,7 @@ namespace Android.Widget
                 if (position >= 0 && position < Count && position != notified)
                 {
                     notified = position;
-                    RaiseItemSelected(position);
+                    RaiseItemSelected();
                 }
             });
         }

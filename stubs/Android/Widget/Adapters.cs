@@ -11,7 +11,6 @@ namespace Android.Widget
     {
         int Count { get; }
         Java.Lang.Object GetItem(int position);
-        long GetItemId(int position);
         View GetView(int position, View convertView, ViewGroup parent);
     }
 
@@ -33,9 +32,6 @@ namespace Android.Widget
 
     public abstract class BaseAdapter : Java.Lang.Object, IListAdapter, ISpinnerAdapter
     {
-        // The list views showing this adapter: told when the data changes.
-        internal event Action DataSetChanged;
-
         protected BaseAdapter()
         {
         }
@@ -51,11 +47,6 @@ namespace Android.Widget
         public virtual bool IsEnabled(int position)
         {
             return true;
-        }
-
-        public virtual void NotifyDataSetChanged()
-        {
-            DataSetChanged?.Invoke();
         }
 
     }

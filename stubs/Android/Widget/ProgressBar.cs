@@ -15,26 +15,22 @@ namespace Android.Widget
 
         public virtual int Max { get; set; } = 100;
 
-        public virtual bool Indeterminate { get; set; }
-
         public virtual int Progress
         {
             get { return progress; }
-            set { SetProgress(value, false); }
-        }
-
-        internal void SetProgress(int value, bool fromUser)
-        {
-            value = Math.Max(0, Math.Min(Max, value));
-            if (value == progress)
+            set
             {
-                return;
+                value = Math.Max(0, Math.Min(Max, value));
+                if (value == progress)
+                {
+                    return;
+                }
+                progress = value;
+                OnProgressSet();
             }
-            progress = value;
-            OnProgressSet(fromUser);
         }
 
-        internal virtual void OnProgressSet(bool fromUser)
+        internal virtual void OnProgressSet()
         {
         }
 
@@ -52,25 +48,13 @@ namespace Android.Widget
 
         public event EventHandler<ProgressChangedEventArgs> ProgressChanged;
 
-        internal override void OnProgressSet(bool fromUser)
+        internal override void OnProgressSet()
         {
-            ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(this, Progress, fromUser));
+            ProgressChanged?.Invoke(this, new ProgressChangedEventArgs());
         }
 
         public class ProgressChangedEventArgs : EventArgs
         {
-            public ProgressChangedEventArgs(SeekBar seekBar, int progress, bool fromUser)
-            {
-                SeekBar = seekBar;
-                Progress = progress;
-                FromUser = fromUser;
-            }
-
-            public SeekBar SeekBar { get; private set; }
-
-            public int Progress { get; private set; }
-
-            public bool FromUser { get; private set; }
         }
     }
 }

@@ -33,12 +33,6 @@ namespace Android.Widget
 
         public virtual GravityFlags Gravity { get; set; }
 
-        public virtual Typeface Typeface { get; set; }
-
-        internal TypefaceStyle TypefaceStyle { get; private set; }
-
-        internal Color? TextColor { get; private set; }
-
         public void SetText(string text, BufferType type)
         {
             Text = text;
@@ -51,18 +45,14 @@ namespace Android.Widget
 
         public virtual void SetTextColor(Color color)
         {
-            TextColor = color;
         }
 
         public virtual void SetTextColor(ColorStateList colors)
         {
-            TextColor = colors?.DefaultColor;
         }
 
         public virtual void SetTypeface(Typeface tf, TypefaceStyle style)
         {
-            Typeface = tf;
-            TypefaceStyle = style;
         }
 
         public virtual void SetTextSize(ComplexUnitType unit, float size)
@@ -108,7 +98,7 @@ namespace Android.Widget
             {
                 w.OnTextChanged(current, start, before, count);
             }
-            TextChanged?.Invoke(this, new TextChangedEventArgs(current, start, before, count));
+            TextChanged?.Invoke(this, new TextChangedEventArgs());
             var editable = new Editable(current.ToString());
             foreach (ITextWatcher w in watchers.ToArray())
             {
@@ -127,9 +117,7 @@ namespace Android.Widget
 
         public enum BufferType
         {
-            Normal = 0,
-            Spannable = 1,
-            Editable = 2
+            Normal = 0
         }
     }
 

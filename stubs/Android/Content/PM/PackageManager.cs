@@ -21,7 +21,7 @@ namespace Android.Content.PM
                 {
                     throw new NameNotFoundException(packageName);
                 }
-                return new PackageInfo { PackageName = Device.PackageName, VersionName = Device.VersionName, VersionCode = Device.VersionCode };
+                return new PackageInfo { VersionName = Device.VersionName };
             }
 
             // The device has one app for each outside action: a camera, a browser, a dialer, messaging and mail.
@@ -46,11 +46,7 @@ namespace Android.Content.PM
 
     public class PackageInfo : Java.Lang.Object
     {
-        public string PackageName { get; internal set; }
-
         public string VersionName { get; internal set; }
-
-        public int VersionCode { get; internal set; }
     }
 
     public class ResolveInfo : Java.Lang.Object
@@ -65,14 +61,11 @@ namespace Android.Content.PM
 
     public enum Permission
     {
-        Granted = 0,
-        Denied = -1
+        Granted = 0
     }
 
     public enum ScreenOrientation
     {
-        Unspecified = -1,
-        Landscape = 0,
         Portrait = 1
     }
 
@@ -80,15 +73,11 @@ namespace Android.Content.PM
     public enum ConfigChanges
     {
         Orientation = 0x80,
-        ScreenSize = 0x400,
-        KeyboardHidden = 0x20
+        ScreenSize = 0x400
     }
 
     public enum LaunchMode
     {
-        Multiple = 0,
-        SingleTop = 1,
-        SingleTask = 2,
-        SingleInstance = 3
+        SingleTop = 1
     }
 }

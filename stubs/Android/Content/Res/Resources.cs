@@ -1,5 +1,4 @@
 // Stand-in of Android.Content.Res (Resources, Configuration, ColorStateList, AssetManager, Orientation) for the device host: values read from the app's Resources/ and Assets/ folders.
-using System;
 using System.IO;
 using Android.Graphics;
 using Android.Host;
@@ -11,21 +10,14 @@ namespace Android.Content.Res
     {
         internal static readonly Resources System = new Resources();
         private readonly DisplayMetrics metrics = new DisplayMetrics();
-        private Configuration configuration = new Configuration();
 
         public virtual DisplayMetrics DisplayMetrics
         {
             get { return metrics; }
         }
 
-        public virtual Configuration Configuration
-        {
-            get { return configuration; }
-        }
-
         public virtual void UpdateConfiguration(Configuration config, DisplayMetrics metrics)
         {
-            configuration = config ?? configuration;
         }
 
         public virtual Color GetColor(int id)
@@ -51,16 +43,6 @@ namespace Android.Content.Res
                 value = digits;
             }
             return Color.ParseColor(value);
-        }
-
-        public virtual string GetString(int id)
-        {
-            string value = Device.String(Name(id, "string"));
-            if (value == null)
-            {
-                throw new NotFoundException("String resource ID #0x" + id.ToString("x"));
-            }
-            return value;
         }
 
         public virtual string GetResourceEntryName(int id)
@@ -93,27 +75,13 @@ namespace Android.Content.Res
 
     public class Configuration : Java.Lang.Object
     {
-        public Configuration()
-        {
-            SetToDefaults();
-        }
-
-        public float FontScale { get; set; }
-
-        public Orientation Orientation { get; set; }
-
         public void SetToDefaults()
         {
-            FontScale = 1;
-            Orientation = Orientation.Portrait;
         }
     }
 
     public enum Orientation
     {
-        Undefined = 0,
-        Portrait = 1,
-        Landscape = 2
     }
 
     public class ColorStateList : Java.Lang.Object
@@ -134,16 +102,6 @@ namespace Android.Content.Res
         internal string PathOf(string name)
         {
             return Path.Combine(Device.AppDir, "Assets", name.Replace('/', Path.DirectorySeparatorChar));
-        }
-
-        public Stream Open(string fileName)
-        {
-            string path = PathOf(fileName);
-            if (!File.Exists(path))
-            {
-                throw new Java.IO.FileNotFoundException(fileName);
-            }
-            return File.OpenRead(path);
         }
 
     }

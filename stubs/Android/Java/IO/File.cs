@@ -18,11 +18,6 @@ namespace Java.IO
             path = System.IO.Path.Combine(parent.Path, child);
         }
 
-        public File(string parent, string child)
-        {
-            path = System.IO.Path.Combine(parent, child);
-        }
-
         public virtual string Path
         {
             get { return path; }
@@ -31,11 +26,6 @@ namespace Java.IO
         public virtual string AbsolutePath
         {
             get { return System.IO.Path.GetFullPath(path); }
-        }
-
-        public virtual string Name
-        {
-            get { return System.IO.Path.GetFileName(path.TrimEnd('/')); }
         }
 
         public virtual bool Exists()

@@ -31,9 +31,6 @@ namespace Java.IO
 
     public abstract class InputStream : Java.Lang.Object
     {
-        public virtual void Close()
-        {
-        }
     }
 
     public abstract class OutputStream : Java.Lang.Object
@@ -43,10 +40,6 @@ namespace Java.IO
         public virtual void Write(byte[] buffer)
         {
             Write(buffer, 0, buffer.Length);
-        }
-
-        public virtual void Close()
-        {
         }
     }
 
@@ -70,11 +63,6 @@ namespace Java.IO
 
         public FileDescriptor FD { get; private set; }
 
-        public override void Close()
-        {
-            stream.Dispose();
-        }
-
         protected override void Dispose(bool disposing)
         {
             stream.Dispose();
@@ -92,10 +80,6 @@ namespace Java.IO
         {
         }
 
-        public FileOutputStream(string path) : this(path, false)
-        {
-        }
-
         public FileOutputStream(string path, bool append)
         {
             string full = System.IO.Path.GetFullPath(path);
@@ -104,10 +88,7 @@ namespace Java.IO
             {
                 throw new FileNotFoundException(path + ": open failed: " + (Directory.Exists(System.IO.Path.GetDirectoryName(full)) ? "EACCES (Permission denied)" : "ENOENT (No such file or directory)"));
             }
-            FD = new FileDescriptor(full);
         }
-
-        public FileDescriptor FD { get; private set; }
 
         public override void Write(byte[] buffer, int offset, int count)
         {
@@ -131,7 +112,7 @@ namespace Java.IO
             }
         }
 
-        public override void Close()
+        public void Close()
         {
             if (fd >= 0)
             {

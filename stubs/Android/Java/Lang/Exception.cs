@@ -3,10 +3,6 @@ namespace Java.Lang
 {
     public class Throwable : System.Exception
     {
-        public Throwable()
-        {
-        }
-
         public Throwable(string message) : base(message)
         {
         }
@@ -14,10 +10,6 @@ namespace Java.Lang
 
     public class Exception : Throwable
     {
-        public Exception()
-        {
-        }
-
         public Exception(string message) : base(message)
         {
         }

@@ -1,6 +1,5 @@
 // Stand-in of Java.Lang.Object (the root of every Java-side type) for the device host.
 using System;
-using Android.Runtime;
 
 namespace Java.Lang
 {
@@ -8,15 +7,6 @@ namespace Java.Lang
     {
         public Object()
         {
-        }
-
-        public Object(IntPtr handle, JniHandleOwnership transfer)
-        {
-        }
-
-        public IntPtr Handle
-        {
-            get { return IntPtr.Zero; }
         }
 
         public void Dispose()

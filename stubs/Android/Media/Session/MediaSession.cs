@@ -3,8 +3,5 @@ namespace Android.Media.Session
 {
     public sealed class MediaSession : Java.Lang.Object
     {
-        private MediaSession()
-        {
-        }
     }
 }

@@ -31,14 +31,12 @@ namespace Android.Views.InputMethods
     public enum HideSoftInputFlags
     {
         None = 0,
-        ImplicitOnly = 1,
-        NotAlways = 2
+        ImplicitOnly = 1
     }
 
     [Flags]
     public enum ShowFlags
     {
-        Implicit = 1,
         Forced = 2
     }
 }

@@ -2,9 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Android.App;
 using Android.Content;
-using Android.Content.Res;
 using Android.OS;
 using Android.Views;
 
@@ -23,11 +21,6 @@ namespace Android.Support.V4.App
         }
 
         public FragmentActivity Activity { get; internal set; }
-
-        public Context Context
-        {
-            get { return Activity; }
-        }
 
         public FragmentManager FragmentManager { get; internal set; }
 

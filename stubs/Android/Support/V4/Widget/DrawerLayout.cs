@@ -56,11 +56,6 @@ namespace Android.Support.V4.Widget
             return open.Count > 0;
         }
 
-        public virtual bool IsDrawerOpen(View drawer)
-        {
-            return open.Contains(drawer);
-        }
-
         public virtual void OpenDrawer(int gravity)
         {
             View drawer = Drawers.FirstOrDefault();
@@ -79,11 +74,6 @@ namespace Android.Support.V4.Widget
                 listener?.OnDrawerOpened(drawer);
                 listener?.OnDrawerStateChanged(0);
             }
-        }
-
-        public virtual void CloseDrawer(int gravity)
-        {
-            CloseDrawers();
         }
 
         public virtual void CloseDrawer(View drawer)

@@ -47,18 +47,9 @@ namespace Android.Support.V7.App
         {
         }
 
-        public void SetMessage(string message)
-        {
-            MessageText = message;
-        }
-
         public class Builder : Java.Lang.Object
         {
             private readonly AlertDialog dialog;
-
-            public Builder(Context context) : this(context, 0)
-            {
-            }
 
             public Builder(Context context, int themeResId)
             {
@@ -79,30 +70,18 @@ namespace Android.Support.V7.App
 
             public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler)
             {
-                dialog.Buttons.Add(new DialogButton { Text = text, Which = -1, Handler = handler });
+                dialog.Buttons.Add(new DialogButton { Text = text, Handler = handler });
                 return this;
             }
 
             public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler)
             {
-                dialog.Buttons.Add(new DialogButton { Text = text, Which = -2, Handler = handler });
-                return this;
-            }
-
-            public Builder SetCancelable(bool cancelable)
-            {
-                dialog.SetCancelable(cancelable);
+                dialog.Buttons.Add(new DialogButton { Text = text, Handler = handler });
                 return this;
             }
 
             public AlertDialog Create()
             {
-                return dialog;
-            }
-
-            public AlertDialog Show()
-            {
-                dialog.Show();
                 return dialog;
             }
         }

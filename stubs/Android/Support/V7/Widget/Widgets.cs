@@ -16,13 +16,8 @@ namespace Android.Support.V7.Widget
 
         internal Android.Support.V7.App.ActionBarDrawerToggle NavigationToggle { get; set; }
 
-        internal int NavigationIcon { get; private set; }
-
-        public string Title { get; set; }
-
         public virtual void SetNavigationIcon(int resId)
         {
-            NavigationIcon = resId;
         }
 
         // A tap on the toolbar presses its navigation button (the drawer toggle).
@@ -67,17 +62,12 @@ namespace Android.Support.V7.Widget
 
         public virtual void SetAdapter(Adapter adapter)
         {
-            if (this.adapter != null)
-            {
-                this.adapter.Views.Remove(this);
-            }
             this.adapter = adapter;
             foreach (ViewHolder h in holders)
             {
                 h.ItemView.ParentGroup = null;
             }
             holders.Clear();
-            adapter?.Views.Add(this);
             RequestLayout();
         }
 
@@ -113,7 +103,6 @@ namespace Android.Support.V7.Widget
                     created.ItemView.ParentGroup = this;
                     holders.Add(created);
                 }
-                holders[i].Position = i;
                 adapter.OnBindViewHolder(holders[i], i);
             }
         }
@@ -140,8 +129,6 @@ namespace Android.Support.V7.Widget
 
         public abstract class Adapter : Java.Lang.Object
         {
-            internal readonly List<RecyclerView> Views = new List<RecyclerView>();
-
             protected Adapter()
             {
             }
@@ -157,20 +144,10 @@ namespace Android.Support.V7.Widget
                 return 0;
             }
 
-            public void NotifyDataSetChanged()
-            {
-                foreach (RecyclerView view in Views.ToList())
-                {
-                    view.RequestLayout();
-                }
-            }
-
         }
 
         public abstract class ViewHolder : Java.Lang.Object
         {
-            internal int Position = -1;
-
             protected ViewHolder(View itemView)
             {
                 ItemView = itemView;
