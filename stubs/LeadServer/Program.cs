@@ -12,7 +12,7 @@ namespace LeadServer
         {
             int port = 8080;
             string seed = null;
-            string data = Environment.GetEnvironmentVariable("LEADSERVER_DATA");
+            string data = null;
             for (int i = 0; i < args.Length; i++)
             {
                 string value = i + 1 < args.Length ? args[i + 1] : null;

@@ -7,7 +7,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using Newtonsoft.Json;
@@ -15,7 +14,7 @@ using Newtonsoft.Json.Linq;
 
 namespace LeadServer
 {
-    public class Server : IDisposable
+    public class Server
     {
         static readonly string[] Methods =
         {
@@ -24,7 +23,6 @@ namespace LeadServer
         };
 
         HttpListener listener;
-        Thread loop;
 
         /// <param name="seedFile">seed.json (or a data file saved earlier); default: seed.json beside the assembly.</param>
         public Server(string seedFile = null)
@@ -44,8 +42,6 @@ namespace LeadServer
         /// <summary>When set, one line per request is written there.</summary>
         public TextWriter Log { get; set; }
 
-        public int Port { get; private set; }
-
         /// <summary>Listens on http://*:PORT/; port 0 picks a free port. Returns the port.</summary>
         public int Start(int port = 0)
         {
@@ -59,9 +55,7 @@ namespace LeadServer
             listener = new HttpListener();
             listener.Prefixes.Add("http://*:" + port + "/");
             listener.Start();
-            Port = port;
-            loop = new Thread(Listen) { IsBackground = true, Name = "LeadServer" };
-            loop.Start();
+            new Thread(Listen) { IsBackground = true, Name = "LeadServer" }.Start();
             return port;
         }
 
@@ -79,11 +73,6 @@ namespace LeadServer
                 }
                 listener = null;
             }
-        }
-
-        public void Dispose()
-        {
-            Stop();
         }
 
         void Listen()
