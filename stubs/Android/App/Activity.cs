@@ -31,8 +31,6 @@ namespace Android.App
         internal bool Finishing;
         internal Activity ResultTo;
         internal int RequestCode = -1;
-        internal Result ResultCode = Result.Canceled;
-        internal Intent ResultData;
         internal readonly List<Action> PendingResults = new List<Action>();
 
         public Activity()

@@ -232,9 +232,8 @@ namespace Android.Host
             {
                 Activity to = activity.ResultTo;
                 int code = activity.RequestCode;
-                Result result = activity.ResultCode;
-                Intent data = activity.ResultData;
-                to.PendingResults.Add(() => to.DeliverResult(code, result, data));
+                // The app sets no result, so the caller hears Canceled, as on Android.
+                to.PendingResults.Add(() => to.DeliverResult(code, Result.Canceled, null));
             }
             if (camera != null && camera.Activity == activity)
             {
