@@ -1,7 +1,5 @@
 // Stand-in of Android.Text (ITextWatcher, IEditable, the text change event args, InputTypes) for the device host.
 using System;
-using System.Collections;
-using System.Collections.Generic;
 
 namespace Android.Text
 {
@@ -16,33 +14,11 @@ namespace Android.Text
     {
     }
 
-    internal sealed class Editable : Java.Lang.Object, IEditable
+    // The text as it stands after a change: a char sequence like Java.Lang.String.
+    internal sealed class Editable : Java.Lang.String, IEditable
     {
-        private readonly string value;
-
-        internal Editable(string value)
+        internal Editable(string value) : base(value)
         {
-            this.value = value ?? string.Empty;
-        }
-
-        public int Length()
-        {
-            return value.Length;
-        }
-
-        public override string ToString()
-        {
-            return value;
-        }
-
-        public IEnumerator<char> GetEnumerator()
-        {
-            return value.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return value.GetEnumerator();
         }
     }
 

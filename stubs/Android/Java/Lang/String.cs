@@ -10,7 +10,7 @@ namespace Java.Lang
         string ToString();
     }
 
-    public sealed class String : Object, ICharSequence
+    public class String : Object, ICharSequence
     {
         private readonly string value;
 
