@@ -2,12 +2,14 @@
 using System.Collections.Generic;
 using System.Linq;
 using Android.Content;
+using Android.OS;
 
 namespace Android.Views
 {
     public abstract class ViewGroup : View
     {
         private readonly List<View> children = new List<View>();
+        private bool layoutPosted;
 
         protected ViewGroup(Context context) : base(context)
         {
@@ -63,6 +65,25 @@ namespace Android.Views
         internal override IEnumerable<View> Children
         {
             get { return children; }
+        }
+
+        // Android lays out (and asks a list's adapter for rows) after the current UI message.
+        internal void RequestLayout()
+        {
+            if (layoutPosted)
+            {
+                return;
+            }
+            layoutPosted = true;
+            Looper.MainLooper.Post(() =>
+            {
+                layoutPosted = false;
+                Layout();
+            });
+        }
+
+        internal virtual void Layout()
+        {
         }
 
         internal override View FindView(int id)

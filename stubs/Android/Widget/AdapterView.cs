@@ -15,7 +15,6 @@ namespace Android.Widget
         internal readonly List<bool> HeaderSelectable = new List<bool>();
         internal readonly List<View> Rows = new List<View>();
         private IAdapter adapter;
-        private bool layoutPosted;
         private int selected = -1;
 
         protected AdapterView(Context context) : base(context)
@@ -70,22 +69,7 @@ namespace Android.Widget
         {
         }
 
-        // Android lays out (and asks the adapter for rows) after the current UI message.
-        internal void RequestLayout()
-        {
-            if (layoutPosted)
-            {
-                return;
-            }
-            layoutPosted = true;
-            Looper.MainLooper.Post(() =>
-            {
-                layoutPosted = false;
-                Layout();
-            });
-        }
-
-        internal virtual void Layout()
+        internal override void Layout()
         {
             int count = adapter == null ? 0 : adapter.Count;
             var old = Rows.ToList();

@@ -2,7 +2,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Android.Content;
-using Android.OS;
 using Android.Views;
 using Android.Widget;
 
@@ -45,7 +44,6 @@ namespace Android.Support.V7.Widget
     {
         private readonly List<ViewHolder> holders = new List<ViewHolder>();
         private Adapter adapter;
-        private bool layoutPosted;
 
         public RecyclerView(Context context) : base(context)
         {
@@ -71,22 +69,8 @@ namespace Android.Support.V7.Widget
             RequestLayout();
         }
 
-        internal void RequestLayout()
-        {
-            if (layoutPosted)
-            {
-                return;
-            }
-            layoutPosted = true;
-            Looper.MainLooper.Post(() =>
-            {
-                layoutPosted = false;
-                Layout();
-            });
-        }
-
         // Creates a holder per item (reusing those there are) and binds it, as scrolling through the whole list would.
-        private void Layout()
+        internal override void Layout()
         {
             int count = adapter == null ? 0 : adapter.ItemCount;
             while (holders.Count > count)
