@@ -1,4 +1,4 @@
-// Stand-in of Android.App.Dialog, AlertDialog (+Builder) and ProgressDialog for the device host: a showing dialog is printed on the screen and its buttons pressed with `dialog TEXT`.
+// Stand-in of Android.App.Dialog, AlertDialog and ProgressDialog for the device host: a showing dialog is printed on the screen and its buttons pressed with `dialog TEXT`.
 using System;
 using System.Collections.Generic;
 using System.Linq;
