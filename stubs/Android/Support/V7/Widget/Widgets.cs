@@ -2,7 +2,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Android.Content;
-using Android.OS;
 using Android.Views;
 using Android.Widget;
 
@@ -16,13 +15,8 @@ namespace Android.Support.V7.Widget
 
         internal Android.Support.V7.App.ActionBarDrawerToggle NavigationToggle { get; set; }
 
-        internal int NavigationIcon { get; private set; }
-
-        public string Title { get; set; }
-
         public virtual void SetNavigationIcon(int resId)
         {
-            NavigationIcon = resId;
         }
 
         // A tap on the toolbar presses its navigation button (the drawer toggle).
@@ -50,7 +44,6 @@ namespace Android.Support.V7.Widget
     {
         private readonly List<ViewHolder> holders = new List<ViewHolder>();
         private Adapter adapter;
-        private bool layoutPosted;
 
         public RecyclerView(Context context) : base(context)
         {
@@ -67,36 +60,17 @@ namespace Android.Support.V7.Widget
 
         public virtual void SetAdapter(Adapter adapter)
         {
-            if (this.adapter != null)
-            {
-                this.adapter.Views.Remove(this);
-            }
             this.adapter = adapter;
             foreach (ViewHolder h in holders)
             {
                 h.ItemView.ParentGroup = null;
             }
             holders.Clear();
-            adapter?.Views.Add(this);
             RequestLayout();
         }
 
-        internal void RequestLayout()
-        {
-            if (layoutPosted)
-            {
-                return;
-            }
-            layoutPosted = true;
-            Looper.MainLooper.Post(() =>
-            {
-                layoutPosted = false;
-                Layout();
-            });
-        }
-
         // Creates a holder per item (reusing those there are) and binds it, as scrolling through the whole list would.
-        private void Layout()
+        internal override void Layout()
         {
             int count = adapter == null ? 0 : adapter.ItemCount;
             while (holders.Count > count)
@@ -113,7 +87,6 @@ namespace Android.Support.V7.Widget
                     created.ItemView.ParentGroup = this;
                     holders.Add(created);
                 }
-                holders[i].Position = i;
                 adapter.OnBindViewHolder(holders[i], i);
             }
         }
@@ -140,8 +113,6 @@ namespace Android.Support.V7.Widget
 
         public abstract class Adapter : Java.Lang.Object
         {
-            internal readonly List<RecyclerView> Views = new List<RecyclerView>();
-
             protected Adapter()
             {
             }
@@ -157,20 +128,10 @@ namespace Android.Support.V7.Widget
                 return 0;
             }
 
-            public void NotifyDataSetChanged()
-            {
-                foreach (RecyclerView view in Views.ToList())
-                {
-                    view.RequestLayout();
-                }
-            }
-
         }
 
         public abstract class ViewHolder : Java.Lang.Object
         {
-            internal int Position = -1;
-
             protected ViewHolder(View itemView)
             {
                 ItemView = itemView;
