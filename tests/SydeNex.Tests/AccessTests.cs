@@ -223,7 +223,7 @@ namespace SydeNex.Tests
         public void CountsFollowTheEntryTimeAndType()
         {
             Activate(Code);
-            using (var db = Database())
+            using (var db = Db())
             {
                 db.Execute("update AccessAttendeeScanMaster set AttendeeCreatedOn = ? where AttendeeKey = ?", "00", "A1001");
                 db.Execute("update AccessAttendeeScanMaster set AttendeeCreatedOn = ?, AttendeeEntryType = ? where AttendeeKey = ?", DateTime.Now.ToString("s"), AppResource.DuplicateEntry, "A1002");
@@ -291,7 +291,7 @@ namespace SydeNex.Tests
         void ScanBadge(string key, string text = null)
         {
             Host.Tap("imgBtnScanAttendee");
-            Host.Scan(QrPicture(text ?? Server.Store.BadgeText(key)));
+            Host.Scan(QrPicture(text ?? Badge(key)));
         }
 
         void TypeBadge(string key)
@@ -338,14 +338,9 @@ namespace SydeNex.Tests
                 .Where(l => l.StartsWith(prefix)).Select(l => l.Substring(prefix.Length).Trim('"')).ToArray();
         }
 
-        static SQLite.SQLiteConnection Database()
-        {
-            return new SQLite.SQLiteConnection(Path.Combine(Home, AppResource.GaltaVelDatabaseName));
-        }
-
         static List<AccessAttendeeScanMaster> Rows(string session = "401")
         {
-            using (var db = Database())
+            using (var db = Db())
                 return db.Table<AccessAttendeeScanMaster>().Where(r => r.AttendeeSessionId == session).ToList();
         }
 
@@ -356,7 +351,7 @@ namespace SydeNex.Tests
 
         static string DeviceKey()
         {
-            using (var db = Database())
+            using (var db = Db())
                 return db.Table<AccessControl>().First().DeviceKey;
         }
 

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using Android.Widget;
-using SQLite;
 using SydeNex.Droid;
 using SydeNex.Droid.Activities;
 using SydeNex.Droid.Model;
@@ -12,16 +11,6 @@ namespace SydeNex.Tests
 {
     public class ActivationTests : DeviceTest
     {
-        static string Pref(string key)
-        {
-            return ActivationActivity.sharedPreferences.GetString(key, null);
-        }
-
-        static SQLiteConnection Db()
-        {
-            return new SQLiteConnection(Path.Combine(Home, AppResource.GaltaVelDatabaseName));
-        }
-
         static string LastDeviceKey()
         {
             lock (Server.Store)

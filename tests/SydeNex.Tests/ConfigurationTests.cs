@@ -5,9 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Text.RegularExpressions;
 using Android.Widget;
-using LeadServer;
 using Newtonsoft.Json.Linq;
-using SQLite;
 using SydeNex.Droid;
 using SydeNex.Droid.Activities;
 using SydeNex.Droid.Helpers;
@@ -47,7 +45,7 @@ namespace SydeNex.Tests
             Host.Tap("ImgBtnScanLead");
             Assert.Equal(AppResource.FlashOFF, Host.View<Button>("zxingFlashButton").Text);
             Host.Screen();
-            Host.Scan(Badge("A1001"));
+            Host.Scan(QrPicture(Badge("A1001")));
             var screen = Host.Screen();
             Assert.IsType<QualifierActivity>(Host.Activity);
             Assert.DoesNotContain("scanner open", screen);
@@ -166,7 +164,7 @@ namespace SydeNex.Tests
             Assert.Equal(AppResource.FlashOn, Host.View<Button>("zxingFlashButton").Text);
             Host.Screen();
 
-            Host.Scan(Badge("A1005"));
+            Host.Scan(QrPicture(Badge("A1005")));
 
             var screen = Host.Screen();
             Assert.Contains("scanner open", screen);
@@ -257,13 +255,6 @@ namespace SydeNex.Tests
 
         // --- helpers ---
 
-        /// <summary>Activates the lead-retrieval code and saves the profile the app opens with, ending on Home.</summary>
-        void ActivateLead()
-        {
-            Activate(Lead);
-            Host.Tap("profile_btnDone");
-        }
-
         /// <summary>Resets the device from Configuration (it is on Home), closes the popup and activates the code.</summary>
         void ResetAndActivate(string code)
         {
@@ -275,24 +266,11 @@ namespace SydeNex.Tests
             Activate(code);
         }
 
-        /// <summary>Opens the drawer and taps the menu entry at that position (row 0 is the header).</summary>
-        void Menu(int position)
-        {
-            Host.Tap("toolbar");
-            Host.Item("left_drawer", position + 1);
-        }
-
-        void ScanLead(string key)
-        {
-            Host.Tap("ImgBtnScanLead");
-            Host.Scan(Badge(key));
-        }
-
         /// <summary>Scans on the session or access Home; closes the scanner when continuous scanning keeps it open.</summary>
         void ScanAttendee(string key)
         {
             Host.Tap("imgBtnScanAttendee");
-            Host.Scan(Badge(key));
+            Host.Scan(QrPicture(Badge(key)));
             if (Host.View<Button>("zxingCancelButton") != null)
                 Host.Tap("zxingCancelButton");
         }
@@ -316,16 +294,6 @@ namespace SydeNex.Tests
             Host.Wait(0);
         }
 
-        static string Badge(string key)
-        {
-            return QrPicture(Server.Store.BadgeText(key));
-        }
-
-        string Text(string id)
-        {
-            return Host.View<TextView>(id).Text;
-        }
-
         Switch Switch(string id)
         {
             return Host.View<Switch>(id);
@@ -338,11 +306,6 @@ namespace SydeNex.Tests
             Assert.Equal(on, Switch(id).Checked);
         }
 
-        static string Pref(string key)
-        {
-            return ActivationActivity.sharedPreferences.GetString(key, null);
-        }
-
         /// <summary>The preferences file's entries.</summary>
         static IEnumerable<JProperty> Prefs()
         {
@@ -350,33 +313,10 @@ namespace SydeNex.Tests
             return JObject.Parse(File.ReadAllText(file)).Properties();
         }
 
-        static SQLiteConnection Db()
-        {
-            return new SQLiteConnection(Path.Combine(Home, AppResource.GaltaVelDatabaseName));
-        }
-
-        static List<T> Rows<T>() where T : new()
-        {
-            using (var db = Db())
-                return db.Table<T>().ToList();
-        }
-
         static List<string> Tables()
         {
             using (var db = Db())
                 return db.QueryScalars<string>("SELECT name FROM sqlite_master WHERE type = 'table'");
-        }
-
-        static DeviceRecord ServerDevice(string key)
-        {
-            lock (Server.Store)
-                return Server.Store.Device(key);
-        }
-
-        static ScanRecord ServerScan(string guid)
-        {
-            lock (Server.Store)
-                return Server.Store.scans.Single(s => s.guid == guid);
         }
 
         /// <summary>The requests the server stand-in answered while the action ran.</summary>

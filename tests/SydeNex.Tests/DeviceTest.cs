@@ -1,8 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using Android.Host;
+using Android.Widget;
+using SQLite;
 using SydeNex.Droid;
+using SydeNex.Droid.Activities;
+using SydeNex.Droid.Model;
 
 namespace SydeNex.Tests
 {
@@ -91,6 +97,79 @@ namespace SydeNex.Tests
         {
             var timer = typeof(MainApplication).GetField("_timer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Android.App.Application.Context) as System.Timers.Timer;
             timer?.Stop();
+        }
+
+        /// <summary>The app's preference of that key, or null.</summary>
+        protected static string Pref(string key)
+        {
+            return ActivationActivity.sharedPreferences.GetString(key, null);
+        }
+
+        /// <summary>A connection to the app's database on the device.</summary>
+        protected static SQLiteConnection Db()
+        {
+            return new SQLiteConnection(Path.Combine(Home, AppResource.GaltaVelDatabaseName));
+        }
+
+        /// <summary>All rows of the table.</summary>
+        protected static List<T> Rows<T>() where T : new()
+        {
+            using (var db = Db())
+                return db.Table<T>().ToList();
+        }
+
+        /// <summary>The leads on the device, in the order they were added.</summary>
+        protected static List<LeadScanMaster> Leads()
+        {
+            using (var db = Db())
+                return db.Table<LeadScanMaster>().OrderBy(l => l.LeadId).ToList();
+        }
+
+        /// <summary>The text of the view with that id.</summary>
+        protected string Text(string id)
+        {
+            return Host.View<TextView>(id).Text;
+        }
+
+        /// <summary>Opens the drawer and taps the menu entry at that position (row 0 is the header).</summary>
+        protected void Menu(int position)
+        {
+            Host.Tap("toolbar");
+            Host.Item("left_drawer", position + 1);
+        }
+
+        /// <summary>Activates a lead-retrieval code and saves the profile the app opens with, ending on Home.</summary>
+        protected void ActivateLead(string code = "LRA100001")
+        {
+            Activate(code);
+            Host.Tap("profile_btnDone");
+        }
+
+        /// <summary>Scans the attendee's badge from the lead-retrieval Home.</summary>
+        protected void ScanLead(string key)
+        {
+            Host.Tap("ImgBtnScanLead");
+            Host.Scan(QrPicture(Badge(key)));
+        }
+
+        /// <summary>The text the server prints on the attendee's badge.</summary>
+        protected static string Badge(string key)
+        {
+            return Server.Store.BadgeText(key);
+        }
+
+        /// <summary>The server's record of the device.</summary>
+        protected static LeadServer.DeviceRecord ServerDevice(string key)
+        {
+            lock (Server.Store)
+                return Server.Store.Device(key);
+        }
+
+        /// <summary>The scan the server stored under that guid, or null.</summary>
+        protected static LeadServer.ScanRecord ServerScan(string guid)
+        {
+            lock (Server.Store)
+                return Server.Store.scans.SingleOrDefault(s => s.guid == guid);
         }
     }
 }

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Android.App;
-using SQLite;
 using SydeNex.Droid;
 using SydeNex.Droid.Activities;
 using SydeNex.Droid.Model;
@@ -23,7 +22,7 @@ namespace SydeNex.Tests
         [Fact]
         public void ScanningABadgeAddsALeadAndTheOverlayButtonsWork()
         {
-            StartLead();
+            ActivateLead();
             Assert.Equal(AppResource.Synced, Text("txtViewSyncingStatus"));
             Host.Tap("ImgBtnScanLead");
             Assert.Equal(AppResource.FlashOn, Text("zxingFlashButton"));
@@ -51,7 +50,7 @@ namespace SydeNex.Tests
         [Fact]
         public void ContinuousScanAddsEveryBadgeUntilCancelled()
         {
-            StartLead("LRB200002");
+            ActivateLead("LRB200002");
             Host.Tap("ImgBtnScanLead");
             Assert.Equal(AppResource.FlashOFF, Text("zxingFlashButton"));
             Host.Scan(QrPicture(Jane));
@@ -76,7 +75,7 @@ namespace SydeNex.Tests
             Assert.IsType<QualifierActivity>(Host.Activity);
             Assert.Equal("John Smith", Text("txtViewQualifierName"));
             Host.Tap("btnCancel");
-            OpenMenu(1);
+            Menu(0);
             Host.Type("txtEditAddLeadFirstName", "Ann");
             Host.Tap("btnDone");
             Assert.IsType<QualifierActivity>(Host.Activity);
@@ -98,7 +97,7 @@ namespace SydeNex.Tests
                 Host.Dialog(AppResource.ClosingCancelDisbaleScanning);
                 Assert.IsType<HomeActivity>(Host.Activity);
             }
-            OpenMenu(1);
+            Menu(0);
             Assert.Contains(AppResource.ConfirmClosingDisbaleScanning, Host.Screen());
             Host.Back();
             Host.Dialog(AppResource.ClosingConfirmDisableScanning);
@@ -110,7 +109,7 @@ namespace SydeNex.Tests
         [Fact]
         public void BadgeIdAddsALeadWithTheTypedKey()
         {
-            StartLead();
+            ActivateLead();
             Host.Tap("btnBadgeID");
             Host.Tap("btnDone");
             Assert.IsType<AddBadgeActivity>(Host.Activity);
@@ -128,10 +127,10 @@ namespace SydeNex.Tests
         [Fact]
         public void AddingALeadByHandMakesItTheCurrentLead()
         {
-            StartLead();
+            ActivateLead();
             Host.Tap("ImgBtnScanLead");
             Host.Scan(QrPicture(Jane));
-            OpenMenu(1);
+            Menu(0);
             Host.Tap("btnDone");
             Assert.IsType<AddLeadActivity>(Host.Activity);
             Host.Type("txtEditAddLeadFirstName", "maria");
@@ -149,7 +148,7 @@ namespace SydeNex.Tests
             var lead = Leads().Last();
             Assert.Equal(("Engineer", "Acme Robotics", 1), (lead.LeadJobTitle, lead.LeadExbhitorName, lead.Flag));
             Assert.Equal(lead.LeadId.ToString(), Pref("CurrentLeadID"));
-            OpenMenu(1);
+            Menu(0);
             Host.Tap("imgHome");
             Assert.IsType<HomeActivity>(Host.Activity);
             Assert.Equal(2, Leads().Count);
@@ -159,7 +158,7 @@ namespace SydeNex.Tests
         [Fact]
         public void TheCardShowsTheLeadItsAttachmentsAndTheSyncState()
         {
-            StartLead();
+            ActivateLead();
             Assert.Null(Host.View<Android.Views.View>("layoutLeadDetails"));
             Assert.Equal(AppResource.NoLead, Text("btnLeadCount"));
             Assert.False(Host.View<Android.Views.View>("ImgbtnAddNote").Enabled);
@@ -189,7 +188,7 @@ namespace SydeNex.Tests
         [Fact]
         public void EditingALeadSavesTheNewValues()
         {
-            StartLead();
+            ActivateLead();
             Host.Tap("ImgBtnScanLead");
             Host.Scan(QrPicture(Jane));
             using (var db = Db())
@@ -213,7 +212,7 @@ namespace SydeNex.Tests
         [Fact]
         public void ANoteIsAddedThenEditedAndABlankNoteIsRefused()
         {
-            StartLead();
+            ActivateLead();
             Host.Tap("ImgBtnScanLead");
             Host.Scan(QrPicture(Jane));
             Host.Tap("ImgbtnAddNote");
@@ -238,7 +237,7 @@ namespace SydeNex.Tests
         [Fact]
         public void AVoiceMemoIsRecordedStoppedAndPlayedBack()
         {
-            StartLead();
+            ActivateLead();
             Host.Tap("ImgBtnScanLead");
             Host.Scan(QrPicture(Jane));
             using (var db = Db())
@@ -263,7 +262,7 @@ namespace SydeNex.Tests
         [Fact]
         public void APhotoIsScaledTurnedByItsExifAndShownOnTheCard()
         {
-            StartLead();
+            ActivateLead();
             Host.Tap("ImgBtnScanLead");
             Host.Scan(QrPicture(Jane));
             Host.Tap("ImgbtnPhoto");
@@ -289,7 +288,7 @@ namespace SydeNex.Tests
         [Fact]
         public void QualifierAnswersOfEachTypeAreStoredCountedAndShownAgain()
         {
-            StartLead();
+            ActivateLead();
             Host.Tap("ImgBtnScanLead");
             Host.Scan(QrPicture(Jane));
             Host.Tap("ImgbtnQualifier");
@@ -316,8 +315,8 @@ namespace SydeNex.Tests
         [Fact]
         public void ContactButtonsOfBothLeadFormsStartTheirIntents()
         {
-            StartLead();
-            OpenMenu(1);
+            ActivateLead();
+            Menu(0);
             Host.Type("txtEditAddLeadEmail", "maria@fabrikam.com");
             Host.Type("txtEditAddLeadPhone", "5550103");
             Host.Type("txtEditAddLeadMobile", "5550113");
@@ -337,17 +336,17 @@ namespace SydeNex.Tests
         [Fact]
         public void TheLeadsListSortsByEachKeyAndPicksTheCurrentLead()
         {
-            StartLead();
+            ActivateLead();
             Host.Tap("ImgBtnScanLead");
             Host.Scan(QrPicture(Jane));
             Host.Tap("ImgBtnScanLead");
             Host.Scan(QrPicture(John));
-            OpenMenu(1);
+            Menu(0);
             Host.Type("txtEditAddLeadFirstName", "Maria");
             Host.Type("txtEditAddLeadLastName", "Garcia");
             Host.Type("txtEditAddLeadCompany", "Fabrikam");
             Host.Tap("btnDone");
-            OpenMenu(2);
+            Menu(1);
             Assert.Equal(new[] { "Maria Garcia", "John Smith", "Jane Doe" }, Rows());
             Host.Tap("imgbtnFirstName");
             Assert.Equal(new[] { "Jane Doe", "John Smith", "Maria Garcia" }, Rows());
@@ -366,7 +365,7 @@ namespace SydeNex.Tests
         [Fact]
         public void BadgeTextsAreSplitIntoEightFieldsOrTakenWholeAsABarcode()
         {
-            StartLead();
+            ActivateLead();
             Host.Tap("ImgBtnScanLead");
             Host.Scan(QrPicture("Ann||Initech|CEO|5550001|ann@initech.com|5550002|K1"));
             var lead = Leads().Single();
@@ -392,7 +391,7 @@ namespace SydeNex.Tests
         [Fact]
         public void UnansweredQualifiersAreStoredAsNullAndLaterSavesUpdateTheAnswers()
         {
-            StartLead();
+            ActivateLead();
             Host.Tap("ImgBtnScanLead");
             Host.Scan(QrPicture(Jane));
             Host.Tap("ImgbtnQualifier");
@@ -424,8 +423,8 @@ namespace SydeNex.Tests
         [Fact]
         public void ContactButtonsRefuseInvalidAddressesAndNumbersByEachFormsRules()
         {
-            StartLead();
-            OpenMenu(1);
+            ActivateLead();
+            Menu(0);
             Host.Type("txtEditAddLeadEmail", "ann@initech");
             Host.Type("txtEditAddLeadPhone", "555-0103");
             Host.Type("txtEditAddLeadMobile", "555 0113");
@@ -444,23 +443,6 @@ namespace SydeNex.Tests
             Assert.Equal(3, Host.OutsideIntents.Count);
         }
 
-        void StartLead(string code = "LRA100001")
-        {
-            Activate(code);
-            Host.Tap("profile_btnDone");
-        }
-
-        void OpenMenu(int row)
-        {
-            Host.Tap("toolbar");
-            Host.Item("left_drawer", row);
-        }
-
-        string Text(string id)
-        {
-            return Host.View<Android.Widget.TextView>(id).Text;
-        }
-
         string Toast()
         {
             return Regex.Matches(Host.Screen(), "toast: (.*)").Cast<Match>().Last().Groups[1].Value.TrimEnd('\r');
@@ -477,26 +459,10 @@ namespace SydeNex.Tests
             return Regex.Matches(Host.Screen(), "txtViewLeadName TextView \"(.*)\"").Cast<Match>().Select(m => m.Groups[1].Value).ToList();
         }
 
-        static SQLiteConnection Db()
-        {
-            return new SQLiteConnection(Path.Combine(Home, AppResource.GaltaVelDatabaseName), true);
-        }
-
-        static List<LeadScanMaster> Leads()
-        {
-            using (var db = Db())
-                return db.Table<LeadScanMaster>().OrderBy(l => l.LeadId).ToList();
-        }
-
         static string[] Answers()
         {
             using (var db = Db())
                 return db.Table<QualifierResponseEntity>().Where(q => q.LeadId == 1).OrderBy(q => q.QuestionId).ToList().Select(q => q.Answer).ToArray();
-        }
-
-        static string Pref(string key)
-        {
-            return ActivationActivity.sharedPreferences.GetString(key, null);
         }
 
         static void SetPref(string key, string value)

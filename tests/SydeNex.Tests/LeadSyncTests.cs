@@ -1,12 +1,9 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Android.Views;
 using Android.Webkit;
 using Android.Widget;
 using LeadServer;
-using SQLite;
 using SydeNex.Droid;
 using SydeNex.Droid.Activities;
 using SydeNex.Droid.Model;
@@ -26,7 +23,7 @@ namespace SydeNex.Tests
         public void L12_SyncNowSendsThePendingLeadWithNoteMemoPhotoAndAnswers()
         {
             ActivateLead();
-            ScanBadge("A1001");
+            ScanLead("A1001");
             Host.Tap("ImgbtnAddNote");
             Host.Type("editTextNote", "Wants a demo");
             Host.Tap("btnNotDone");
@@ -47,7 +44,7 @@ namespace SydeNex.Tests
 
             var lead = Leads().Single();
             Assert.Equal(0, lead.Flag);
-            var posted = ServerLead(lead.LeadGUId);
+            var posted = ServerScan(lead.LeadGUId);
             Assert.Equal("A1001", posted.access_key);
             Assert.Equal("Wants a demo", posted.note);
             Assert.StartsWith(AppResource.MineTypeAac, posted.voice_note);
@@ -77,7 +74,7 @@ namespace SydeNex.Tests
         public void L14_AddRecipientValidatesStoresAndPostsIt()
         {
             ActivateLead();
-            ScanBadge("A1001");
+            ScanLead("A1001");
             Menu(2);
             Host.Tap("btnAdd");
             Host.Tap("btnDone");
@@ -127,13 +124,13 @@ namespace SydeNex.Tests
         public void L16_EditQualifiersOpensTheFormAndItsSuccessPageSyncs()
         {
             ActivateLead();
-            ScanBadge("A1001");
+            ScanLead("A1001");
             Menu(4);
             Assert.Equal(AppResource.QualifierURL + DeviceKey(Alpha), Host.View<WebView>("editQualifierWebview").Url);
             Host.Open(AppResource.QualifierSuccessURL);
             Assert.IsType<HomeActivity>(Host.Activity);
             Assert.Equal(0, Leads().Single().Flag);
-            Assert.NotNull(ServerLead(Leads().Single().LeadGUId));
+            Assert.NotNull(ServerScan(Leads().Single().LeadGUId));
             Assert.Equal(AppResource.Synced, Text("txtViewSyncingStatus"));
             Assert.NotNull(ActivationActivity.sharedPreferences.GetString("EP_LastSyncDateTime", null));
         }
@@ -142,7 +139,7 @@ namespace SydeNex.Tests
         public void L17_ShowsListSwitchesShowsAndAddsASecondOne()
         {
             ActivateLead();
-            ScanBadge("A1001");
+            ScanLead("A1001");
             Menu(6);
             Host.Tap("btnAdd");
             Assert.IsType<ActivationActivity>(Host.Activity);
@@ -207,7 +204,7 @@ namespace SydeNex.Tests
             ActivateLead();
             Menu(7);
             Host.Tap("profile_imgScan");
-            Host.Scan(QrPicture(Server.Store.BadgeText("S2001")));
+            Host.Scan(QrPicture(Badge("S2001")));
             Assert.Equal("Pat", Text("profile_txtEditFirstName"));
             Assert.Equal("Morgan", Text("profile_txtEditLastName"));
             Assert.Equal("Acme Robotics", Text("profile_txtEditCompany"));
@@ -222,7 +219,7 @@ namespace SydeNex.Tests
         public void PendingLeadAndProfileClearOnlyWhenTheServerTakesThemAndAChangeMakesThemPendingAgain()
         {
             ActivateLead();
-            ScanBadge("A1001");
+            ScanLead("A1001");
             Assert.Equal(1, Leads().Single().Flag);
 
             var key = DeviceKey(Alpha);
@@ -264,7 +261,7 @@ namespace SydeNex.Tests
         public void SyncSendsThePendingLeadsOfEveryShowUnderItsOwnDeviceKey()
         {
             ActivateLead();
-            ScanBadge("A1001");
+            ScanLead("A1001");
             Menu(6);
             Host.Tap("btnAdd");
             ActivateLead("LRB200002");
@@ -277,8 +274,8 @@ namespace SydeNex.Tests
             Assert.All(Leads(), l => Assert.Equal(0, l.Flag));
             var alpha = Leads().Single(l => l.LeadShowName == Alpha);
             var beta = Leads().Single(l => l.LeadShowName == Beta);
-            Assert.Equal(DeviceKey(Alpha), ServerLead(alpha.LeadGUId).device_key);
-            Assert.Equal(DeviceKey(Beta), ServerLead(beta.LeadGUId).device_key);
+            Assert.Equal(DeviceKey(Alpha), ServerScan(alpha.LeadGUId).device_key);
+            Assert.Equal(DeviceKey(Beta), ServerScan(beta.LeadGUId).device_key);
             // The reply's contact info fills in the lead typed by badge ID.
             Assert.Equal(("John", "Smith", "Contoso Ltd"), (beta.LeadFirstName, beta.LeadLastName, beta.LeadCompany));
         }
@@ -287,7 +284,7 @@ namespace SydeNex.Tests
         public void QualifiersChangedOnTheServerAreMergedFromTheSyncReply()
         {
             ActivateLead();
-            ScanBadge("A1001");
+            ScanLead("A1001");
             var before = Rows<QualifierEntity>().ToDictionary(q => q.QuestionId);
             var exhibitor = Server.Store.Exhibitor("EXH-A");
             var old = Server.Store.Qualifier(102);
@@ -323,14 +320,14 @@ namespace SydeNex.Tests
         public void DistributionListKeepsOneRowPerRecipient()
         {
             ActivateLead();
-            ScanBadge("A1001");
+            ScanLead("A1001");
             Menu(2);
             Host.Tap("imgHomeButton");
             Menu(2);
             Assert.Equal(2, Rows<DistributionList>().Count);
             AddRecipient("Kim", "Park", "kim@acme.com");
             Host.Tap("txtViewSyncingStatus");
-            ScanBadge("A1002");
+            ScanLead("A1002");
             Menu(2);
             Assert.Equal(3, Rows<DistributionList>().Count);
 
@@ -351,20 +348,6 @@ namespace SydeNex.Tests
 
         // --- helpers ---
 
-        /// <summary>Activates a lead-retrieval code and saves the profile the app opens with, ending on Home.</summary>
-        void ActivateLead(string code = "LRA100001")
-        {
-            Activate(code);
-            Host.Tap("profile_btnDone");
-        }
-
-        /// <summary>Opens the drawer and taps the menu entry at that position (row 0 is the header).</summary>
-        void Menu(int position)
-        {
-            Host.Tap("toolbar");
-            Host.Item("left_drawer", position + 1);
-        }
-
         /// <summary>From the distribution list: adds a recipient, which ends on Home.</summary>
         void AddRecipient(string first, string last, string email)
         {
@@ -375,17 +358,6 @@ namespace SydeNex.Tests
             Host.Tap("btnDone");
         }
 
-        void ScanBadge(string key)
-        {
-            Host.Tap("ImgBtnScanLead");
-            Host.Scan(QrPicture(Server.Store.BadgeText(key)));
-        }
-
-        string Text(string id)
-        {
-            return Host.View<TextView>(id).Text;
-        }
-
         /// <summary>Empties an edit text on the UI thread, as a user deleting its text would.</summary>
         void Clear(string id)
         {
@@ -394,32 +366,9 @@ namespace SydeNex.Tests
             Host.Wait(0);
         }
 
-        static List<T> Rows<T>() where T : new()
-        {
-            using (var db = new SQLiteConnection(Path.Combine(Home, AppResource.GaltaVelDatabaseName)))
-                return db.Table<T>().ToList();
-        }
-
-        static List<LeadScanMaster> Leads()
-        {
-            return Rows<LeadScanMaster>();
-        }
-
         static string DeviceKey(string show)
         {
             return Rows<LeadRetrieval>().Single(r => r.ShowName == show).DeviceKey;
-        }
-
-        static DeviceRecord ServerDevice(string key)
-        {
-            lock (Server.Store)
-                return Server.Store.Device(key);
-        }
-
-        static ScanRecord ServerLead(string guid)
-        {
-            lock (Server.Store)
-                return Server.Store.scans.SingleOrDefault(s => s.guid == guid);
         }
 
         static void SetDeviceStatus(string key, string status)

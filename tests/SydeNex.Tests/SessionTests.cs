@@ -1,10 +1,8 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using Android.Content;
-using SQLite;
 using SydeNex.Droid;
 using SydeNex.Droid.Activities;
 using SydeNex.Droid.Fragments;
@@ -21,17 +19,6 @@ namespace SydeNex.Tests
             // The "Extend" grant is a static of the scan fragment: a new process starts without one.
             typeof(ScanAttendeeFragment).GetField("setTimer", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
             Activate("STA300003");
-        }
-
-        static SQLiteConnection Db()
-        {
-            return new SQLiteConnection(Path.Combine(Home, AppResource.GaltaVelDatabaseName));
-        }
-
-        static string Badge(string key)
-        {
-            var a = Server.Store.attendees.First(x => x.access_key == key);
-            return string.Join("|", a.fname, a.lname, a.company, a.job_title, a.phone, a.email, a.mobile, a.access_key);
         }
 
         static AttendeeScanMaster[] Scans()
