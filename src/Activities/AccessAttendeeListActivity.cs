@@ -129,9 +129,8 @@ namespace SydeNex.Droid.Activities
             {
                 if (utility.CheckInternetConnection(this))
                 {
-                    // The overlay cannot be cancelled. It is dismissed only after the list is
-                    // rebuilt, so an exception thrown before the dismiss leaves the spinner on
-                    // screen.
+                    // The overlay cannot be cancelled. It is dismissed after the list is rebuilt,
+                    // or by the finally below when an exception is thrown before that.
                     Show_Overlay();
                     AccessControl accessController = db.Table<AccessControl>().Where(t => t.SessionId == sessionID).FirstOrDefault();
                     // If no AccessControl row exists for this session, accessController is null
@@ -202,11 +201,10 @@ namespace SydeNex.Droid.Activities
                     // earlier fetches stay listed even if the server no longer returns them.
                     lstAccessAttendeeScanMaster = db.Table<AccessAttendeeScanMaster>().Where(z => z.AttendeeSessionId == strSessionID).ToList();
 
-                    // Rows with an empty first name are dropped here, so the All view, the letter
-                    // index and both filters only ever see named attendees. This also keeps
-                    // Substring(0, 1) in GetIndexList from failing on an empty name, though a null
-                    // first name still passes this filter.
-                    lstAccessAttendeeScanMaster = lstAccessAttendeeScanMaster.Where(x => x.AttendeeFirstName != string.Empty).OrderBy(x => x.AttendeeFirstName).ToList();
+                    // Rows with an empty or null first name are dropped here, so the All view, the
+                    // letter index and both filters only ever see named attendees. This also keeps
+                    // Substring(0, 1) in GetIndexList from failing on a missing name.
+                    lstAccessAttendeeScanMaster = lstAccessAttendeeScanMaster.Where(x => !string.IsNullOrEmpty(x.AttendeeFirstName)).OrderBy(x => x.AttendeeFirstName).ToList();
 
                     accessList = lstAccessAttendeeScanMaster.Select(x => x.AttendeeFirstName).ToArray();
 
@@ -225,6 +223,13 @@ namespace SydeNex.Droid.Activities
             catch (Exception ex)
             {
                 utility.LogError(DateTime.Now.ToString(), ex.Message.ToString(), this.ToString() + " " + ex.TargetSite.ToString(), ex);
+            }
+            finally
+            {
+                if (pd != null)
+                {
+                    pd.Dismiss();
+                }
             }
         }
 

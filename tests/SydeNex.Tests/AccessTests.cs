@@ -286,6 +286,22 @@ namespace SydeNex.Tests
             Assert.Equal(elsewhere, DateTime.Parse(aisha.AttendeeCreatedOn, System.Globalization.CultureInfo.InvariantCulture));
         }
 
+        /// <summary>The attendee list leaves out a stored attendee without a first name; a refresh that fails closes its spinner.</summary>
+        [Fact]
+        public void AttendeeListSkipsANamelessRowAndAFailedRefreshClosesItsSpinner()
+        {
+            Activate(Code);
+            using (var db = Db())
+                db.Execute("update AccessAttendeeScanMaster set AttendeeFirstName = null where AttendeeKey = ?", "A1005");
+            OpenAttendeeList();
+            Assert.Equal(new[] { "Jane Doe", "John Smith", "Maria Garcia" }, ListNames());
+
+            using (var db = Db())
+                db.Execute("delete from AccessControl");
+            Host.Tap("btnRefreshAccessAttendeeList");
+            Assert.DoesNotContain(AppResource.RefreshAttendeeListOverlayMessage, Host.Screen());
+        }
+
         // ---- helpers ----
 
         void ScanBadge(string key, string text = null)
