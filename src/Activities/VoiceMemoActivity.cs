@@ -244,6 +244,7 @@ namespace SydeNex.Droid.Activities
                 if (player != null && player.IsPlaying)
                 {
                     player.Stop();
+                    player.Release();
                     player = null;
                 }
                 if (recorder != null)
@@ -316,6 +317,10 @@ namespace SydeNex.Droid.Activities
             catch (Exception ex)
             {
                 utility.LogError(DateTime.Now.ToString(), ex.Message.ToString(), this.ToString() + " " + ex.TargetSite.ToString(), ex);
+                // The recorder could not start (no microphone or no output file), so it is
+                // dropped and the screen goes back to record mode.
+                recorder = null;
+                InitialStageOfEmptyRecorder();
             }
         }
 
@@ -341,6 +346,7 @@ namespace SydeNex.Droid.Activities
                     {
                         // Dropping the old player makes SetPlayer build a fresh one for the new
                         // file.
+                        player.Release();
                         player = null;
                     }
                 }
@@ -421,10 +427,24 @@ namespace SydeNex.Droid.Activities
             }
         }
         /// <summary>
-        /// Leaves without touching the database, but any recorded file stays on disk.
+        /// Leaves without touching the database, but any recorded file stays on disk. A recording
+        /// in progress is stopped first, which frees the microphone and completes the file.
         /// </summary>
         private void BtnCancel_Click(object sender, EventArgs e)
         {
+            try
+            {
+                if (recorder != null)
+                {
+                    recorder.Stop();
+                    recorder = null;
+                    mainTimer.Stop();
+                }
+            }
+            catch (Exception ex)
+            {
+                utility.LogError(DateTime.Now.ToString(), ex.Message.ToString(), this.ToString() + " " + ex.TargetSite.ToString(), ex);
+            }
             StartActivity(typeof(HomeActivity));
             Finish();
         }
@@ -482,6 +502,7 @@ namespace SydeNex.Droid.Activities
                 }
                 if (player != null)
                 {
+                    player.Release();
                     player = null;
                 }
                 SetPlayer();
@@ -519,9 +540,15 @@ namespace SydeNex.Droid.Activities
                 {
                     RunOnUiThread(() =>
                     {
-                        // Progress is in whole seconds, matching progressBar.Max; the +1 makes the
-                        // bar show second 1 during the first second, for example 2500 ms gives 3.
-                        progressBar.Progress = player.CurrentPosition / 1000 + 1;
+                        // Reset or the end of playback may have dropped the player before this
+                        // runs on the UI thread.
+                        if (player != null)
+                        {
+                            // Progress is in whole seconds, matching progressBar.Max; the +1 makes
+                            // the bar show second 1 during the first second, for example 2500 ms
+                            // gives 3.
+                            progressBar.Progress = player.CurrentPosition / 1000 + 1;
+                        }
                     });
                 }
             }
@@ -600,6 +627,7 @@ namespace SydeNex.Droid.Activities
                 // A reused player that has already been prepared cannot take a new data source, so
                 // callers set player to null before calling this.
                 player.SetDataSource(fs.FD);
+                fs.Close();
                 player.Prepare();
                 progressBar.Progress = 0;
                 volumebar.Progress = 100;

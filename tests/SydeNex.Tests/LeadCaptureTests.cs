@@ -258,6 +258,26 @@ namespace SydeNex.Tests
             Assert.Equal(1, Leads().Single().Flag);
         }
 
+        // A record that cannot start leaves the screen in record mode; Cancel stops a recording and keeps it whole.
+        [Fact]
+        public void AFailedRecordKeepsRecordModeAndCancelStopsTheRecording()
+        {
+            ActivateLead();
+            ScanLead("A1001");
+            Host.Tap("ImgbtnVoiceNote");
+            var memo = Media("LeadVoiceNote", "1" + AppResource.VoiceMemoExtension);
+            Directory.Delete(Path.GetDirectoryName(memo));
+            Host.Tap("imgbtnRecord");
+            Assert.Contains("imgbtnRecord ImageButton bg=start_recording", Host.Screen());
+            Directory.CreateDirectory(Path.GetDirectoryName(memo));
+            Host.Tap("imgbtnRecord");
+            Host.Wait(1);
+            Host.Tap("btnCancelVoice");
+            Assert.Contains("recording stopped", Host.Screen());
+            Host.Tap("ImgbtnVoiceNote");
+            Assert.Contains("imgbtnPlay ImageButton bg=play", Host.Screen());
+        }
+
         // L8
         [Fact]
         public void APhotoIsScaledTurnedByItsExifAndShownOnTheCard()

@@ -63,6 +63,11 @@ namespace Java.IO
 
         public FileDescriptor FD { get; private set; }
 
+        public void Close()
+        {
+            stream.Dispose();
+        }
+
         protected override void Dispose(bool disposing)
         {
             stream.Dispose();
