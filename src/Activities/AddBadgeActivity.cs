@@ -66,10 +66,9 @@ namespace SydeNex.Droid.Activities
                 // entry is saved as a lead.
                 fromScreenFlag = Intent.GetStringExtra("From");
                 currentSessionId = Intent.GetStringExtra("AccessSessionID");
-                // Convert.ToInt16 returns 0 for a null extra but throws for text that is not a
-                // number or is outside the Int16 range. The exception is raised here in OnCreate,
-                // which has no catch around it.
-                sessionId = Convert.ToInt16(currentSessionId);
+                // Convert.ToInt32 returns 0 for a null extra but throws for text that is not a
+                // number. The exception is raised here in OnCreate, which has no catch around it.
+                sessionId = Convert.ToInt32(currentSessionId);
                 currentSessionName = Intent.GetStringExtra("AccessSessionName");
             }
 
@@ -112,7 +111,7 @@ namespace SydeNex.Droid.Activities
 
         /// <summary>
         /// The home button saves whatever was typed before it navigates away, so leaving by this
-        /// route still records the entry. A lead with an empty ID is skipped.
+        /// route still records the entry. An empty ID is skipped.
         /// </summary>
         private void ImgHomeButton_Click(object sender, EventArgs e)
         {
@@ -160,6 +159,11 @@ namespace SydeNex.Droid.Activities
         /// </summary>
         private void AddSessionBadgeID()
         {
+            // An empty field saves nothing, as for a lead.
+            if (string.IsNullOrEmpty(txtAccessKey.Text))
+            {
+                return;
+            }
             // When no SessionTracking row has this id, sessionDetail is null and reading its
             // fields throws. That exception is caught by the button handler and the entry is not
             // saved.
@@ -175,7 +179,6 @@ namespace SydeNex.Droid.Activities
             attendeeScanInfo.AttendeeEmail = string.Empty;
             attendeeScanInfo.AttendeeMobile = string.Empty;
             attendeeScanInfo.AttendeePhone = string.Empty;
-            // An empty key is not rejected, so a blank attendance row can be saved.
             attendeeScanInfo.AttendeeKey = txtAccessKey.Text;
             attendeeScanInfo.AttendeeSessionId = currentSessionId;
             attendeeScanInfo.AttendeeSessionName = sessionDetail.SessionName;
@@ -208,6 +211,11 @@ namespace SydeNex.Droid.Activities
         private void AddAccessControlBadgeID()
         {
             string attendeeKey = txtAccessKey.Text;
+            // An empty field saves nothing, as for a lead.
+            if (string.IsNullOrEmpty(attendeeKey))
+            {
+                return;
+            }
 
             var attendeeDetails = db.Table<AccessAttendeeScanMaster>().Where(z => z.AttendeeKey == attendeeKey &&
                                                                         z.AttendeeSessionName == currentSessionName &&

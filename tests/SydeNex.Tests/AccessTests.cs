@@ -286,6 +286,17 @@ namespace SydeNex.Tests
             Assert.Equal(elsewhere, DateTime.Parse(aisha.AttendeeCreatedOn, System.Globalization.CultureInfo.InvariantCulture));
         }
 
+        [Fact]
+        public void AnEmptyBadgeIdAddsNoEntry()
+        {
+            Activate(Code);
+            Host.Tap("btnAddBadgeID");
+            Host.Tap("btnDone");
+            Host.Tap("ImgBtnHomeButton");
+            AssertCounts(Host, 0, 4, 0);
+            Assert.Equal(4, Rows().Count);
+        }
+
         /// <summary>The attendee list leaves out a stored attendee without a first name; a refresh that fails closes its spinner.</summary>
         [Fact]
         public void AttendeeListSkipsANamelessRowAndAFailedRefreshClosesItsSpinner()

@@ -88,6 +88,25 @@ namespace SydeNex.Tests
         }
 
         [Fact]
+        public void ABadgeIdNeedsAKeyAndTakesASessionIdOfAnySize()
+        {
+            Host.Tap("btnAddBadgeID");
+            Host.Tap("btnDone");
+            Host.Tap("ImgBtnHomeButton");
+            Assert.IsType<HomeActivity>(Host.Activity);
+            Assert.Empty(Scans());
+
+            using (var db = Db())
+                db.Execute("update SessionTracking set SessionId = ? where SessionId = ?", 40001, 301);
+            ActivationActivity.sharedPreferences.Edit().PutString("APIResponseEntity_SessionID", "40001").Commit();
+            Restart();
+            Host.Tap("btnAddBadgeID");
+            Host.Type("txt_EditAccessKey", "A1005");
+            Host.Tap("btnDone");
+            Assert.Equal("40001", Assert.Single(Scans()).AttendeeSessionId);
+        }
+
+        [Fact]
         public void S3AnAttendeeAddedByHandIsSavedWithItsContactButtonsChecked()
         {
             OpenMenu(1);
