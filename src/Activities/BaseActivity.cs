@@ -30,11 +30,11 @@ namespace SydeNex.Droid.Activities
         {
             try
             {
+                utility = new Utility();
                 base.OnCreate(bundle);
                 // LayoutResource is read during base OnCreate, so an override must not rely on
                 // fields that the subclass sets later.
                 SetContentView(LayoutResource);
-                utility = new Utility();
                 Toolbar = FindViewById<Toolbar>(Resource.Id.toolbar);
                 if (Toolbar != null)
                 {
