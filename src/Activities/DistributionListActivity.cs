@@ -154,6 +154,13 @@ namespace SydeNex.Droid.Activities
             {
                 utility.LogError(DateTime.Now.ToString(), ex.Message.ToString(), this.ToString() + " " + ex.TargetSite.ToString(), ex);
             }
+            finally
+            {
+                if (pd != null)
+                {
+                    pd.Dismiss();
+                }
+            }
         }
         #endregion
         #region "Find Controls By Id"

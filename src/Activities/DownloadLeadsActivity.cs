@@ -191,6 +191,13 @@ namespace SydeNex.Droid.Activities
             {
                 utility.LogError(DateTime.Now.ToString(), ex.Message.ToString(), this.ToString() + " " + ex.TargetSite.ToString(), ex);
             }
+            finally
+            {
+                if (pd != null)
+                {
+                    pd.Dismiss();
+                }
+            }
         }
 
         public string ToMonthName()
@@ -418,13 +425,13 @@ namespace SydeNex.Droid.Activities
                 {
                     var result = await sh.PostRequest(post_leads, "send_leads", true);
                     // A null or empty reply, or one containing the not-found or server-error text,
-                    // is not parsed as JSON. In that case the overlay is left open.
+                    // is not parsed as JSON. In that case the finally below closes the overlay.
                     if (result != null && result != string.Empty && !result.Contains(AppResource.ErrorPageNotFound) && !result.Contains(AppResource.ErrorInternalServerError))
                     {
                         jsonResult = JObject.Parse(result);
 
-                        // A reply without a "success" key falls through without closing the
-                        // overlay or showing a message.
+                        // A reply without a "success" key falls through without a message; the
+                        // finally below closes the overlay.
                         if (jsonResult["success"] != null)
                         {
                             // The cast to bool requires "success" to hold a boolean-convertible
@@ -447,6 +454,13 @@ namespace SydeNex.Droid.Activities
             catch (Exception ex)
             {
                 utility.LogError(DateTime.Now.ToString(), ex.Message.ToString(), this.ToString() + " " + ex.TargetSite.ToString(), ex);
+            }
+            finally
+            {
+                if (pd != null)
+                {
+                    pd.Dismiss();
+                }
             }
         }
 

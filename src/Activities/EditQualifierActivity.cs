@@ -242,13 +242,20 @@ namespace SydeNex.Droid.Activities
                     
                     activity.StartActivity(typeof(HomeActivity));
                     activity.Finish();
-                    // If a sync fails, the catch only logs the error and the progress dialog stays
-                    // on screen.
+                    // If a sync fails, the catch only logs the error and the finally below closes
+                    // the progress dialog.
                     pd.Dismiss();
                 }
                 catch (Exception ex)
                 {
                     utility.LogError(DateTime.Now.ToString(), ex.Message.ToString(), this.ToString() + " " + ex.TargetSite.ToString(), ex);
+                }
+                finally
+                {
+                    if (pd != null)
+                    {
+                        pd.Dismiss();
+                    }
                 }
             }
             public string ToMonthName()

@@ -348,6 +348,28 @@ namespace SydeNex.Tests
 
         // --- helpers ---
 
+        /// <summary>A reply the app cannot read still closes the spinners of the distribution list and of Send Leads.</summary>
+        [Fact]
+        public void UnreadableRepliesCloseTheSpinners()
+        {
+            ActivateLead();
+            string url = ConfigEntity.strApiUrl;
+            ConfigEntity.strApiUrl = ServerUrl + "lru/unknown?";
+            try
+            {
+                Menu(2);
+                Assert.DoesNotContain(AppResource.DistributionListOverlayMessage, Host.Screen());
+                Host.Tap("imgHomeButton");
+                Menu(3);
+                Host.Tap("btnSendLeads");
+                Assert.DoesNotContain(AppResource.SendingMailOverlayMessage, Host.Screen());
+            }
+            finally
+            {
+                ConfigEntity.strApiUrl = url;
+            }
+        }
+
         /// <summary>From the distribution list: adds a recipient, which ends on Home.</summary>
         void AddRecipient(string first, string last, string email)
         {
