@@ -188,11 +188,13 @@ namespace SydeNex.Droid.Activities
             catch (Exception ex)
             {
                 utility.LogError(DateTime.Now.ToString(), ex.Message.ToString(), this + " " + ex.TargetSite, ex);
+                // A failed save keeps the screen and its answers, so the user can try again.
+                Toast.MakeText(this, AppResource.TryAgain, ToastLength.Short).Show();
+                return;
             }
             var display = db.Table<QualifierResponseEntity>().Where(x => x.LeadId == LeadId).ToList();
 
-            // This runs after the catch, so the app goes home even when saving failed. Such a
-            // failure only shows up in the log.
+            // This runs only when the save succeeded.
             StartActivity(typeof(HomeActivity));
             Finish();
         }
@@ -389,11 +391,12 @@ namespace SydeNex.Droid.Activities
                     {
                         case "text":
                             txtEditTextBoxAnswer.Visibility = ViewStates.Visible;
-                            txtEditTextBoxAnswer.Text = q.Answer;
                             // The row position is stored on the view as text. The handlers read it
                             // back to find which list entry to update, instead of capturing a
-                            // position that recycling may make stale.
+                            // position that recycling may make stale. It is set before the text,
+                            // whose change runs the handlers of a recycled row.
                             txtEditTextBoxAnswer.TransitionName = position.ToString();
+                            txtEditTextBoxAnswer.Text = q.Answer;
 
                             txtEditTextBoxAnswer.TextChanged += (sender, e) =>
                               {
@@ -409,9 +412,12 @@ namespace SydeNex.Droid.Activities
                             radiogroup.Visibility = ViewStates.Visible;
                             radioNo.TransitionName = position.ToString();
                             radioYes.TransitionName = position.ToString();
-                            // A null answer means unanswered, so neither radio button is set.
+                            // A null answer means unanswered, so neither radio button is set; a
+                            // recycled row may still show the previous question's choice.
                             if (lstQualifierList[position].Answer == null)
                             {
+                                radioYes.Checked = false;
+                                radioNo.Checked = false;
                             }
                             else if (lstQualifierList[position].Answer == "true")
                             {
@@ -474,13 +480,16 @@ namespace SydeNex.Droid.Activities
                         case "multi-select":
                             multiCheckLayout.Visibility = ViewStates.Visible;
                             // Options are separated by '|'. Each option becomes one checkbox,
-                            // added to multiCheckLayout.
+                            // added to multiCheckLayout after the checkboxes of a recycled row are
+                            // removed.
+                            multiCheckLayout.RemoveAllViews();
                             string[] options1 = q.Options.Split('|');
                             List<string> options1List = new List<string>(options1);
                             // With no earlier answer, every box starts unchecked and the
-                            // selections build up from an empty list.
+                            // selections build up from an empty list of this row's own.
                             if (lstQualifierList[position].Answer == null)
                             {
+                                List<string> answers1 = new List<string>();
                                 foreach (var s in options1List)
                                 {
                                     CheckBox c1 = new CheckBox(context);

@@ -438,6 +438,30 @@ namespace SydeNex.Tests
                 Assert.Equal(4, db.Table<QualifierResponseEntity>().Count());
         }
 
+        // Two multi-select questions keep their own ticks; a save that fails keeps the screen and its answers.
+        [Fact]
+        public void MultiSelectAnswersStayApartAndAFailedSaveKeepsTheScreen()
+        {
+            ActivateLead();
+            ScanLead("A1001");
+            using (var db = Db())
+            {
+                db.Insert(new QualifierEntity { QuestionId = 105, Question = "Colours", FieldType = "multi-select", Options = "Red|Blue", SortOrder = 5, ShowName = Pref("APIResponseEntity_Show_Name") });
+                db.Execute("create trigger fail before insert on QualifierResponseEntity begin select raise(abort, 'disk full'); end");
+            }
+            Host.Tap("ImgbtnQualifier");
+            Host.Check("Robot arms");
+            Host.Check("Red");
+            Host.Tap("btnSubmit");
+            Assert.IsType<QualifierActivity>(Host.Activity);
+            Assert.Equal(AppResource.TryAgain, Host.Toasts.Last());
+            using (var db = Db())
+                db.Execute("drop trigger fail");
+            Host.Tap("btnSubmit");
+            var answers = Answers();
+            Assert.Equal(new[] { "Robot arms", "Red" }, new[] { answers[2], answers[4] });
+        }
+
         // Contact validation: Add Lead wants a well-formed e-mail and digits-only numbers; Edit Lead
         // checks only that the phone is filled, and digits only when texting the mobile.
         [Fact]
