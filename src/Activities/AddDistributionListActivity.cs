@@ -86,7 +86,7 @@ namespace SydeNex.Droid.Activities
                     return false;
                 }
                 
-                var match = Regex.Match(txtEditEmail.Text, "^([\\w\\.\\-]+)@([\\w\\-]+)((\\.(\\w){2,3})+)$");
+                var match = Regex.Match(txtEditEmail.Text, "^([\\w\\.\\-]+)@([\\w\\-]+)((\\.(\\w){2,})+)$");
                 if (!match.Success)
                 {
                     Toast.MakeText(this, AppResource.ValidationValidEmail, ToastLength.Short).Show();

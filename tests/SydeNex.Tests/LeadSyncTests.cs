@@ -348,6 +348,16 @@ namespace SydeNex.Tests
 
         // --- helpers ---
 
+        [Fact]
+        public void ARecipientWithALongerDomainPartIsSaved()
+        {
+            ActivateLead();
+            Menu(2);
+            AddRecipient("Kim", "Park", "kim@mail.acme.info");
+            Assert.IsType<HomeActivity>(Host.Activity);
+            Assert.Single(Rows<DistributionList>(), d => d.Email == "kim@mail.acme.info");
+        }
+
         /// <summary>A reply the app cannot read still closes the spinners of the distribution list and of Send Leads.</summary>
         [Fact]
         public void UnreadableRepliesCloseTheSpinners()
