@@ -485,9 +485,10 @@ namespace SydeNex.Droid.Activities
                             multiCheckLayout.RemoveAllViews();
                             string[] options1 = q.Options.Split('|');
                             List<string> options1List = new List<string>(options1);
-                            // With no earlier answer, every box starts unchecked and the
-                            // selections build up from an empty list of this row's own.
-                            if (lstQualifierList[position].Answer == null)
+                            // With no earlier answer (or every box unticked before the row was
+                            // recycled), every box starts unchecked and the selections build up
+                            // from an empty list of this row's own.
+                            if (string.IsNullOrEmpty(lstQualifierList[position].Answer))
                             {
                                 List<string> answers1 = new List<string>();
                                 foreach (var s in options1List)

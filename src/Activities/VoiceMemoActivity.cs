@@ -522,8 +522,12 @@ namespace SydeNex.Droid.Activities
             {
                 RunOnUiThread(() =>
                 {
-                    // Shown as minutes and seconds, for example 75 seconds shows as "01:15".
-                    txtViewVoiceTimer.Text = stopwatch.Elapsed.ToString("mm\\:ss");
+                    // Reset may have dropped the stopwatch before this runs on the UI thread.
+                    if (stopwatch != null)
+                    {
+                        // Shown as minutes and seconds, for example 75 seconds shows as "01:15".
+                        txtViewVoiceTimer.Text = stopwatch.Elapsed.ToString("mm\\:ss");
+                    }
                 });
             }
             catch (Exception ex)
