@@ -42,6 +42,10 @@ namespace LeadServer
         /// <summary>When set, one line per request is written there.</summary>
         public TextWriter Log { get; set; }
 
+        /// <summary>When set, sees each request's method (its last path segment) on the request's own thread before
+        /// it is answered, so it can hold the reply; a status and body it returns are sent instead of the reply.</summary>
+        public Func<string, (int status, string body)?> Intercept { get; set; }
+
         /// <summary>Listens on http://*:PORT/; port 0 picks a free port. Returns the port.</summary>
         public int Start(int port = 0)
         {
@@ -127,9 +131,11 @@ namespace LeadServer
                         body = reader.ReadToEnd();
                     }
                 }
+                (int status, string body)? intercepted = Intercept?.Invoke(request.Url.Segments.Last());
                 lock (Store)
                 {
-                    reply = Route(request, body);
+                    reply = intercepted == null ? Route(request, body)
+                        : new Reply { Status = intercepted.Value.status, Body = intercepted.Value.body, ContentType = "text/html; charset=utf-8" };
                     if (DataFile != null && request.HttpMethod == "POST")
                     {
                         Store.Save(DataFile);

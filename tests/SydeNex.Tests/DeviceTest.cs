@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using Android.Host;
 using Android.Widget;
 using SQLite;
@@ -97,6 +99,37 @@ namespace SydeNex.Tests
         {
             var timer = typeof(MainApplication).GetField("_timer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Android.App.Application.Context) as System.Timers.Timer;
             timer?.Stop();
+        }
+
+        /// <summary>Runs the upload on a pool thread, as the five-minute timer does, and does the action while the server
+        /// holds the upload's first request to that method; then lets the reply go and waits for the upload.</summary>
+        protected static void WhileServerHolds(string method, Func<Task> upload, Action action)
+        {
+            var arrived = new ManualResetEventSlim();
+            var release = new ManualResetEventSlim();
+            Server.Intercept = m =>
+            {
+                if (m == method && !arrived.IsSet)
+                {
+                    arrived.Set();
+                    release.Wait();
+                }
+                return null;
+            };
+            try
+            {
+                var running = Task.Run(upload);
+                if (!arrived.Wait(30000))
+                    throw new TimeoutException("no " + method + " request");
+                action();
+                release.Set();
+                running.Wait();
+            }
+            finally
+            {
+                release.Set();
+                Server.Intercept = null;
+            }
         }
 
         /// <summary>The app's preference of that key, or null.</summary>
