@@ -46,9 +46,9 @@ namespace SydeNex.Droid.Helper
                     List<LeadScanMaster> allLeadForTheShow;
                     using (var database = new SQLite.SQLiteConnection(GetDBPath(databaseName), true))
                     {
-                        // Only leads still flagged 1 are sent. The flag is cleared per show after
-                        // a successful reply, so a lead scanned while a request is in flight is
-                        // cleared with the rest without being in this upload.
+                        // Only leads still flagged 1 are sent. After a successful reply the flag is
+                        // cleared on these leads alone, so a lead scanned while a request is in
+                        // flight stays flagged for the next upload.
                         allLeadForTheShow = database.Table<LeadScanMaster>().Where(x =>
                             x.LeadShowName == showdata.ShowName && x.Flag == 1).ToList();
                     }
@@ -232,10 +232,13 @@ namespace SydeNex.Droid.Helper
 
                                 using (var database = new SQLite.SQLiteConnection(GetDBPath(databaseName), true))
                                 {
-                                    // Clears the flag for every lead of the show, not just the
-                                    // GUIDs returned, so leads the server left out of the reply
+                                    // Clears the flag for every lead sent in this upload, not just
+                                    // the GUIDs returned, so leads the server left out of the reply
                                     // are still marked synced.
-                                    database.Query<LeadScanMaster>("update LeadScanMaster set Flag = ? WHERE LeadShowName = ?" , 0 , showdata.ShowName);
+                                    foreach (LeadScanMaster ld in allLeadForTheShow)
+                                    {
+                                        database.Query<LeadScanMaster>("update LeadScanMaster set Flag = ? WHERE LeadId = ?" , 0 , ld.LeadId);
+                                    }
                                 }
                             }
 

@@ -192,10 +192,13 @@ namespace SydeNex.Droid.Helper
 
                             using (var conn = new SQLiteConnection(utility.GetDBPath(databaseName), true))
                             {
-                                // Clears the upload flag for the whole show only when the reply
+                                // Clears the upload flag of the leads sent only when the reply
                                 // held "leads", so a reply without that key leaves them flagged
-                                // for resending.
-                                conn.Query<LeadScanMaster>("update LeadScanMaster set Flag = ? WHERE LeadShowName = ?", 0, showdatum.ShowName);
+                                // for resending, and a lead flagged meanwhile stays flagged.
+                                foreach (var ld in ls)
+                                {
+                                    conn.Query<LeadScanMaster>("update LeadScanMaster set Flag = ? WHERE LeadId = ?", 0, ld.LeadId);
+                                }
                             }
                         }
 
