@@ -74,14 +74,16 @@ namespace SydeNex.Droid.Helper
                                     using (SQLiteConnection database =
                                         new SQLiteConnection(GetDBPath(databaseName), true))
                                     {
-                                        // Every row for the show is deleted, including entries
-                                        // flagged Added that were not in this upload, and the
-                                        // server's list then replaces them. If the response has an
-                                        // empty "distribution" array, the show is left with no
-                                        // recipients.
+                                        // Every row for the show is deleted but entries flagged
+                                        // Added that were not in this upload, and the server's list
+                                        // then replaces them. If the response has an empty
+                                        // "distribution" array, the show is left with no recipients
+                                        // but those.
                                         database.Query<DistributionList>(
-                                            "delete from DistributionList WHERE Showname = ?",
-                                            showdata.ShowName);
+                                            "delete from DistributionList WHERE Showname = ? AND Flag = ?",
+                                            showdata.ShowName, (int) FalgEnum.NoAction);
+                                        foreach (var distributionlist in DisList)
+                                            database.Delete(distributionlist);
                                     }
                                     foreach (var tokens in j["distribution"])
                                     {

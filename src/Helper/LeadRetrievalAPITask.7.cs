@@ -114,16 +114,20 @@ namespace SydeNex.Droid.Helper
                                 using (var conn = new SQLite.SQLiteConnection(utility.GetDBPath(databaseName), true))
                                 {
 
-                                    // Every row of the show is removed, flagged or not, so the
-                                    // server's answer becomes the only copy of that show's list;
-                                    // this must run before the inserts below or the old entries
-                                    // would remain next to the new ones.
-                                    conn.Query<DistributionList>("delete from DistributionList WHERE Showname = ?", showdata.ShowName);
+                                    // Every row of the show is removed but those added while the
+                                    // request was in flight, so the server's answer replaces the
+                                    // rows it covers; this must run before the inserts below or the
+                                    // old entries would remain next to the new ones.
+                                    conn.Query<DistributionList>("delete from DistributionList WHERE Showname = ? AND Flag = ?", showdata.ShowName, 0);
+                                    foreach (DistributionList ld in distributionList)
+                                    {
+                                        conn.Delete(ld);
+                                    }
                                 }
 
 
                                 // An empty "distribution" array still leaves the delete in place,
-                                // so the show ends up with no entries.
+                                // so the show ends up with no entries but those added meanwhile.
                                 foreach (var lp in responseParseO["distribution"])  //loop the response
                                 {
 

@@ -6,6 +6,7 @@ using Android.Widget;
 using LeadServer;
 using SydeNex.Droid;
 using SydeNex.Droid.Activities;
+using SydeNex.Droid.Helper;
 using SydeNex.Droid.Model;
 using Xunit;
 
@@ -344,6 +345,24 @@ namespace SydeNex.Tests
             Menu(2);
             Assert.Equal(3, Rows<DistributionList>().Count);
             Assert.Contains("\"Kimberly Park\"", Host.Screen());
+        }
+
+        [Fact]
+        public void ALeadOrRecipientStoredWhileAnUploadAwaitsItsReplyStaysPending()
+        {
+            ActivateLead();
+            ScanLead("A1001");
+            WhileServerHolds("sync_data", () => new LeadRetrievalAPITask().PostLeadScannedJson(), () => ScanLead("A1002"));
+            Assert.Equal(new[] { 0, 1 }, Leads().Select(l => l.Flag));
+
+            Menu(2);
+            AddRecipient("Kim", "Park", "kim@acme.com");
+            WhileServerHolds("update_distribution_list", () => new LeadRetrievalAPITask().LeadRetrievalTask(), () =>
+            {
+                Menu(2);
+                AddRecipient("Lee", "Chan", "lee@acme.com");
+            });
+            Assert.Equal(1, Rows<DistributionList>().Single(d => d.Email == "lee@acme.com").Flag);
         }
 
         // --- helpers ---
