@@ -100,11 +100,14 @@ namespace SydeNex.Droid.Helper
                             {
                                 using (var db = new SQLite.SQLiteConnection(GetDBPath(databaseName)))
                                 {
-                                    // Any reply carrying "leads" marks every pending scan of this
+                                    // Any reply carrying "leads" marks every scan sent for this
                                     // session as sent, without checking which leads the server
                                     // listed. A row flagged after the read above but before this
-                                    // update is also cleared.
-                                    db.Query<AttendeeScanMaster>("update AttendeeScanMaster set Flag = ? WHERE AttendeeSessionId = ?", 0, strsessionid);
+                                    // update keeps its flag.
+                                    foreach (var ld in lstAtt_Scan)
+                                    {
+                                        db.Query<AttendeeScanMaster>("update AttendeeScanMaster set Flag = ? WHERE AttendeeId = ?", 0, ld.AttendeeId);
+                                    }
                                 }
                             }
                         }

@@ -92,8 +92,8 @@ namespace SydeNex.Droid.Helper
                         {
                             JObject jsonAttendeeData = JObject.Parse(strResponse);
                             // A response that carries "authorized" never clears flags, whatever
-                            // its value. Only a response with "leads" marks the session's scans as
-                            // sent.
+                            // its value. Only a response with "leads" marks the scans of this
+                            // request as sent.
                             if (jsonAttendeeData["authorized"] != null)
                             {
                                 if (!(bool)jsonAttendeeData["authorized"])
@@ -104,7 +104,10 @@ namespace SydeNex.Droid.Helper
                             {
                                 using (SQLiteConnection db = new SQLiteConnection(GetDBPath(databaseName), true))
                                 {
-                                    db.Query<AttendeeScanMaster>("update AttendeeScanMaster set Flag = ? WHERE AttendeeSessionId = ?", 0, strSessionId);
+                                    foreach (var item in lstTemp)
+                                    {
+                                        db.Query<AttendeeScanMaster>("update AttendeeScanMaster set Flag = ? WHERE AttendeeId = ?", 0, item.AttendeeId);
+                                    }
                                 }
                             }
                         }

@@ -6,6 +6,7 @@ using Android.Content;
 using SydeNex.Droid;
 using SydeNex.Droid.Activities;
 using SydeNex.Droid.Fragments;
+using SydeNex.Droid.Helper;
 using SydeNex.Droid.Model;
 using Xunit;
 
@@ -49,6 +50,13 @@ namespace SydeNex.Tests
         {
             Host.Tap("drawerLayout");
             Host.Item("left_drawer", row);
+        }
+
+        void AddBadgeID(string key)
+        {
+            Host.Tap("btnAddBadgeID");
+            Host.Type("txt_EditAccessKey", key);
+            Host.Tap("btnDone");
         }
 
         [Fact]
@@ -246,6 +254,14 @@ namespace SydeNex.Tests
 
             Assert.Equal(AppResource.Pending, Text(Host.Screen(), "txtStatusMode"));
             Assert.Equal(1, Assert.Single(Scans()).Flag);
+        }
+
+        [Fact]
+        public void AScanStoredWhileTheUploadAwaitsItsReplyStaysPending()
+        {
+            AddBadgeID("A1005");
+            WhileServerHolds("sync_data", () => new LeadRetrievalAPITask().PostSessionPendingLeadDataToServer(), () => AddBadgeID("A1006"));
+            Assert.Equal(new[] { 0, 1 }, Scans().Select(s => s.Flag));
         }
 
         [Fact]
