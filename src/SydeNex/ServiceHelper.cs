@@ -30,9 +30,9 @@ namespace SydeNex
                 }
                 System.Net.ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(
                      (sender, certificate, chain, sslPolicyErrors) => { return sslPolicyErrors == System.Net.Security.SslPolicyErrors.None; });
-                request.ContentLength = strSerializedData.Length;
+                request.ContentLength = System.Text.Encoding.UTF8.GetByteCount(strSerializedData);
                 using (Stream webStream = await request.GetRequestStreamAsync())
-                using (StreamWriter requestWriter = new StreamWriter(webStream, System.Text.Encoding.ASCII))
+                using (StreamWriter requestWriter = new StreamWriter(webStream, new System.Text.UTF8Encoding(false)))
                 {
                     requestWriter.Write(strSerializedData);
                 }

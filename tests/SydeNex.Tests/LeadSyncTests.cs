@@ -365,6 +365,18 @@ namespace SydeNex.Tests
             Assert.Equal(1, Rows<DistributionList>().Single(d => d.Email == "lee@acme.com").Flag);
         }
 
+        [Fact]
+        public void ANoteWithAccentsReachesTheServerAsTyped()
+        {
+            ActivateLead();
+            ScanLead("A1001");
+            Host.Tap("ImgbtnAddNote");
+            Host.Type("editTextNote", "Café crème");
+            Host.Tap("btnNotDone");
+            Host.Tap("txtViewSyncingStatus");
+            Assert.Equal("Café crème", ServerScan(Leads().Single().LeadGUId).note);
+        }
+
         // --- helpers ---
 
         /// <summary>From the distribution list: adds a recipient, which ends on Home.</summary>
