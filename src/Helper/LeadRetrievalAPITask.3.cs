@@ -41,6 +41,15 @@ namespace SydeNex.Droid.Helper
                     }
                 }
 
+                // Read once, so every show of this run asks for the qualifiers changed since the
+                // last run; the new timestamp is taken before the first request, so no change made
+                // while this run goes on is missed by the next one.
+                string strQualifierTimestamp = ActivationActivity.sharedPreferences.GetString("qualifier_timestamp", null);
+                DateTimeOffset localTime =
+                    new DateTimeOffset(DateTime.Now, TimeZoneInfo.Local.GetUtcOffset(DateTime.Now));
+                // Round-trip "o" keeps the local offset, e.g.
+                // 2020-03-05T14:07:09.1234567+01:00.
+                string strTimeStamp = localTime.ToString("o");
                 foreach (var showdata in lstShows)
                 {
                     List<LeadScanMaster> allLeadForTheShow;
@@ -64,8 +73,7 @@ namespace SydeNex.Droid.Helper
                     RootObject.device_key = showdata.DeviceKey;
                     // Null on the first sync, since no timestamp has been stored yet; it is sent
                     // as-is in the request.
-                    RootObject.qualifier_timestamp =
-                        ActivationActivity.sharedPreferences.GetString("qualifier_timestamp", null);
+                    RootObject.qualifier_timestamp = strQualifierTimestamp;
                     List<Lead> leadObjs = new List<Lead>();
 
                     foreach (LeadScanMaster ld in allLeadForTheShow)
@@ -176,17 +184,9 @@ namespace SydeNex.Droid.Helper
                         if (!(responseData.Contains(AppResource.ErrorPageNotFound) ||
                               responseData.Contains(AppResource.ErrorInternalServerError)))
                         {
-                            // The new timestamp is saved before the reply is applied, so if
-                            // parsing or an update below throws, the next request still carries
-                            // the new timestamp.
-                            DateTimeOffset localTime =
-                                new DateTimeOffset(DateTime.Now, TimeZoneInfo.Local.GetUtcOffset(DateTime.Now));
-                            // Round-trip "o" keeps the local offset, e.g.
-                            // 2020-03-05T14:07:09.1234567+01:00.
-                            string strTimeStamp = localTime.ToString("o");
-                            var editor = ActivationActivity.sharedPreferences.Edit();
-                            editor.PutString("qualifier_timestamp", strTimeStamp);
-                            editor.Commit();
+                            // The new timestamp is saved only once the reply's qualifiers are
+                            // applied, so if parsing or an update below throws, the next request
+                            // still carries the old timestamp.
                             jsonobj = JObject.Parse(responseData);
                             // Flags are cleared only when the reply contains a "leads" array; a
                             // reply without it leaves the show's leads pending.
@@ -336,6 +336,10 @@ namespace SydeNex.Droid.Helper
                                         }
                                     }
                                 }
+
+                                var editor = ActivationActivity.sharedPreferences.Edit();
+                                editor.PutString("qualifier_timestamp", strTimeStamp);
+                                editor.Commit();
                             }
                         }
                     }

@@ -38,6 +38,13 @@ namespace SydeNex.Droid.Helper
                     }
                 }
 
+                // The timestamp saved after the previous successful sync is sent back for every
+                // show of this run, null on the first run. The new one is taken before the first
+                // request, so no qualifier change made while this run goes on is missed.
+                var qualifier_timestamp = ActivationActivity.sharedPreferences.GetString("qualifier_timestamp", null);
+                DateTimeOffset dto = new DateTimeOffset(DateTime.Now, TimeZoneInfo.Local.GetUtcOffset(DateTime.Now));
+                var timestamp = dto.ToString("o");
+
                 // If the LeadRetrieval table does not exist, showdata is still null here and the
                 // foreach throws, which lands in the catch and goes straight to the broadcast.
                 foreach (LeadRetrieval showdatum in showdata)
@@ -57,9 +64,6 @@ namespace SydeNex.Droid.Helper
                     var lead_root_object = new LeadRootObject();
                     lead_root_object.device_key = showdatum.DeviceKey;
 
-                    // The timestamp saved after the previous successful sync is sent back, null on
-                    // the first run.
-                    var qualifier_timestamp = ActivationActivity.sharedPreferences.GetString("qualifier_timestamp", null);
                     lead_root_object.qualifier_timestamp = qualifier_timestamp;
 
                     List<Lead> leads = new List<Lead>();
@@ -154,12 +158,9 @@ namespace SydeNex.Droid.Helper
                     // go again on the next sync.
                     if (res != null && !(res == string.Empty) && !res.Contains(AppResource.ErrorPageNotFound) && !res.Contains(AppResource.ErrorInternalServerError))
                     {
-                        // Local time with its offset in round-trip form, e.g.
-                        // 2019-05-14T09:30:00.0000000+02:00; saved before the reply is parsed, so
-                        // a parse error still moves the timestamp forward.
-                        DateTimeOffset dto = new DateTimeOffset(DateTime.Now, TimeZoneInfo.Local.GetUtcOffset(DateTime.Now));
-                        var timestamp = dto.ToString("o");
-                        ActivationActivity.sharedPreferences.Edit().PutString("qualifier_timestamp", timestamp).Commit();
+                        // The new timestamp, local time with its offset in round-trip form, e.g.
+                        // 2019-05-14T09:30:00.0000000+02:00, is saved only once the reply's
+                        // qualifiers are applied, so a parse error leaves the old one.
 
                         // A reply that passes the checks above but is not a JSON object throws
                         // here and ends the sync for all remaining shows.
@@ -274,6 +275,7 @@ namespace SydeNex.Droid.Helper
                                     }
                                 }
                             }
+                            ActivationActivity.sharedPreferences.Edit().PutString("qualifier_timestamp", timestamp).Commit();
                         }
 
                     }

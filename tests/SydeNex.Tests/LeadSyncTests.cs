@@ -318,6 +318,32 @@ namespace SydeNex.Tests
         }
 
         [Fact]
+        public void EachShowGetsItsQualifierChangesWhenSeveralShowsSyncTogether()
+        {
+            ActivateLead();
+            ScanLead("A1001");
+            Menu(6);
+            Host.Tap("btnAdd");
+            ActivateLead("LRB200002");
+            Host.Tap("btnBadgeID");
+            Host.Type("txt_EditAccessKey", "A1002");
+            Host.Tap("btnDone");
+            var old = Server.Store.Qualifier(202).field_name;
+            lock (Server.Store)
+                Server.Store.EditQualifier(202, "Budget signed off?");
+            try
+            {
+                Host.Tap("txtViewSyncingStatus");
+            }
+            finally
+            {
+                lock (Server.Store)
+                    Server.Store.EditQualifier(202, old);
+            }
+            Assert.Equal("Budget signed off?", Rows<QualifierEntity>().Single(q => q.QuestionId == 202).Question);
+        }
+
+        [Fact]
         public void DistributionListKeepsOneRowPerRecipient()
         {
             ActivateLead();
