@@ -48,8 +48,9 @@ namespace SydeNex
             catch (WebException e)
             {
                 WebResponse resp = e.Response;
-                if (e.Status == System.Net.WebExceptionStatus.ProtocolError)
+                if (e.Status == System.Net.WebExceptionStatus.ProtocolError && ((HttpWebResponse)resp).StatusCode == System.Net.HttpStatusCode.Unauthorized)
                 {
+                    resp.Close();
                     return "{authorized:\"false\",error_message:\"Authorization code not recognized.\"}";
                 }
                 else if (e.Status == System.Net.WebExceptionStatus.Timeout)

@@ -144,7 +144,7 @@ namespace LeadServer
             }
             catch (Exception ex)
             {
-                // HTTP 200 with a verdict: the app throws away the body of a failed POST.
+                // HTTP 200 with a JSON verdict, which the app's callers read; a 401 would read as a wrong code.
                 reply = Reply.Json(new JObject
                 {
                     ["authorized"] = false,

@@ -109,6 +109,26 @@ namespace SydeNex.Tests
         }
 
         [Fact]
+        public void AServerErrorIsNotTakenForAWrongCode()
+        {
+            try
+            {
+                Server.Intercept = m => m == "authorize_device" ? (401, "Unauthorized") : ((int, string)?)null;
+                Activate("LRA100001");
+                Assert.NotNull(Host.View<TextView>("txtViewShowError"));
+                Server.Intercept = m => m == "authorize_device" ? (500, "<h1>" + AppResource.ErrorInternalServerError + "</h1>") : ((int, string)?)null;
+                Activate("LRA100001");
+                Assert.Equal(AppResource.APIResponseNullorEmpty, Host.Toasts.Last());
+            }
+            finally
+            {
+                Server.Intercept = null;
+            }
+            Activate("LRA100001");
+            Assert.Equal("Lead Retrieval", Pref("APIResponseEntity_EPMode"));
+        }
+
+        [Fact]
         public void OlderVersionThanTheServersMinimumOffersTheUpdate()
         {
             lock (Server.Store)
