@@ -35,8 +35,9 @@ namespace SydeNex.Droid.Helper
                 ResetDeviceRootObject rootObj = new ResetDeviceRootObject();
                 
                 //get device keys
-                List<LeadRetrieval> deviceKeys = null;
-                // When the LeadRetrieval table is absent, no device list is loaded.
+                List<LeadRetrieval> deviceKeys = new List<LeadRetrieval>();
+                // When the LeadRetrieval table is absent, no device is loaded and an empty device
+                // list is posted.
                 if (CheckTableExistorNot("LeadRetrieval"))
                 {
                     using (SQLiteConnection database = new SQLiteConnection(GetDBPath(databaseName)))
@@ -241,7 +242,7 @@ namespace SydeNex.Droid.Helper
                 ResetDeviceRootObject rootObj = new ResetDeviceRootObject();
                 
                 //get device keys
-                List<SessionTracking> deviceKeys = null;
+                List<SessionTracking> deviceKeys = new List<SessionTracking>();
                 if (CheckTableExistorNot("SessionTracking"))
                 {
                     using (SQLiteConnection database = new SQLiteConnection(GetDBPath(databaseName)))

@@ -26,7 +26,7 @@ namespace SydeNex.Droid.Helper
             {
                 var dummy = new ResetDeviceRootObject();
 
-                List<AccessControl> accessControlData = null;
+                List<AccessControl> accessControlData = new List<AccessControl>();
                 if (CheckTableExistorNot("AccessControl"))
                 {
                     using (var conn = new SQLiteConnection(GetDBPath(databaseName), true))
@@ -40,8 +40,8 @@ namespace SydeNex.Droid.Helper
 
                 List<Device> devices = new List<Device>();
 
-                // If the AccessControl table does not exist, accessControlData stays null, this
-                // loop throws, and the catch turns the call into a false result.
+                // If the AccessControl table does not exist, accessControlData stays empty and an
+                // empty device list is posted.
                 foreach (var deviceKeyData in accessControlData)
                 {
                     var device = new Device();
