@@ -218,7 +218,7 @@ namespace SydeNex.Droid.Helpers
         /*For validate email*/
         public bool IsValidEmail(string strValue)
         {
-            string patternEmailValidate = "^([\\w\\.\\-]+)@([\\w\\-]+)((\\.(\\w){2,3})+)$";
+            string patternEmailValidate = "^([\\w\\.\\-]+)@([\\w\\-]+)((\\.(\\w){2,})+)$";
             Regex regExpEmailValidate = new Regex(patternEmailValidate);
             // A null strValue throws ArgumentNullException.
             Match match = regExpEmailValidate.Match(strValue);

@@ -443,6 +443,16 @@ namespace SydeNex.Tests
             Assert.Equal(3, Host.OutsideIntents.Count);
         }
 
+        [Fact]
+        public void AddLeadMailsAnAddressWhoseDomainEndsInALongerLabel()
+        {
+            ActivateLead();
+            Menu(0);
+            Host.Type("txtEditAddLeadEmail", "ann@initech.info");
+            Host.Tap("imgbtnAddLeadMail");
+            Assert.Equal(Android.Content.Intent.ActionSend, Host.OutsideIntents.Single().Action);
+        }
+
         string Toast()
         {
             return Regex.Matches(Host.Screen(), "toast: (.*)").Cast<Match>().Last().Groups[1].Value.TrimEnd('\r');
