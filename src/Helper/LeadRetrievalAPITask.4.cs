@@ -17,7 +17,7 @@ namespace SydeNex.Droid.Helper
         {
             try
             {
-                List<SessionTracking> lstLeadRetrieval = null;
+                List<SessionTracking> lstLeadRetrieval = new List<SessionTracking>();
                 if (CheckTableExistorNot("SessionTracking"))
                 {
                     using (var db = new SQLite.SQLiteConnection(GetDBPath(databaseName)))
@@ -133,7 +133,7 @@ namespace SydeNex.Droid.Helper
         {
             try
             {
-                List<AccessControl> lstLeadRetrieval = null;
+                List<AccessControl> lstLeadRetrieval = new List<AccessControl>();
                 if (CheckTableExistorNot("AccessControl"))
                 {
                     using (var db = new SQLite.SQLiteConnection(GetDBPath(databaseName)))

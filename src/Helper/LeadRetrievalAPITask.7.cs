@@ -23,8 +23,8 @@ namespace SydeNex.Droid.Helper
         {
             try
             {
-                // This stays null when the LeadRetrieval table does not exist.
-                List<LeadRetrieval> lst = null;
+                // This stays empty when the LeadRetrieval table does not exist.
+                List<LeadRetrieval> lst = new List<LeadRetrieval>();
                 //It checks whether the LeadRetrieval table exist.
 
                 if (CheckTableExistorNot("LeadRetrieval"))

@@ -27,7 +27,7 @@ namespace SydeNex.Droid.Helper
         {
             try
             {
-                List<LeadRetrieval> showdata = null;
+                List<LeadRetrieval> showdata = new List<LeadRetrieval>();
                 if (CheckTableExistorNot("LeadRetrieval"))
                 {
                     using (var conn = new SQLiteConnection(utility.GetDBPath(databaseName), true))
@@ -45,8 +45,8 @@ namespace SydeNex.Droid.Helper
                 DateTimeOffset dto = new DateTimeOffset(DateTime.Now, TimeZoneInfo.Local.GetUtcOffset(DateTime.Now));
                 var timestamp = dto.ToString("o");
 
-                // If the LeadRetrieval table does not exist, showdata is still null here and the
-                // foreach throws, which lands in the catch and goes straight to the broadcast.
+                // If the LeadRetrieval table does not exist, showdata is still empty here and the
+                // run goes straight to the broadcast.
                 foreach (LeadRetrieval showdatum in showdata)
                 {
                     List<LeadScanMaster> ls;
