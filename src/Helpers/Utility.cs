@@ -144,11 +144,12 @@ namespace SydeNex.Droid.Helpers
         /*For play sound*/
         public void PlaySuccessSound(Activity context)
         {
+            MediaPlayer mediaPlayer1 = null;
             try
             {
-                var mediaPlayer1 = new MediaPlayer();
+                mediaPlayer1 = new MediaPlayer();
                 // The package segment must match the installed app's package, or SetDataSource
-                // fails and the error is only logged.
+                // fails and the error is logged.
                 var path = "android.resource://" + context.PackageName + "/" + Resource.Raw.Beep;
                 var uri = Android.Net.Uri.Parse(path);
                 mediaPlayer1.SetDataSource(context, uri);
@@ -161,6 +162,8 @@ namespace SydeNex.Droid.Helpers
             }
             catch (Exception ex)
             {
+                // A player that failed to set up or start is released here, as it never completes.
+                mediaPlayer1?.Release();
                 LogError(DateTime.Now.ToString(), ex.Message.ToString(), ToString() + " " + ex.TargetSite.ToString(), ex);
             }
 
@@ -183,9 +186,10 @@ namespace SydeNex.Droid.Helpers
         /*Play sound when QR code scanned*/
         public void PlayScannedSound(Activity context)
         {
+            MediaPlayer mediaPlayer1 = null;
             try
             {
-                var mediaPlayer1 = new MediaPlayer();
+                mediaPlayer1 = new MediaPlayer();
                 var path = "android.resource://" + context.PackageName + "/" + Resource.Raw.BerenroZoNoise;
                 var uri = Android.Net.Uri.Parse(path);
                 mediaPlayer1.SetDataSource(context, uri);
@@ -197,6 +201,8 @@ namespace SydeNex.Droid.Helpers
             }
             catch (Exception ex)
             {
+                // A player that failed to set up or start is released here, as it never completes.
+                mediaPlayer1?.Release();
                 LogError(DateTime.Now.ToString(), ex.Message.ToString(), ToString() + " " + ex.TargetSite.ToString(), ex);
             }
 
