@@ -17,7 +17,7 @@ namespace SydeNex.Droid.Helper
         {
             try
             {
-                List<SessionTracking> lstLeadRetrieval = null;
+                List<SessionTracking> lstLeadRetrieval = new List<SessionTracking>();
                 if (CheckTableExistorNot("SessionTracking"))
                 {
                     using (var db = new SQLite.SQLiteConnection(GetDBPath(databaseName)))
@@ -100,11 +100,14 @@ namespace SydeNex.Droid.Helper
                             {
                                 using (var db = new SQLite.SQLiteConnection(GetDBPath(databaseName)))
                                 {
-                                    // Any reply carrying "leads" marks every pending scan of this
+                                    // Any reply carrying "leads" marks every scan sent for this
                                     // session as sent, without checking which leads the server
                                     // listed. A row flagged after the read above but before this
-                                    // update is also cleared.
-                                    db.Query<AttendeeScanMaster>("update AttendeeScanMaster set Flag = ? WHERE AttendeeSessionId = ?", 0, strsessionid);
+                                    // update keeps its flag.
+                                    foreach (var ld in lstAtt_Scan)
+                                    {
+                                        db.Query<AttendeeScanMaster>("update AttendeeScanMaster set Flag = ? WHERE AttendeeId = ?", 0, ld.AttendeeId);
+                                    }
                                 }
                             }
                         }
@@ -130,7 +133,7 @@ namespace SydeNex.Droid.Helper
         {
             try
             {
-                List<AccessControl> lstLeadRetrieval = null;
+                List<AccessControl> lstLeadRetrieval = new List<AccessControl>();
                 if (CheckTableExistorNot("AccessControl"))
                 {
                     using (var db = new SQLite.SQLiteConnection(GetDBPath(databaseName)))

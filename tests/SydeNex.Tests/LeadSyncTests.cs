@@ -6,6 +6,7 @@ using Android.Widget;
 using LeadServer;
 using SydeNex.Droid;
 using SydeNex.Droid.Activities;
+using SydeNex.Droid.Helper;
 using SydeNex.Droid.Model;
 using Xunit;
 
@@ -317,6 +318,32 @@ namespace SydeNex.Tests
         }
 
         [Fact]
+        public void EachShowGetsItsQualifierChangesWhenSeveralShowsSyncTogether()
+        {
+            ActivateLead();
+            ScanLead("A1001");
+            Menu(6);
+            Host.Tap("btnAdd");
+            ActivateLead("LRB200002");
+            Host.Tap("btnBadgeID");
+            Host.Type("txt_EditAccessKey", "A1002");
+            Host.Tap("btnDone");
+            var old = Server.Store.Qualifier(202).field_name;
+            lock (Server.Store)
+                Server.Store.EditQualifier(202, "Budget signed off?");
+            try
+            {
+                Host.Tap("txtViewSyncingStatus");
+            }
+            finally
+            {
+                lock (Server.Store)
+                    Server.Store.EditQualifier(202, old);
+            }
+            Assert.Equal("Budget signed off?", Rows<QualifierEntity>().Single(q => q.QuestionId == 202).Question);
+        }
+
+        [Fact]
         public void DistributionListKeepsOneRowPerRecipient()
         {
             ActivateLead();
@@ -344,6 +371,36 @@ namespace SydeNex.Tests
             Menu(2);
             Assert.Equal(3, Rows<DistributionList>().Count);
             Assert.Contains("\"Kimberly Park\"", Host.Screen());
+        }
+
+        [Fact]
+        public void ALeadOrRecipientStoredWhileAnUploadAwaitsItsReplyStaysPending()
+        {
+            ActivateLead();
+            ScanLead("A1001");
+            WhileServerHolds("sync_data", () => new LeadRetrievalAPITask().PostLeadScannedJson(), () => ScanLead("A1002"));
+            Assert.Equal(new[] { 0, 1 }, Leads().Select(l => l.Flag));
+
+            Menu(2);
+            AddRecipient("Kim", "Park", "kim@acme.com");
+            WhileServerHolds("update_distribution_list", () => new LeadRetrievalAPITask().LeadRetrievalTask(), () =>
+            {
+                Menu(2);
+                AddRecipient("Lee", "Chan", "lee@acme.com");
+            });
+            Assert.Equal(1, Rows<DistributionList>().Single(d => d.Email == "lee@acme.com").Flag);
+        }
+
+        [Fact]
+        public void ANoteWithAccentsReachesTheServerAsTyped()
+        {
+            ActivateLead();
+            ScanLead("A1001");
+            Host.Tap("ImgbtnAddNote");
+            Host.Type("editTextNote", "Café crème");
+            Host.Tap("btnNotDone");
+            Host.Tap("txtViewSyncingStatus");
+            Assert.Equal("Café crème", ServerScan(Leads().Single().LeadGUId).note);
         }
 
         // --- helpers ---
