@@ -403,8 +403,6 @@ namespace SydeNex.Tests
             Assert.Equal("Café crème", ServerScan(Leads().Single().LeadGUId).note);
         }
 
-        // --- helpers ---
-
         [Fact]
         public void ARecipientWithALongerDomainPartIsSaved()
         {
@@ -436,6 +434,8 @@ namespace SydeNex.Tests
                 ConfigEntity.strApiUrl = url;
             }
         }
+
+        // --- helpers ---
 
         /// <summary>From the distribution list: adds a recipient, which ends on Home.</summary>
         void AddRecipient(string first, string last, string email)
