@@ -286,6 +286,18 @@ namespace SydeNex.Tests
             Assert.Equal(elsewhere, DateTime.Parse(aisha.AttendeeCreatedOn, System.Globalization.CultureInfo.InvariantCulture));
         }
 
+        /// <summary>A guest can be admitted before any authorized list has been downloaded.</summary>
+        [Fact]
+        public void AGuestIsAdmittedBeforeAnyListIsDownloaded()
+        {
+            Activate(Code);
+            using (var db = Db())
+                db.Execute("delete from AccessAttendeeScanMaster");
+            ScanBadge("A1007");
+            Host.Dialog(AppResource.ClosingCofirm);
+            Assert.Equal("UnAuthorized", Row("A1007").AttendeeEntryType);
+        }
+
         // ---- helpers ----
 
         void ScanBadge(string key, string text = null)
