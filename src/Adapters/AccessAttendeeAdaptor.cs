@@ -65,7 +65,7 @@ namespace SydeNex.Droid.Adapters
 
                 Utility utility = new Utility();
                 utility.SettingFonts(null, new TextView[] { txtViewDateAndTime, txtViewName }, null);
-                if (string.IsNullOrEmpty(lstAttendess[position].AttendeeCreatedOn) == false)
+                if (string.IsNullOrEmpty(lstAttendess[position].AttendeeCreatedOn) == false && lstAttendess[position].AttendeeCreatedOn != "00")
                 {
                     //:::::::::::::::: change date format on event listing item :::::::::::::
                     DateTime dtscanOn = DateTime.Parse(lstAttendess[position].AttendeeCreatedOn.Replace("T", " "), culture);
@@ -73,9 +73,9 @@ namespace SydeNex.Droid.Adapters
                     // shows as "9:05PM".
                     txtViewDateAndTime.Text = lstAttendess[position].AttendeeFirstName + " - " + dtscanOn.Day.ToString() + " " + ToMonthNameAbb(dtscanOn) + ", " + dtscanOn.Year.ToString() + AppResource.TimeFormatAt + (Int32.Parse(dtscanOn.ToString("hh"))).ToString() + ":" + dtscanOn.ToString("mm") + dtscanOn.ToString("tt");
 
-                    // A non-empty creation time means the badge was scanned; the entry type then
-                    // picks the icon, and any value other than unauthorised or duplicate counts as
-                    // authorised.
+                    // A creation time other than "00" means the badge was scanned; the entry type
+                    // then picks the icon, and any value other than unauthorised or duplicate
+                    // counts as authorised.
                     if (lstAttendess[position].AttendeeEntryType == AppResource.AttendeeUnAuthorized)
                     {
                         authImageType.SetImageResource((Resource.Drawable.scan_err));
@@ -91,7 +91,8 @@ namespace SydeNex.Droid.Adapters
                 }
                 else
                 {
-                    // No creation time means the scan is still pending, so no time text is shown.
+                    // No creation time, or the "00" placeholder, means the scan is still pending,
+                    // so no time text is shown.
                     authImageType.SetImageResource(Resource.Drawable.scan_pending);
                     txtViewDateAndTime.Text = string.Empty;
                 }

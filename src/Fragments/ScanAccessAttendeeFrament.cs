@@ -106,12 +106,12 @@ namespace SydeNex.Droid.Fragments
             {
                 
                 lstAccessAttendeeScanMaster = db.Table<AccessAttendeeScanMaster>().Where(z => z.AttendeeSessionId == strSessionID).ToList();
-                // A row counts as checked in once it has an entry time; both "00" and null mean
+                // A row counts as checked in once it has an entry time; "00", empty and null mean
                 // the attendee is on the list but has not entered. So checked plus pending always
                 // equals all rows for this session. For example, 40 rows with 12 times gives 12
                 // checked in and 28 pending.
-                txtCheckedValue.Text = string.Format(AppResource.TextCheckedInCount,lstAccessAttendeeScanMaster.Where(y => y.AttendeeCreatedOn != "00" && y.AttendeeCreatedOn != null).ToList().Count.ToString());
-                txtPendingValue.Text = string.Format(AppResource.TextPendingCount, lstAccessAttendeeScanMaster.Where(y => y.AttendeeCreatedOn == "00" || y.AttendeeCreatedOn == null).ToList().Count.ToString());
+                txtCheckedValue.Text = string.Format(AppResource.TextCheckedInCount,lstAccessAttendeeScanMaster.Where(y => y.AttendeeCreatedOn != "00" && !string.IsNullOrEmpty(y.AttendeeCreatedOn)).ToList().Count.ToString());
+                txtPendingValue.Text = string.Format(AppResource.TextPendingCount, lstAccessAttendeeScanMaster.Where(y => y.AttendeeCreatedOn == "00" || string.IsNullOrEmpty(y.AttendeeCreatedOn)).ToList().Count.ToString());
                 // Exceptions are counted by entry type, not by time, so an admitted unknown guest
                 // counts both as checked in and as an exception.
                 txtExceptionValue.Text = string.Format(AppResource.TextExceptionCount, lstAccessAttendeeScanMaster.Where(y => y.AttendeeEntryType == AppResource.AttendeeUnAuthorized || y.AttendeeEntryType == AppResource.DuplicateEntry).ToList().Count.ToString());
@@ -380,8 +380,9 @@ namespace SydeNex.Droid.Fragments
                     if (currentAccessAttendeelist != null)
                     {
                         string sID = sessionID.ToString();
-                        // Any row with a non-null time counts toward this total.
-                        this.totalAttendeeCount = this.db.Table<AccessAttendeeScanMaster>().Where(z => z.AttendeeSessionId == (sID) && z.AttendeeCreatedOn != null).Count();
+                        // Any row with an entry time counts toward this total; "00", empty and
+                        // null mean the attendee has not entered.
+                        this.totalAttendeeCount = this.db.Table<AccessAttendeeScanMaster>().Where(z => z.AttendeeSessionId == (sID) && z.AttendeeCreatedOn != null && z.AttendeeCreatedOn != "00" && z.AttendeeCreatedOn != "").Count();
                         // With no scans, the link to the scanned list is disabled and the details
                         // panel and note button are hidden.
                         if (totalAttendeeCount == 0)
@@ -411,7 +412,7 @@ namespace SydeNex.Droid.Fragments
                             // pattern (yyyy-MM-ddTHH:mm:ss), which sorts in time order as text.
                             // The newest scan comes first only while every stored time uses that
                             // shape.
-                            var rightfind = db.Table<AccessAttendeeScanMaster>().Where(z => z.AttendeeSessionId == (sID) && z.AttendeeCreatedOn != null).OrderByDescending(x => x.AttendeeCreatedOn).First();
+                            var rightfind = db.Table<AccessAttendeeScanMaster>().Where(z => z.AttendeeSessionId == (sID) && z.AttendeeCreatedOn != null && z.AttendeeCreatedOn != "00" && z.AttendeeCreatedOn != "").OrderByDescending(x => x.AttendeeCreatedOn).First();
 
                             // The note button opens the note for this most recent attendee.
                             attendeeID = rightfind.AttendeeId;

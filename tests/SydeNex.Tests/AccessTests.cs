@@ -286,6 +286,24 @@ namespace SydeNex.Tests
             Assert.Equal(elsewhere, DateTime.Parse(aisha.AttendeeCreatedOn, System.Globalization.CultureInfo.InvariantCulture));
         }
 
+        /// <summary>"00" and an empty entry time are pending on Home and in the attendee list, as null is.</summary>
+        [Fact]
+        public void PlaceholderEntryTimesArePending()
+        {
+            Activate(Code);
+            using (var db = Db())
+            {
+                db.Execute("update AccessAttendeeScanMaster set AttendeeCreatedOn = ? where AttendeeKey = ?", "00", "A1001");
+                db.Execute("update AccessAttendeeScanMaster set AttendeeCreatedOn = ? where AttendeeKey = ?", "", "A1002");
+            }
+            Host.Tap("leyoutSessionRoomTime");
+            Host.Tap("imgHomeButton");
+            AssertCounts(Host, 0, 4, 0);
+            Assert.Equal(AppResource.NoAttendee, Host.View<TextView>("txtvwNoAttendee").Text);
+            OpenAttendeeList();
+            Assert.All(ListIcons(), icon => Assert.Equal("scan_pending", icon));
+        }
+
         /// <summary>A guest can be admitted before any authorized list has been downloaded.</summary>
         [Fact]
         public void AGuestIsAdmittedBeforeAnyListIsDownloaded()
