@@ -365,13 +365,15 @@ namespace SydeNex.Droid.Fragments
                         scannerThread = new Thread(ScannerFlashandFocus);
                         scannerThread.Start();
                         // Single-scan mode awaits one result. It then inserts the lead, refreshes
-                        // the view and may jump to the qualifier screen, in that posted order.
+                        // the view and may jump to the qualifier screen, in that posted order. Only
+                        // a stored lead, which gets a new leadID, goes to the qualifier screen.
                         result = await scanner.Scan();
                         if (result != null)
                         {
+                            int lastLeadID = leadID;
                             context.RunOnUiThread(() => { InsertScannedLeadInDataBase(result); });
                             context.RunOnUiThread(() => { GetLastAddedLeadDetails(); });
-                            context.RunOnUiThread(() => { CheckForceQualifier(); });
+                            context.RunOnUiThread(() => { if (leadID != lastLeadID) CheckForceQualifier(); });
                         }
                         // Both the scanner and the flash/focus thread are stopped after a single
                         // scan, whether or not a code was read.

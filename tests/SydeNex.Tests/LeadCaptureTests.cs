@@ -80,6 +80,11 @@ namespace SydeNex.Tests
             Host.Tap("btnDone");
             Assert.IsType<QualifierActivity>(Host.Activity);
             Assert.Equal("Ann ", Text("txtViewQualifierName"));
+            Host.Tap("btnCancel");
+            Host.Tap("ImgBtnScanLead");
+            Host.Scan(QrPicture("Ann|Lee"));
+            Assert.IsType<HomeActivity>(Host.Activity);
+            Assert.Contains(AppResource.QRCodeValidation, Host.Screen());
         }
 
         // L1, L2, L3 after the show's closing date
