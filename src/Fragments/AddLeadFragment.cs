@@ -73,12 +73,19 @@ namespace SydeNex.Droid.Fragments
             this.context = (Activity)context;
         }
 
+        // The system recreates a fragment through this constructor; OnCreateView then takes the
+        // host activity as the context.
+        public AddLeadFragment()
+        {
+        }
+
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container,
                                     Bundle savedInstanceState)
         {
             try
             {
                 base.OnCreateView(inflater, container, savedInstanceState);
+                context = Activity;
                 view = inflater.Inflate(Resource.Layout.AddLeadLayout, null);
                 utility = new Utility();
                 lp = new LeadRetrievalAPITask();

@@ -59,6 +59,12 @@ namespace SydeNex.Droid.Fragments
         {
             this.context = (Activity)context;
         }
+
+        // The system recreates a fragment through this constructor; OnCreateView then takes the
+        // host activity as the context.
+        public ScanAccessAttendeeFrament()
+        {
+        }
         #endregion
         #region Fragment Overriden Methods
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
@@ -66,6 +72,7 @@ namespace SydeNex.Droid.Fragments
             try
             {
                 base.OnCreateView(inflater, container, savedInstanceState);
+                context = Activity;
                 view = inflater.Inflate(Resource.Layout.ScanAccessAttendee, null);
                 utility = new Utility();
                 // The session id is stored as text. If it is missing or not numeric, the parse

@@ -55,11 +55,18 @@ namespace SydeNex.Droid.Fragments
         {
             this.context = (Activity)context;
         }
+
+        // The system recreates a fragment through this constructor; OnCreateView then takes the
+        // host activity as the context.
+        public ScanAttendeeFragment()
+        {
+        }
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             try
             {
                 base.OnCreateView(inflater, container, savedInstanceState);
+                context = Activity;
                 view = inflater.Inflate(Resource.Layout.ScanAttendeeFragment, null);
                 utility = new Utility();
                 // The session id is read from shared preferences and must parse as an int. If the
