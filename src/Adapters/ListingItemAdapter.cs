@@ -54,8 +54,8 @@ namespace SydeNex.Droid.Adapters
                 txtViewDateAndTime = view.FindViewById<TextView>(Resource.Id.txtViewDateAndTime);
                 txtViewCompany = view.FindViewById<TextView>(Resource.Id.txtViewDescription);
               
-                // Throws if the company is null, so every lead needs a company value.
-                txtViewCompany.Text = lstLeads[position].AttendeeCompany.ToString();
+                // A lead without a company value shows an empty company.
+                txtViewCompany.Text = Convert.ToString(lstLeads[position].AttendeeCompany);
                 txtViewName.Text = lstLeads[position].AttendeeFirstName+" "+ lstLeads[position].AttendeeLastName;
 
                 var dtscanOn = lstLeads[position].AttendeeCreatedOn;
