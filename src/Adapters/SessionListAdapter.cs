@@ -76,16 +76,22 @@ namespace SydeNex.Droid.Adapters
                     viewHolder.txtSessionListName.Text = "( " + sessions[position].SessionRoom + " )" + sessions[position].SessionName;
                 }
 
-                // A handler is added on every bind, so recycled rows gather several handlers that
-                // capture earlier positions; a tap can fire more than once.
-                viewHolder.llSession.Click += (o, e) =>
+                // The row keeps the position it shows in its tag. The handler is added on the
+                // row's first bind only and reads the tag, so a recycled row fires once, for the
+                // session it shows now.
+                bool firstBind = viewHolder.llSession.Tag == null;
+                viewHolder.llSession.Tag = position.ToString();
+                if (firstBind)
                 {
-                    // Commit writes synchronously so the home screen reads the new session ID as
-                    // soon as it starts.
-                    ActivationActivity.sharedPreferences.Edit().PutString("APIResponseEntity_SessionID", this.sessions[position].SessionId.ToString()).Commit();
-                    context.StartActivity(typeof(HomeActivity));
-                    context.Finish();
-                };
+                    viewHolder.llSession.Click += (o, e) =>
+                    {
+                        // Commit writes synchronously so the home screen reads the new session ID
+                        // as soon as it starts.
+                        ActivationActivity.sharedPreferences.Edit().PutString("APIResponseEntity_SessionID", this.sessions[int.Parse(viewHolder.llSession.Tag.ToString())].SessionId.ToString()).Commit();
+                        context.StartActivity(typeof(HomeActivity));
+                        context.Finish();
+                    };
+                }
             }
             catch(Exception ex)
             {
