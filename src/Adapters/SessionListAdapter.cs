@@ -55,8 +55,8 @@ namespace SydeNex.Droid.Adapters
                 if (sessions[position].SessionId == this.currentSessionID)
                 {
                     viewHolder.SessionTickImage.Visibility = ViewStates.Visible;
-                    // Text turns white on the selected background. The other branch does not reset
-                    // the text color, so a recycled row can keep white text.
+                    // Text turns white on the selected background. The other branch sets it back
+                    // to black, so a recycled row does not keep white text.
                     viewHolder.llSession.SetBackgroundColor(context.Resources.GetColor(Resource.Color.ColorSelected));
                     viewHolder.txtSessionListName.SetTextColor(Color.White);
                     viewHolder.txtTimeInterval.SetTextColor(Color.White);
@@ -65,6 +65,8 @@ namespace SydeNex.Droid.Adapters
                 {
                     viewHolder.SessionTickImage.Visibility = ViewStates.Gone;
                     viewHolder.llSession.SetBackgroundColor(context.Resources.GetColor(Resource.Color.white));
+                    viewHolder.txtSessionListName.SetTextColor(Color.Black);
+                    viewHolder.txtTimeInterval.SetTextColor(Color.Black);
                 }
 
                 if (string.IsNullOrEmpty(sessions[position].SessionRoom))
