@@ -124,6 +124,16 @@ namespace SydeNex.Droid.Fragments
             return view;
         }
 
+        public override void OnDestroy()
+        {
+            base.OnDestroy();
+            // A flash/focus thread still running ends with the screen.
+            if (scannerThread != null)
+            {
+                scannerThread.Abort();
+            }
+        }
+
         private void FindControlsById()
         {
             try
@@ -309,6 +319,12 @@ namespace SydeNex.Droid.Fragments
                 if (ContextCompat.CheckSelfPermission(context, Manifest.Permission.Camera) == Android.Content.PM.Permission.Granted)
                 {
                     //RESTART THE VARIABLES 
+                    // A flash/focus thread left running, after Back closed a continuous scan, is
+                    // stopped before the new scanner gets its own.
+                    if (scannerThread != null)
+                    {
+                        scannerThread.Abort();
+                    }
                     scanner = null;
                     scanner = new MobileBarcodeScanner();
                     //SET LAYOUT :: 

@@ -103,6 +103,14 @@ namespace SydeNex.Droid.Fragments
             }
             return view;
         }
+
+        public override void OnDestroy()
+        {
+            base.OnDestroy();
+            // A flash/focus thread still running ends with the screen.
+            if (scannerThread != null)
+                scannerThread.Abort();
+        }
         #endregion
         /// <summary>
         /// This method shows the checked-in, pending and exception counts of the session
@@ -236,6 +244,10 @@ namespace SydeNex.Droid.Fragments
 
         public async void SetScanner()
         {
+            // A flash/focus thread left running, after Back closed a continuous scan, is stopped
+            // before the new scanner gets its own.
+            if (scannerThread != null)
+                scannerThread.Abort();
             scanner = null;
             scanner = new ZXing.Mobile.MobileBarcodeScanner();
             scanner.UseCustomOverlay = true;
@@ -275,6 +287,8 @@ namespace SydeNex.Droid.Fragments
             };
 
             zxingCancelButton.Click += delegate (object sender, EventArgs e) {
+                if (scannerThread != null)
+                    scannerThread.Abort();
                 // The last-scanned panel is refreshed before the scanner closes.
                 GetAttendeeCountAndLastAddedAttendeeDetails();
                 scanner.Cancel();

@@ -91,6 +91,14 @@ namespace SydeNex.Droid.Fragments
             return view;
         }
 
+        public override void OnDestroy()
+        {
+            base.OnDestroy();
+            // A flash/focus thread still running ends with the screen.
+            if (scannerThread != null)
+                scannerThread.Abort();
+        }
+
         // Method to Find Controls by their Id //
         void FindControlsById()
         {
@@ -503,7 +511,10 @@ namespace SydeNex.Droid.Fragments
             {
 
                 // A new scanner and overlay are built on every call, and click handlers are
-                // attached to the freshly inflated buttons.
+                // attached to the freshly inflated buttons. A flash/focus thread left running,
+                // after Back closed a continuous scan, is stopped first.
+                if (scannerThread != null)
+                    scannerThread.Abort();
                 scanner = null;
                 scanner = new MobileBarcodeScanner();
 

@@ -152,6 +152,14 @@ namespace SydeNex.Tests
             Host.Scan(QrPicture(Badge(key)));
         }
 
+        /// <summary>The torch and focus thread of the scan fragment on Home.</summary>
+        protected System.Threading.Thread ScannerThread()
+        {
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            object fragment = typeof(HomeActivity).GetField("fragment", flags).GetValue(Host.Activity);
+            return (System.Threading.Thread)fragment.GetType().GetField("scannerThread", flags).GetValue(fragment);
+        }
+
         /// <summary>The text the server prints on the attendee's badge.</summary>
         protected static string Badge(string key)
         {

@@ -52,6 +52,10 @@ namespace SydeNex.Tests
         {
             ActivateLead("LRB200002");
             Host.Tap("ImgBtnScanLead");
+            var left = ScannerThread();
+            Host.Back();
+            Host.Tap("ImgBtnScanLead");
+            Assert.True(left.Join(5000));
             Assert.Equal(AppResource.FlashOFF, Text("zxingFlashButton"));
             Host.Scan(QrPicture(Jane));
             Host.Scan(QrPicture(John));
@@ -61,6 +65,11 @@ namespace SydeNex.Tests
             Host.Tap("zxingCancelButton");
             Assert.Null(Host.View<Android.Views.View>("zxingCancelButton"));
             Assert.Equal(new[] { "A1001", "A1002" }, Leads().Select(l => l.LeadKey));
+            Host.Tap("ImgBtnScanLead");
+            left = ScannerThread();
+            Host.Back();
+            Menu(5);
+            Assert.True(left.Join(5000));
         }
 
         // L1 and L3 with force qualifiers on

@@ -55,6 +55,10 @@ namespace SydeNex.Tests
         public void S1ScanningTwoBadgesInARowAddsThemToTheCurrentSession()
         {
             Host.Tap("imgBtnScanAttendee");
+            var left = ScannerThread();
+            Host.Back();
+            Host.Tap("imgBtnScanAttendee");
+            Assert.True(left.Join(5000));
             Host.Scan(QrPicture(Badge("A1001")));
             Host.Scan(QrPicture(Badge("A1002")));
             Host.Tap("zxingCancelButton");
@@ -69,6 +73,11 @@ namespace SydeNex.Tests
             Assert.All(scans, s => Assert.Equal("301", s.AttendeeSessionId));
             Assert.All(scans, s => Assert.Equal("Opening Keynote", s.AttendeeSessionName));
             Assert.All(scans, s => Assert.Equal(1, s.Flag));
+            Host.Tap("imgBtnScanAttendee");
+            left = ScannerThread();
+            Host.Back();
+            OpenMenu(3);
+            Assert.True(left.Join(5000));
         }
 
         [Fact]
