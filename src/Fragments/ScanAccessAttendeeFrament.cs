@@ -791,10 +791,12 @@ namespace SydeNex.Droid.Fragments
                                 if (String.IsNullOrEmpty(ActivationActivity.sharedPreferences.GetString("EPConfigurationSetting_SoundState", null)) || ActivationActivity.sharedPreferences.GetString("EPConfigurationSetting_SoundState", null) == ConfigEntity.UISwitchValues.ElementAt(0))
                                 {
                                     this.utility.PlayScannedSound(this.context);
-                                    if (this.scanner != null)
-                                    {
-                                        this.scanner.Cancel();
-                                    }
+                                }
+                                // The scanner closes whatever the sound setting, so the admit
+                                // dialog is not hidden behind the camera.
+                                if (this.scanner != null)
+                                {
+                                    this.scanner.Cancel();
                                 }
                                 // The split badge fields are kept here so the admit dialog can
                                 // build the new row from them after the user confirms.
@@ -832,8 +834,10 @@ namespace SydeNex.Droid.Fragments
                                 else
                                 {
                                     // A listed attendee who already has an entry time is treated
-                                    // as a repeat scan, and no row is changed.
-                                    ShowDuplicateDialogPopup();
+                                    // as a repeat scan, and no row is changed. The dialog is built
+                                    // on the UI thread, since this callback can run on the
+                                    // scanner's thread.
+                                    context.RunOnUiThread(() => { ShowDuplicateDialogPopup(); });
                                 }
                                 // Both panels are refreshed on the UI thread after every known
                                 // badge, whether it was admitted or a duplicate.
@@ -863,10 +867,10 @@ namespace SydeNex.Droid.Fragments
                             if (String.IsNullOrEmpty(ActivationActivity.sharedPreferences.GetString("EPConfigurationSetting_SoundState", null)) || ActivationActivity.sharedPreferences.GetString("EPConfigurationSetting_SoundState", null) == ConfigEntity.UISwitchValues.ElementAt(0))
                             {
                                 this.utility.PlayScannedSound(this.context);
-                                if (this.scanner != null)
-                                {
-                                    this.scanner.Cancel();
-                                }
+                            }
+                            if (this.scanner != null)
+                            {
+                                this.scanner.Cancel();
                             }
                             // The raw key is kept so the admit dialog can insert it after the user
                             // confirms.
@@ -900,7 +904,7 @@ namespace SydeNex.Droid.Fragments
                             }
                             else
                             {
-                                ShowDuplicateDialogPopup();
+                                context.RunOnUiThread(() => { ShowDuplicateDialogPopup(); });
                             }
                             context.RunOnUiThread(() => { GetAttendeeCountAndLastAddedAttendeeDetails(); });
                             context.RunOnUiThread(() => { GetScanStats(); });

@@ -316,6 +316,35 @@ namespace SydeNex.Tests
             Assert.Equal("UnAuthorized", Row("A1007").AttendeeEntryType);
         }
 
+        /// <summary>Continuous scanning with the sound off: a repeat is told, an unlisted badge closes the camera for the
+        /// admit dialog, and the torch and focus thread ends with the cancel button, with a new scan and with the screen.</summary>
+        [Fact]
+        public void ContinuousScanTellsRepeatsClosesForGuestsAndStopsItsThread()
+        {
+            Activate(Code);
+            ActivationActivity.sharedPreferences.Edit().PutString("EPConfigurationSetting_ContinueScan", "ON").PutString("EPConfigurationSetting_SoundState", "OFF").Commit();
+            Host.Tap("imgBtnScanAttendee");
+            var thread = ScannerThread();
+            Host.Tap("zxingCancelButton");
+            Assert.True(thread.Join(5000));
+            Host.Tap("imgBtnScanAttendee");
+            thread = ScannerThread();
+            Host.Back();
+            Host.Tap("imgBtnScanAttendee");
+            Assert.True(thread.Join(5000));
+            thread = ScannerThread();
+            Host.Scan(QrPicture(Badge("A1001")));
+            Host.Scan(QrPicture(Badge("A1001")));
+            Assert.Contains(AppResource.DuplicateScanned, Host.Screen());
+            Host.Dialog(AppResource.OkMessage);
+            Host.Scan(QrPicture(Badge("A1007")));
+            Assert.Null(Host.View<Android.Views.View>("zxingCancelButton"));
+            Assert.Contains(AppResource.UnauthorizedAttendeeHeading, Host.Screen());
+            Host.Dialog(AppResource.ClosingCancel);
+            Host.Tap("leyoutSessionRoomTime");
+            Assert.True(thread.Join(5000));
+        }
+
         // ---- helpers ----
 
         void ScanBadge(string key, string text = null)

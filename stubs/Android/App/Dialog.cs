@@ -33,6 +33,11 @@ namespace Android.App
 
         public Dialog(Context context, int themeResId)
         {
+            // As on the phone, a dialog's handler needs the UI thread's looper.
+            if (Looper.MyLooper() == null)
+            {
+                throw new Java.Lang.RuntimeException("Can't create handler inside thread that has not called Looper.prepare()");
+            }
             Context = context;
             Content = new FrameLayout(context);
         }
