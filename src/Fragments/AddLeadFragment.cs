@@ -662,7 +662,7 @@ namespace SydeNex.Droid.Fragments
                 pd.Progress = 0;
                 pd.SetCanceledOnTouchOutside(false);
                 // The dialog cannot be dismissed by the user. If a sync step throws, the catch
-                // logs the error and the spinner stays shown.
+                // logs the error and dismisses the spinner.
                 pd.SetCancelable(false);
                 pd.Show();
                 await lp.LeadRetrievalTask();
@@ -679,6 +679,7 @@ namespace SydeNex.Droid.Fragments
             catch (Exception ex)
             {
                 utility.LogError(DateTime.Now.ToString(), ex.Message.ToString(), this.ToString() + " " + ex.TargetSite.ToString(), ex);
+                pd.Dismiss();
             }
         }
 
