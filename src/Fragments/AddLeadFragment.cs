@@ -903,9 +903,9 @@ namespace SydeNex.Droid.Fragments
                         ExifInterface exif = new ExifInterface(mainFile.AbsolutePath);
                         String orientString = exif.GetAttribute(ExifInterface.TagOrientation);
 
-                        // Any EXIF orientation other than "0", including a missing tag (null),
-                        // turns the image 90 degrees.
-                        if (orientString == "0")
+                        // A missing tag (null), an undefined "0" or the normal "1" keeps the image
+                        // upright; any other EXIF orientation turns it 90 degrees.
+                        if (orientString == null || orientString == "0" || orientString == "1")
                         {
                             bitmap = GetResizedBitmap(MediaStore.Images.Media.GetBitmap(context.ContentResolver, mPhotoUri), 200, 200, false);
                         }
