@@ -952,10 +952,9 @@ namespace SydeNex.Droid.Fragments
         }
 
         /// <summary>
-        /// Note that the height comes before the width in the parameters. The rotation is applied
-        /// first and the scale after it, both in the bitmap's original axes. A 4000x3000 photo
-        /// scaled to 200x200 uses factors of 0.05 and 0.0667, and a rotated result comes out
-        /// 200x200 either way.
+        /// Note that the height comes before the width in the parameters. The scale is applied in
+        /// the bitmap's original axes, before the rotation. A 4000x3000 photo scaled to 200x200
+        /// uses factors of 0.05 and 0.0667, and a rotated result comes out 200x200 either way.
         /// </summary>
         public Bitmap GetResizedBitmap(Bitmap image, int newHeight, int newWidth, bool IsRotated)
         {
@@ -968,7 +967,7 @@ namespace SydeNex.Droid.Fragments
             {
                 matrix.PostRotate(90);
             }
-            matrix.PostScale(scaleWidth, scaleHeight);//it specifies that how should the image be reshaped equivalently how much do you need to reshape i.e.=>0.25 etc.
+            matrix.PreScale(scaleWidth, scaleHeight);//it specifies that how should the image be reshaped equivalently how much do you need to reshape i.e.=>0.25 etc.
             // CreateBitmap returns a new bitmap, and the source image is left for the caller to
             // release.
             return Bitmap.CreateBitmap(image, 0, 0, width, height, matrix, false);

@@ -295,6 +295,9 @@ namespace SydeNex.Tests
                 Assert.Equal((400, 300), (png.Width, png.Height));
                 Assert.Equal((Color.Red.ToArgb(), Color.Blue.ToArgb()), (Near(png.GetPixel(20, 20)), Near(png.GetPixel(380, 20))));
             }
+            byte[] stored = File.ReadAllBytes(file);
+            var turned = new SydeNex.Droid.Fragments.AddLeadFragment().GetResizedBitmap(Android.Graphics.BitmapFactory.DecodeByteArray(stored, 0, stored.Length), 200, 200, true);
+            Assert.Equal((200, 200), (turned.Width, turned.Height));
             Assert.IsType<HomeActivity>(Host.Activity);
         }
 

@@ -40,6 +40,13 @@ namespace Android.Graphics
             return true;
         }
 
+        // Scales about 0,0 before the current transform: this = this * [sx 0; 0 sy].
+        public bool PreScale(float sx, float sy)
+        {
+            a *= sx; b *= sx; c *= sy; d *= sy;
+            return true;
+        }
+
         // this = [pa pc; pb pd] * this
         private void Post(double pa, double pb, double pc, double pd)
         {
