@@ -397,9 +397,9 @@ namespace SydeNex.Droid.Fragments
                 if (sessionID != 0)
                 {
                     AccessControl currentAccessAttendeelist = db.Table<AccessControl>().Where(x => x.SessionId == sessionID).FirstOrDefault();
-                    txtView.Text = currentAccessAttendeelist.ShowName;
                     if (currentAccessAttendeelist != null)
                     {
+                        txtView.Text = currentAccessAttendeelist.ShowName;
                         string sID = sessionID.ToString();
                         // Any row with an entry time counts toward this total; "00", empty and
                         // null mean the attendee has not entered.
@@ -470,12 +470,12 @@ namespace SydeNex.Droid.Fragments
                 {
                     sessionID.ToString();
                     var currentAccessAttendeelist = db.Table<AccessControl>().Where(z => z.SessionId == sessionID).FirstOrDefault();
-                    strSessionRoomName = currentAccessAttendeelist.SessionRoom;
-                    strSessionShowName = currentAccessAttendeelist.ShowName;
-                    currentSessionName = currentAccessAttendeelist.SessionName;
-                    activationCode = currentAccessAttendeelist.ActivationCode;
                     if (currentAccessAttendeelist != null)
                     {
+                        strSessionRoomName = currentAccessAttendeelist.SessionRoom;
+                        strSessionShowName = currentAccessAttendeelist.ShowName;
+                        currentSessionName = currentAccessAttendeelist.SessionName;
+                        activationCode = currentAccessAttendeelist.ActivationCode;
                         txtViewSessionRoom.Text = currentAccessAttendeelist.SessionRoom + ",";
                         // Session times always use a 12-hour "hh:mm tt" pattern, for example
                         // "09:00 AM-10:30 AM".

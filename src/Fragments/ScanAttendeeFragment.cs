@@ -714,10 +714,9 @@ namespace SydeNex.Droid.Fragments
                     string currentSessionID = sessionID.ToString();
                     var details = db.Table<SessionTracking>().Where(x => x.SessionId == sessionID).FirstOrDefault();
 
-                    txtView.Text = details.ShowName;
-
                     if (details != null)
                     {
+                        txtView.Text = details.ShowName;
                         // Attendees are counted by matching the stored session id as a string,
                         // since AttendeeSessionId is saved as text.
                         totalAttendeeCount = db.Table<AttendeeScanMaster>().Where(z => z.AttendeeSessionId == currentSessionID).Count();
