@@ -301,7 +301,7 @@ namespace SydeNex.Tests
             AssertCounts(Host, 0, 4, 0);
             Assert.Equal(AppResource.NoAttendee, Host.View<TextView>("txtvwNoAttendee").Text);
             OpenAttendeeList();
-            Assert.All(ListIcons(), icon => Assert.Equal("scan_pending", icon));
+            Assert.Equal(Enumerable.Repeat("scan_pending", 4), ListIcons());
         }
 
         /// <summary>A guest can be admitted before any authorized list has been downloaded.</summary>

@@ -68,7 +68,7 @@ namespace SydeNex.Tests
             Host.Tap("ImgBtnScanLead");
             left = ScannerThread();
             Host.Back();
-            Menu(5);
+            Host.Tap("btnLeadCount");
             Assert.True(left.Join(5000));
         }
 

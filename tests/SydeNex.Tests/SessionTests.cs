@@ -76,7 +76,7 @@ namespace SydeNex.Tests
             Host.Tap("imgBtnScanAttendee");
             left = ScannerThread();
             Host.Back();
-            OpenMenu(3);
+            Host.Tap("txtViewNoAttendeeScan");
             Assert.True(left.Join(5000));
         }
 
