@@ -55,8 +55,8 @@ namespace SydeNex.Droid.Adapters
                 if (sessions[position].SessionId == this.currentSessionID)
                 {
                     viewHolder.SessionTickImage.Visibility = ViewStates.Visible;
-                    // Text turns white on the selected background. The other branch does not reset
-                    // the text color, so a recycled row can keep white text.
+                    // Text turns white on the selected background. The other branch sets it back
+                    // to black, so a recycled row does not keep white text.
                     viewHolder.llSession.SetBackgroundColor(context.Resources.GetColor(Resource.Color.ColorSelected));
                     viewHolder.txtSessionListName.SetTextColor(Color.White);
                     viewHolder.txtTimeInterval.SetTextColor(Color.White);
@@ -65,6 +65,8 @@ namespace SydeNex.Droid.Adapters
                 {
                     viewHolder.SessionTickImage.Visibility = ViewStates.Gone;
                     viewHolder.llSession.SetBackgroundColor(context.Resources.GetColor(Resource.Color.white));
+                    viewHolder.txtSessionListName.SetTextColor(Color.Black);
+                    viewHolder.txtTimeInterval.SetTextColor(Color.Black);
                 }
 
                 if (string.IsNullOrEmpty(sessions[position].SessionRoom))
@@ -76,16 +78,22 @@ namespace SydeNex.Droid.Adapters
                     viewHolder.txtSessionListName.Text = "( " + sessions[position].SessionRoom + " )" + sessions[position].SessionName;
                 }
 
-                // A handler is added on every bind, so recycled rows gather several handlers that
-                // capture earlier positions; a tap can fire more than once.
-                viewHolder.llSession.Click += (o, e) =>
+                // The row keeps the position it shows in its tag. The handler is added on the
+                // row's first bind only and reads the tag, so a recycled row fires once, for the
+                // session it shows now.
+                bool firstBind = viewHolder.llSession.Tag == null;
+                viewHolder.llSession.Tag = position.ToString();
+                if (firstBind)
                 {
-                    // Commit writes synchronously so the home screen reads the new session ID as
-                    // soon as it starts.
-                    ActivationActivity.sharedPreferences.Edit().PutString("APIResponseEntity_SessionID", this.sessions[position].SessionId.ToString()).Commit();
-                    context.StartActivity(typeof(HomeActivity));
-                    context.Finish();
-                };
+                    viewHolder.llSession.Click += (o, e) =>
+                    {
+                        // Commit writes synchronously so the home screen reads the new session ID
+                        // as soon as it starts.
+                        ActivationActivity.sharedPreferences.Edit().PutString("APIResponseEntity_SessionID", this.sessions[int.Parse(viewHolder.llSession.Tag.ToString())].SessionId.ToString()).Commit();
+                        context.StartActivity(typeof(HomeActivity));
+                        context.Finish();
+                    };
+                }
             }
             catch(Exception ex)
             {

@@ -73,12 +73,19 @@ namespace SydeNex.Droid.Fragments
             this.context = (Activity)context;
         }
 
+        // The system recreates a fragment through this constructor; OnCreateView then takes the
+        // host activity as the context.
+        public AddLeadFragment()
+        {
+        }
+
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container,
                                     Bundle savedInstanceState)
         {
             try
             {
                 base.OnCreateView(inflater, container, savedInstanceState);
+                context = Activity;
                 view = inflater.Inflate(Resource.Layout.AddLeadLayout, null);
                 utility = new Utility();
                 lp = new LeadRetrievalAPITask();
@@ -115,6 +122,16 @@ namespace SydeNex.Droid.Fragments
             }
 
             return view;
+        }
+
+        public override void OnDestroy()
+        {
+            base.OnDestroy();
+            // A flash/focus thread still running ends with the screen.
+            if (scannerThread != null)
+            {
+                scannerThread.Abort();
+            }
         }
 
         private void FindControlsById()
@@ -302,6 +319,12 @@ namespace SydeNex.Droid.Fragments
                 if (ContextCompat.CheckSelfPermission(context, Manifest.Permission.Camera) == Android.Content.PM.Permission.Granted)
                 {
                     //RESTART THE VARIABLES 
+                    // A flash/focus thread left running, after Back closed a continuous scan, is
+                    // stopped before the new scanner gets its own.
+                    if (scannerThread != null)
+                    {
+                        scannerThread.Abort();
+                    }
                     scanner = null;
                     scanner = new MobileBarcodeScanner();
                     //SET LAYOUT :: 
@@ -365,13 +388,15 @@ namespace SydeNex.Droid.Fragments
                         scannerThread = new Thread(ScannerFlashandFocus);
                         scannerThread.Start();
                         // Single-scan mode awaits one result. It then inserts the lead, refreshes
-                        // the view and may jump to the qualifier screen, in that posted order.
+                        // the view and may jump to the qualifier screen, in that posted order. Only
+                        // a stored lead, which gets a new leadID, goes to the qualifier screen.
                         result = await scanner.Scan();
                         if (result != null)
                         {
+                            int lastLeadID = leadID;
                             context.RunOnUiThread(() => { InsertScannedLeadInDataBase(result); });
                             context.RunOnUiThread(() => { GetLastAddedLeadDetails(); });
-                            context.RunOnUiThread(() => { CheckForceQualifier(); });
+                            context.RunOnUiThread(() => { if (leadID != lastLeadID) CheckForceQualifier(); });
                         }
                         // Both the scanner and the flash/focus thread are stopped after a single
                         // scan, whether or not a code was read.
@@ -637,7 +662,7 @@ namespace SydeNex.Droid.Fragments
                 pd.Progress = 0;
                 pd.SetCanceledOnTouchOutside(false);
                 // The dialog cannot be dismissed by the user. If a sync step throws, the catch
-                // logs the error and the spinner stays shown.
+                // logs the error and dismisses the spinner.
                 pd.SetCancelable(false);
                 pd.Show();
                 await lp.LeadRetrievalTask();
@@ -654,6 +679,7 @@ namespace SydeNex.Droid.Fragments
             catch (Exception ex)
             {
                 utility.LogError(DateTime.Now.ToString(), ex.Message.ToString(), this.ToString() + " " + ex.TargetSite.ToString(), ex);
+                pd.Dismiss();
             }
         }
 
@@ -877,9 +903,9 @@ namespace SydeNex.Droid.Fragments
                         ExifInterface exif = new ExifInterface(mainFile.AbsolutePath);
                         String orientString = exif.GetAttribute(ExifInterface.TagOrientation);
 
-                        // Any EXIF orientation other than "0", including a missing tag (null),
-                        // turns the image 90 degrees.
-                        if (orientString == "0")
+                        // A missing tag (null), an undefined "0" or the normal "1" keeps the image
+                        // upright; any other EXIF orientation turns it 90 degrees.
+                        if (orientString == null || orientString == "0" || orientString == "1")
                         {
                             bitmap = GetResizedBitmap(MediaStore.Images.Media.GetBitmap(context.ContentResolver, mPhotoUri), 200, 200, false);
                         }
@@ -926,10 +952,9 @@ namespace SydeNex.Droid.Fragments
         }
 
         /// <summary>
-        /// Note that the height comes before the width in the parameters. The rotation is applied
-        /// first and the scale after it, both in the bitmap's original axes. A 4000x3000 photo
-        /// scaled to 200x200 uses factors of 0.05 and 0.0667, and a rotated result comes out
-        /// 200x200 either way.
+        /// Note that the height comes before the width in the parameters. The scale is applied in
+        /// the bitmap's original axes, before the rotation. A 4000x3000 photo scaled to 200x200
+        /// uses factors of 0.05 and 0.0667, and a rotated result comes out 200x200 either way.
         /// </summary>
         public Bitmap GetResizedBitmap(Bitmap image, int newHeight, int newWidth, bool IsRotated)
         {
@@ -942,7 +967,7 @@ namespace SydeNex.Droid.Fragments
             {
                 matrix.PostRotate(90);
             }
-            matrix.PostScale(scaleWidth, scaleHeight);//it specifies that how should the image be reshaped equivalently how much do you need to reshape i.e.=>0.25 etc.
+            matrix.PreScale(scaleWidth, scaleHeight);//it specifies that how should the image be reshaped equivalently how much do you need to reshape i.e.=>0.25 etc.
             // CreateBitmap returns a new bitmap, and the source image is left for the caller to
             // release.
             return Bitmap.CreateBitmap(image, 0, 0, width, height, matrix, false);

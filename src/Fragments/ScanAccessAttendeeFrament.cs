@@ -59,6 +59,12 @@ namespace SydeNex.Droid.Fragments
         {
             this.context = (Activity)context;
         }
+
+        // The system recreates a fragment through this constructor; OnCreateView then takes the
+        // host activity as the context.
+        public ScanAccessAttendeeFrament()
+        {
+        }
         #endregion
         #region Fragment Overriden Methods
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
@@ -66,6 +72,7 @@ namespace SydeNex.Droid.Fragments
             try
             {
                 base.OnCreateView(inflater, container, savedInstanceState);
+                context = Activity;
                 view = inflater.Inflate(Resource.Layout.ScanAccessAttendee, null);
                 utility = new Utility();
                 // The session id is stored as text. If it is missing or not numeric, the parse
@@ -96,6 +103,14 @@ namespace SydeNex.Droid.Fragments
             }
             return view;
         }
+
+        public override void OnDestroy()
+        {
+            base.OnDestroy();
+            // A flash/focus thread still running ends with the screen.
+            if (scannerThread != null)
+                scannerThread.Abort();
+        }
         #endregion
         /// <summary>
         /// This method shows the checked-in, pending and exception counts of the session
@@ -106,12 +121,12 @@ namespace SydeNex.Droid.Fragments
             {
                 
                 lstAccessAttendeeScanMaster = db.Table<AccessAttendeeScanMaster>().Where(z => z.AttendeeSessionId == strSessionID).ToList();
-                // A row counts as checked in once it has an entry time; both "00" and null mean
+                // A row counts as checked in once it has an entry time; "00", empty and null mean
                 // the attendee is on the list but has not entered. So checked plus pending always
                 // equals all rows for this session. For example, 40 rows with 12 times gives 12
                 // checked in and 28 pending.
-                txtCheckedValue.Text = string.Format(AppResource.TextCheckedInCount,lstAccessAttendeeScanMaster.Where(y => y.AttendeeCreatedOn != "00" && y.AttendeeCreatedOn != null).ToList().Count.ToString());
-                txtPendingValue.Text = string.Format(AppResource.TextPendingCount, lstAccessAttendeeScanMaster.Where(y => y.AttendeeCreatedOn == "00" || y.AttendeeCreatedOn == null).ToList().Count.ToString());
+                txtCheckedValue.Text = string.Format(AppResource.TextCheckedInCount,lstAccessAttendeeScanMaster.Where(y => y.AttendeeCreatedOn != "00" && !string.IsNullOrEmpty(y.AttendeeCreatedOn)).ToList().Count.ToString());
+                txtPendingValue.Text = string.Format(AppResource.TextPendingCount, lstAccessAttendeeScanMaster.Where(y => y.AttendeeCreatedOn == "00" || string.IsNullOrEmpty(y.AttendeeCreatedOn)).ToList().Count.ToString());
                 // Exceptions are counted by entry type, not by time, so an admitted unknown guest
                 // counts both as checked in and as an exception.
                 txtExceptionValue.Text = string.Format(AppResource.TextExceptionCount, lstAccessAttendeeScanMaster.Where(y => y.AttendeeEntryType == AppResource.AttendeeUnAuthorized || y.AttendeeEntryType == AppResource.DuplicateEntry).ToList().Count.ToString());
@@ -229,6 +244,10 @@ namespace SydeNex.Droid.Fragments
 
         public async void SetScanner()
         {
+            // A flash/focus thread left running, after Back closed a continuous scan, is stopped
+            // before the new scanner gets its own.
+            if (scannerThread != null)
+                scannerThread.Abort();
             scanner = null;
             scanner = new ZXing.Mobile.MobileBarcodeScanner();
             scanner.UseCustomOverlay = true;
@@ -268,6 +287,8 @@ namespace SydeNex.Droid.Fragments
             };
 
             zxingCancelButton.Click += delegate (object sender, EventArgs e) {
+                if (scannerThread != null)
+                    scannerThread.Abort();
                 // The last-scanned panel is refreshed before the scanner closes.
                 GetAttendeeCountAndLastAddedAttendeeDetails();
                 scanner.Cancel();
@@ -376,12 +397,13 @@ namespace SydeNex.Droid.Fragments
                 if (sessionID != 0)
                 {
                     AccessControl currentAccessAttendeelist = db.Table<AccessControl>().Where(x => x.SessionId == sessionID).FirstOrDefault();
-                    txtView.Text = currentAccessAttendeelist.ShowName;
                     if (currentAccessAttendeelist != null)
                     {
+                        txtView.Text = currentAccessAttendeelist.ShowName;
                         string sID = sessionID.ToString();
-                        // Any row with a non-null time counts toward this total.
-                        this.totalAttendeeCount = this.db.Table<AccessAttendeeScanMaster>().Where(z => z.AttendeeSessionId == (sID) && z.AttendeeCreatedOn != null).Count();
+                        // Any row with an entry time counts toward this total; "00", empty and
+                        // null mean the attendee has not entered.
+                        this.totalAttendeeCount = this.db.Table<AccessAttendeeScanMaster>().Where(z => z.AttendeeSessionId == (sID) && z.AttendeeCreatedOn != null && z.AttendeeCreatedOn != "00" && z.AttendeeCreatedOn != "").Count();
                         // With no scans, the link to the scanned list is disabled and the details
                         // panel and note button are hidden.
                         if (totalAttendeeCount == 0)
@@ -411,7 +433,7 @@ namespace SydeNex.Droid.Fragments
                             // pattern (yyyy-MM-ddTHH:mm:ss), which sorts in time order as text.
                             // The newest scan comes first only while every stored time uses that
                             // shape.
-                            var rightfind = db.Table<AccessAttendeeScanMaster>().Where(z => z.AttendeeSessionId == (sID) && z.AttendeeCreatedOn != null).OrderByDescending(x => x.AttendeeCreatedOn).First();
+                            var rightfind = db.Table<AccessAttendeeScanMaster>().Where(z => z.AttendeeSessionId == (sID) && z.AttendeeCreatedOn != null && z.AttendeeCreatedOn != "00" && z.AttendeeCreatedOn != "").OrderByDescending(x => x.AttendeeCreatedOn).First();
 
                             // The note button opens the note for this most recent attendee.
                             attendeeID = rightfind.AttendeeId;
@@ -448,12 +470,12 @@ namespace SydeNex.Droid.Fragments
                 {
                     sessionID.ToString();
                     var currentAccessAttendeelist = db.Table<AccessControl>().Where(z => z.SessionId == sessionID).FirstOrDefault();
-                    strSessionRoomName = currentAccessAttendeelist.SessionRoom;
-                    strSessionShowName = currentAccessAttendeelist.ShowName;
-                    currentSessionName = currentAccessAttendeelist.SessionName;
-                    activationCode = currentAccessAttendeelist.ActivationCode;
                     if (currentAccessAttendeelist != null)
                     {
+                        strSessionRoomName = currentAccessAttendeelist.SessionRoom;
+                        strSessionShowName = currentAccessAttendeelist.ShowName;
+                        currentSessionName = currentAccessAttendeelist.SessionName;
+                        activationCode = currentAccessAttendeelist.ActivationCode;
                         txtViewSessionRoom.Text = currentAccessAttendeelist.SessionRoom + ",";
                         // Session times always use a 12-hour "hh:mm tt" pattern, for example
                         // "09:00 AM-10:30 AM".
@@ -594,7 +616,8 @@ namespace SydeNex.Droid.Fragments
             alert.SetNegativeButton(AppResource.ClosingCofirm, (senderAlert, args) =>
             {
                 //Insert Into Database
-                if (db.Table<AccessAttendeeScanMaster>().Count() > 0)
+                // An empty table (no list downloaded yet) still takes the guest.
+                if (db.Table<AccessAttendeeScanMaster>().Count() >= 0)
                 {
                     // The default must match the one in DisplayResult, otherwise the stored key
                     // comes from the wrong field.
@@ -768,10 +791,12 @@ namespace SydeNex.Droid.Fragments
                                 if (String.IsNullOrEmpty(ActivationActivity.sharedPreferences.GetString("EPConfigurationSetting_SoundState", null)) || ActivationActivity.sharedPreferences.GetString("EPConfigurationSetting_SoundState", null) == ConfigEntity.UISwitchValues.ElementAt(0))
                                 {
                                     this.utility.PlayScannedSound(this.context);
-                                    if (this.scanner != null)
-                                    {
-                                        this.scanner.Cancel();
-                                    }
+                                }
+                                // The scanner closes whatever the sound setting, so the admit
+                                // dialog is not hidden behind the camera.
+                                if (this.scanner != null)
+                                {
+                                    this.scanner.Cancel();
                                 }
                                 // The split badge fields are kept here so the admit dialog can
                                 // build the new row from them after the user confirms.
@@ -809,8 +834,10 @@ namespace SydeNex.Droid.Fragments
                                 else
                                 {
                                     // A listed attendee who already has an entry time is treated
-                                    // as a repeat scan, and no row is changed.
-                                    ShowDuplicateDialogPopup();
+                                    // as a repeat scan, and no row is changed. The dialog is built
+                                    // on the UI thread, since this callback can run on the
+                                    // scanner's thread.
+                                    context.RunOnUiThread(() => { ShowDuplicateDialogPopup(); });
                                 }
                                 // Both panels are refreshed on the UI thread after every known
                                 // badge, whether it was admitted or a duplicate.
@@ -840,10 +867,10 @@ namespace SydeNex.Droid.Fragments
                             if (String.IsNullOrEmpty(ActivationActivity.sharedPreferences.GetString("EPConfigurationSetting_SoundState", null)) || ActivationActivity.sharedPreferences.GetString("EPConfigurationSetting_SoundState", null) == ConfigEntity.UISwitchValues.ElementAt(0))
                             {
                                 this.utility.PlayScannedSound(this.context);
-                                if (this.scanner != null)
-                                {
-                                    this.scanner.Cancel();
-                                }
+                            }
+                            if (this.scanner != null)
+                            {
+                                this.scanner.Cancel();
                             }
                             // The raw key is kept so the admit dialog can insert it after the user
                             // confirms.
@@ -877,7 +904,7 @@ namespace SydeNex.Droid.Fragments
                             }
                             else
                             {
-                                ShowDuplicateDialogPopup();
+                                context.RunOnUiThread(() => { ShowDuplicateDialogPopup(); });
                             }
                             context.RunOnUiThread(() => { GetAttendeeCountAndLastAddedAttendeeDetails(); });
                             context.RunOnUiThread(() => { GetScanStats(); });

@@ -55,11 +55,18 @@ namespace SydeNex.Droid.Fragments
         {
             this.context = (Activity)context;
         }
+
+        // The system recreates a fragment through this constructor; OnCreateView then takes the
+        // host activity as the context.
+        public ScanAttendeeFragment()
+        {
+        }
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             try
             {
                 base.OnCreateView(inflater, container, savedInstanceState);
+                context = Activity;
                 view = inflater.Inflate(Resource.Layout.ScanAttendeeFragment, null);
                 utility = new Utility();
                 // The session id is read from shared preferences and must parse as an int. If the
@@ -82,6 +89,14 @@ namespace SydeNex.Droid.Fragments
                 utility.LogError(DateTime.Now.ToString(), ex.Message, this.ToString() + " " + ex.TargetSite, ex);
             }
             return view;
+        }
+
+        public override void OnDestroy()
+        {
+            base.OnDestroy();
+            // A flash/focus thread still running ends with the screen.
+            if (scannerThread != null)
+                scannerThread.Abort();
         }
 
         // Method to Find Controls by their Id //
@@ -496,7 +511,10 @@ namespace SydeNex.Droid.Fragments
             {
 
                 // A new scanner and overlay are built on every call, and click handlers are
-                // attached to the freshly inflated buttons.
+                // attached to the freshly inflated buttons. A flash/focus thread left running,
+                // after Back closed a continuous scan, is stopped first.
+                if (scannerThread != null)
+                    scannerThread.Abort();
                 scanner = null;
                 scanner = new MobileBarcodeScanner();
 
@@ -696,10 +714,9 @@ namespace SydeNex.Droid.Fragments
                     string currentSessionID = sessionID.ToString();
                     var details = db.Table<SessionTracking>().Where(x => x.SessionId == sessionID).FirstOrDefault();
 
-                    txtView.Text = details.ShowName;
-
                     if (details != null)
                     {
+                        txtView.Text = details.ShowName;
                         // Attendees are counted by matching the stored session id as a string,
                         // since AttendeeSessionId is saved as text.
                         totalAttendeeCount = db.Table<AttendeeScanMaster>().Where(z => z.AttendeeSessionId == currentSessionID).Count();

@@ -313,6 +313,65 @@ namespace SydeNex.Tests
             Assert.DoesNotContain(AppResource.RefreshAttendeeListOverlayMessage, Host.Screen());
         }
 
+        /// <summary>"00" and an empty entry time are pending on Home and in the attendee list, as null is.</summary>
+        [Fact]
+        public void PlaceholderEntryTimesArePending()
+        {
+            Activate(Code);
+            using (var db = Db())
+            {
+                db.Execute("update AccessAttendeeScanMaster set AttendeeCreatedOn = ? where AttendeeKey = ?", "00", "A1001");
+                db.Execute("update AccessAttendeeScanMaster set AttendeeCreatedOn = ? where AttendeeKey = ?", "", "A1002");
+            }
+            Host.Tap("leyoutSessionRoomTime");
+            Host.Tap("imgHomeButton");
+            AssertCounts(Host, 0, 4, 0);
+            Assert.Equal(AppResource.NoAttendee, Host.View<TextView>("txtvwNoAttendee").Text);
+            OpenAttendeeList();
+            Assert.Equal(Enumerable.Repeat("scan_pending", 4), ListIcons());
+        }
+
+        /// <summary>A guest can be admitted before any authorized list has been downloaded.</summary>
+        [Fact]
+        public void AGuestIsAdmittedBeforeAnyListIsDownloaded()
+        {
+            Activate(Code);
+            using (var db = Db())
+                db.Execute("delete from AccessAttendeeScanMaster");
+            ScanBadge("A1007");
+            Host.Dialog(AppResource.ClosingCofirm);
+            Assert.Equal("UnAuthorized", Row("A1007").AttendeeEntryType);
+        }
+
+        /// <summary>Continuous scanning with the sound off: a repeat is told, an unlisted badge closes the camera for the
+        /// admit dialog, and the torch and focus thread ends with the cancel button, with a new scan and with the screen.</summary>
+        [Fact]
+        public void ContinuousScanTellsRepeatsClosesForGuestsAndStopsItsThread()
+        {
+            Activate(Code);
+            ActivationActivity.sharedPreferences.Edit().PutString("EPConfigurationSetting_ContinueScan", "ON").PutString("EPConfigurationSetting_SoundState", "OFF").Commit();
+            Host.Tap("imgBtnScanAttendee");
+            var thread = ScannerThread();
+            Host.Tap("zxingCancelButton");
+            Assert.True(thread.Join(5000));
+            Host.Tap("imgBtnScanAttendee");
+            thread = ScannerThread();
+            Host.Back();
+            Host.Tap("imgBtnScanAttendee");
+            Assert.True(thread.Join(5000));
+            thread = ScannerThread();
+            Host.Scan(QrPicture(Badge("A1001")));
+            Host.Scan(QrPicture(Badge("A1001")));
+            Assert.Contains(AppResource.DuplicateScanned, Host.Screen());
+            Host.Dialog(AppResource.OkMessage);
+            Host.Scan(QrPicture(Badge("A1007")));
+            Assert.Null(Host.View<Android.Views.View>("zxingCancelButton"));
+            Assert.Contains(AppResource.UnauthorizedAttendeeHeading, Host.Screen());
+            Host.Dialog(AppResource.ClosingCancel);
+            Host.Tap("leyoutSessionRoomTime");
+            Assert.True(thread.Join(5000));
+        }
+
         // ---- helpers ----
 
         void ScanBadge(string key, string text = null)

@@ -52,6 +52,10 @@ namespace SydeNex.Tests
         {
             ActivateLead("LRB200002");
             Host.Tap("ImgBtnScanLead");
+            var left = ScannerThread();
+            Host.Back();
+            Host.Tap("ImgBtnScanLead");
+            Assert.True(left.Join(5000));
             Assert.Equal(AppResource.FlashOFF, Text("zxingFlashButton"));
             Host.Scan(QrPicture(Jane));
             Host.Scan(QrPicture(John));
@@ -61,6 +65,11 @@ namespace SydeNex.Tests
             Host.Tap("zxingCancelButton");
             Assert.Null(Host.View<Android.Views.View>("zxingCancelButton"));
             Assert.Equal(new[] { "A1001", "A1002" }, Leads().Select(l => l.LeadKey));
+            Host.Tap("ImgBtnScanLead");
+            left = ScannerThread();
+            Host.Back();
+            Host.Tap("btnLeadCount");
+            Assert.True(left.Join(5000));
         }
 
         // L1 and L3 with force qualifiers on
@@ -80,6 +89,11 @@ namespace SydeNex.Tests
             Host.Tap("btnDone");
             Assert.IsType<QualifierActivity>(Host.Activity);
             Assert.Equal("Ann ", Text("txtViewQualifierName"));
+            Host.Tap("btnCancel");
+            Host.Tap("ImgBtnScanLead");
+            Host.Scan(QrPicture("Ann|Lee"));
+            Assert.IsType<HomeActivity>(Host.Activity);
+            Assert.Contains(AppResource.QRCodeValidation, Host.Screen());
         }
 
         // L1, L2, L3 after the show's closing date
@@ -301,6 +315,9 @@ namespace SydeNex.Tests
                 Assert.Equal((400, 300), (png.Width, png.Height));
                 Assert.Equal((Color.Red.ToArgb(), Color.Blue.ToArgb()), (Near(png.GetPixel(20, 20)), Near(png.GetPixel(380, 20))));
             }
+            byte[] stored = File.ReadAllBytes(file);
+            var turned = new SydeNex.Droid.Fragments.AddLeadFragment().GetResizedBitmap(Android.Graphics.BitmapFactory.DecodeByteArray(stored, 0, stored.Length), 200, 200, true);
+            Assert.Equal((200, 200), (turned.Width, turned.Height));
             Assert.IsType<HomeActivity>(Host.Activity);
         }
 

@@ -63,6 +63,10 @@ namespace SydeNex.Tests
         public void S1ScanningTwoBadgesInARowAddsThemToTheCurrentSession()
         {
             Host.Tap("imgBtnScanAttendee");
+            var left = ScannerThread();
+            Host.Back();
+            Host.Tap("imgBtnScanAttendee");
+            Assert.True(left.Join(5000));
             Host.Scan(QrPicture(Badge("A1001")));
             Host.Scan(QrPicture(Badge("A1002")));
             Host.Tap("zxingCancelButton");
@@ -77,6 +81,11 @@ namespace SydeNex.Tests
             Assert.All(scans, s => Assert.Equal("301", s.AttendeeSessionId));
             Assert.All(scans, s => Assert.Equal("Opening Keynote", s.AttendeeSessionName));
             Assert.All(scans, s => Assert.Equal(1, s.Flag));
+            Host.Tap("imgBtnScanAttendee");
+            left = ScannerThread();
+            Host.Back();
+            Host.Tap("txtViewNoAttendeeScan");
+            Assert.True(left.Join(5000));
         }
 
         [Fact]
