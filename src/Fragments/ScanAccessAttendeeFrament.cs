@@ -616,8 +616,8 @@ namespace SydeNex.Droid.Fragments
             alert.SetNegativeButton(AppResource.ClosingCofirm, (senderAlert, args) =>
             {
                 //Insert Into Database
-                // An empty table (no list downloaded yet) still takes the guest.
-                if (db.Table<AccessAttendeeScanMaster>().Count() >= 0)
+                // An empty table (no list downloaded yet) still takes the guest, so no row count
+                // guards the insert.
                 {
                     // The default must match the one in DisplayResult, otherwise the stored key
                     // comes from the wrong field.
