@@ -425,12 +425,14 @@ namespace SydeNex.Droid.Activities
                     utility.PlaySuccessSound(this);
                     Show_popOverlay();
                 }
-                // The progress dialog is dismissed whether or not the reset succeeded.
+                // The progress dialog is dismissed whether or not the reset succeeded, and also
+                // when a step throws (below).
                 progressDialogConfiguration.Dismiss();
             }
             catch (Exception ex)
             {
                 utility.LogError(DateTime.Now.ToString(), ex.Message.ToString(), this + " " + ex.TargetSite.ToString(), ex);
+                progressDialogConfiguration?.Dismiss();
             }
         }
 
@@ -766,6 +768,7 @@ namespace SydeNex.Droid.Activities
             catch (Exception ex)
             {
                 utility.LogError(DateTime.Now.ToString(), ex.Message.ToString(), this + " " + ex.TargetSite.ToString(), ex);
+                progressDialogConfiguration.Dismiss();
             }
         }
 
