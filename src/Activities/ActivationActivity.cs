@@ -283,12 +283,11 @@ namespace SydeNex.Droid.Activities
 
                             ZXing.Result result = null;
                             // A background thread asks the camera to autofocus every 3000 ms until
-                            // Scan returns a non-null result. The autofocus call is skipped once
-                            // Cancel has been pressed, and focus failures are ignored so the loop
-                            // keeps running.
+                            // Scan returns, with or without a result, or Cancel is pressed. Focus
+                            // failures are ignored so the loop keeps running.
                             new System.Threading.Thread(new System.Threading.ThreadStart(() =>
                             {
-                                while (result == null)
+                                while (result == null && !CancelScanner)
                                 {
                                     if (!CancelScanner)
                                     {
@@ -308,6 +307,7 @@ namespace SydeNex.Droid.Activities
 
                             //Scan Barcode
                             result = await scanner.Scan();
+                            CancelScanner = true;
 
                             if (result != null)
                             {

@@ -24,6 +24,7 @@ namespace ZXing.Mobile
         private readonly object gate = new object();
         private Camera camera;     // the open scanner, or null
         private bool torchOn;
+        private int autoFocusCalls;
 
         public MobileBarcodeScanner()
         {
@@ -69,6 +70,13 @@ namespace ZXing.Mobile
         // Called from the app's helper threads in a loop, also after the scan has ended.
         public void AutoFocus()
         {
+            Interlocked.Increment(ref autoFocusCalls);
+        }
+
+        // How often AutoFocus was called, so a test can see whether such a loop has ended.
+        public int AutoFocusCalls
+        {
+            get { return Volatile.Read(ref autoFocusCalls); }
         }
 
         // Opens the camera; the task gives the first picture's result (empty Text when it shows no code), or null on Cancel.

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Android.Widget;
 using SydeNex.Droid;
 using SydeNex.Droid.Activities;
@@ -96,6 +97,17 @@ namespace SydeNex.Tests
             var afterCancel = output.Substring(output.IndexOf("> tap zxingCancelAcitvationButton"));
             Assert.Contains("txtEditActivationCode", afterCancel);
             Assert.DoesNotContain("scanner open", afterCancel);
+        }
+
+        [Fact]
+        public void LeavingTheScanWithoutACodeEndsItsFocusLoop()
+        {
+            Host.Tap("imgbtnScan");
+            Host.Back();
+            var scanner = (ZXing.Mobile.MobileBarcodeScanner)typeof(ActivationActivity).GetField("scanner", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Host.Activity);
+            var calls = scanner.AutoFocusCalls;
+            Host.Wait(4);
+            Assert.Equal(calls, scanner.AutoFocusCalls);
         }
 
         [Fact]
