@@ -316,11 +316,10 @@ namespace SydeNex.Droid.Activities
             try
             {
             
-                // The presence check counts every profile row regardless of show, while the load
-                // below filters by show name. First() then throws when rows exist only for other
-                // shows; the exception is logged and the form stays empty, yet insertFlag has
-                // already been set to false.
-                var ProfileExist = db.Table<ProfileMaster>().Select(p => p).Count(); 
+                // The presence check counts the profile rows of the current show, the same rows
+                // the load below reads. With none, insertFlag stays true and Done inserts a row
+                // for this show.
+                var ProfileExist = db.Table<ProfileMaster>().Where(p => p.ShowName == currentShowName).Count(); 
                 if (ProfileExist != 0)
                 {
                     // Once a profile row exists, Done updates that row by profileID instead of
