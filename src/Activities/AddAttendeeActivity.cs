@@ -168,6 +168,7 @@ namespace SydeNex.Droid.Activities
                     InsertRecordInDatabase();
                     if (queryresult >= 1)
                     {
+                        Utility.LeadId = 0;
                         Toast.MakeText(this, AppResource.AddAttendeeSuccessMessage, ToastLength.Short).Show();
                         this.StartActivity(typeof(HomeActivity));
                         Finish();
