@@ -249,7 +249,7 @@ namespace SydeNex.Droid.Activities
         }
         private void ImgbtnMail_Click(object sender, EventArgs e)
         {
-            if (!Regex.Match(txtEditEmail.Text, @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$").Success 
+            if (!Regex.Match(txtEditEmail.Text, @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$").Success 
                 || string.IsNullOrEmpty(txtEditEmail.Text))
             {
                 Toast.MakeText(this, AppResource.ValidationValidEmail, ToastLength.Short).Show();

@@ -485,7 +485,7 @@ namespace SydeNex.Droid.Activities
         {
             try
             {
-                var ismatch = Regex.Match(txtEditEmail.Text, @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$");
+                var ismatch = Regex.Match(txtEditEmail.Text, @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$");
                 if (!ismatch.Success || string.IsNullOrEmpty(txtEditEmail.Text))
                 {
                     Toast.MakeText(this, AppResource.ValidationEmail, ToastLength.Short).Show();

@@ -443,6 +443,18 @@ namespace SydeNex.Tests
             Assert.Equal(3, Host.OutsideIntents.Count);
         }
 
+        [Fact]
+        public void EditLeadMailsAnAddressWhoseDomainEndingHasFourLetters()
+        {
+            ActivateLead();
+            Menu(0);
+            Host.Type("txtEditAddLeadEmail", "ann@initech.info");
+            Host.Tap("btnDone");
+            Host.Tap("ImgbtnEditLead");
+            Host.Tap("imgbtnMail");
+            Assert.Equal(new[] { "ann@initech.info" }, Host.OutsideIntents.Single().GetStringArrayExtra(Android.Content.Intent.ExtraEmail));
+        }
+
         string Toast()
         {
             return Regex.Matches(Host.Screen(), "toast: (.*)").Cast<Match>().Last().Groups[1].Value.TrimEnd('\r');

@@ -125,6 +125,15 @@ namespace SydeNex.Tests
         }
 
         [Fact]
+        public void S3AnAddressWhoseDomainEndingHasFourLettersOpensTheMail()
+        {
+            OpenMenu(1);
+            Host.Type("txtEditEmail", "ann@acme.info");
+            Host.Tap("imgbtnMail");
+            Assert.Equal(new[] { "ann@acme.info" }, Host.OutsideIntents.Single().GetStringArrayExtra(Intent.ExtraEmail));
+        }
+
+        [Fact]
         public void S4ANoteOnTheLastScannedAttendeeIsSaved()
         {
             Host.Tap("imgBtnScanAttendee");
