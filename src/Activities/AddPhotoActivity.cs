@@ -211,19 +211,16 @@ namespace SydeNex.Droid.Activities
             var originalHeight = originalImage.Height;
             var originalWidth = originalImage.Width;
 
-            // Scaling ignores the aspect ratio: wide images become 600x600, and narrower ones
-            // become their own width by 300. For example, a 480x640 photo becomes 480x300.
-            if (originalWidth < width)
-            {
-                height = 300;
-                width = originalWidth;
-            }
+            // Scaling keeps the aspect ratio: larger images shrink to fit within width by height,
+            // and smaller ones keep their size. For example, an 800x400 photo becomes 600x300.
+            var scale = Math.Min(1, Math.Min((double)width / originalWidth, (double)height / originalHeight));
+            width = (int)Math.Round(originalWidth * scale);
+            height = (int)Math.Round(originalHeight * scale);
 
             Bitmap croppedImage = Bitmap.CreateScaledBitmap(originalImage, width, height, false); //resizing it as the specified width & height
 
-            // The rotation is applied after scaling. A portrait shot tagged 6 therefore comes out
-            // 600 wide by 600 high, while an image that was reduced to 300 high swaps its width
-            // and height.
+            // The rotation is applied after scaling, so an image tagged 6 or 8 swaps its width and
+            // height: an 800x400 photo tagged 6 comes out 300 wide by 600 high.
             croppedImage = Bitmap.CreateBitmap(croppedImage, 0, 0, croppedImage.Width, croppedImage.Height, matrix, false);
             using (MemoryStream ms = new MemoryStream())
             {

@@ -270,8 +270,8 @@ namespace SydeNex.Tests
             var file = Media("LeadPhoto", "1" + AppResource.pngExtension);
             using (var png = new Bitmap(file))
             {
-                Assert.Equal((600, 600), (png.Width, png.Height));
-                Assert.Equal((Color.Red.ToArgb(), Color.Blue.ToArgb()), (Near(png.GetPixel(580, 20)), Near(png.GetPixel(20, 580))));
+                Assert.Equal((300, 600), (png.Width, png.Height));
+                Assert.Equal((Color.Red.ToArgb(), Color.Blue.ToArgb()), (Near(png.GetPixel(280, 20)), Near(png.GetPixel(20, 580))));
             }
             Assert.Contains("ImgViewPhoto ImageView image=bitmap 200x200", Host.Screen());
             Host.Tap("ImgbtnEditPhoto");
