@@ -310,7 +310,7 @@ namespace SydeNex.Droid.Activities
                         }
                         break;
                     case Resource.Id.txtEditAddLeadPhone:
-                        if (s.ToArray().Count() >= 0)
+                        if (s.ToArray().Count() > 0)
                         {
                             imgbtnIcon1.Enabled = true;
                             imgbtnIcon2.Enabled = true;
@@ -326,7 +326,7 @@ namespace SydeNex.Droid.Activities
                         }
                         break;
                     case Resource.Id.txtEditAddLeadMobile:
-                        if (s.ToArray().Count() >= 0)
+                        if (s.ToArray().Count() > 0)
                         {
                             imgbtnIcon1.Enabled = true;
                             imgbtnIcon2.Enabled = true;
