@@ -120,7 +120,7 @@ namespace SydeNex.Droid.Activities
                 var flag = true;
                 if (mode == ConfigEntity.LstEvMode.ElementAt(0).ToString())
                 {
-                    List<LeadRetrieval> lstGroupBy = null;
+                    List<LeadRetrieval> lstGroupBy = new List<LeadRetrieval>();
 
                     if (CheckTableExistorNot("LeadRetrieval"))
                     {
