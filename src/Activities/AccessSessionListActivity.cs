@@ -116,9 +116,8 @@ namespace SydeNex.Droid.Activities
                         txtViewShowNoHeader.Visibility = ViewStates.Gone;
 
                         txtViewShowDetail.SetText(showList[i].SessionName, TextView.BufferType.Normal);
-                        // When SessionRoom is null or empty the whole label is "N/A" and the times
-                        // are dropped, because the conditional covers the entire concatenation.
-                        txtViewTimeTag.SetText(string.IsNullOrEmpty(showList[i].SessionRoom) ? "N/A" : showList[i].SessionRoom + " " + showList[i].SessionTimeStart.ToString("hh:mm tt") + "-" + showList[i].SessionTimeEnd.ToString("hh:mm tt"), TextView.BufferType.Normal);
+                        // When SessionRoom is null or empty the room reads "N/A", followed by the times.
+                        txtViewTimeTag.SetText((string.IsNullOrEmpty(showList[i].SessionRoom) ? "N/A" : showList[i].SessionRoom) + " " + showList[i].SessionTimeStart.ToString("hh:mm tt") + "-" + showList[i].SessionTimeEnd.ToString("hh:mm tt"), TextView.BufferType.Normal);
 
                         // Only the row matching the stored session keeps its check image and gets
                         // the highlight; every other row hides the check.
