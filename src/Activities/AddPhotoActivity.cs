@@ -133,8 +133,8 @@ namespace SydeNex.Droid.Activities
                     if (resultCode == Result.Ok)
                     {
                         // This reads back the full-size file the camera wrote to imfile. The
-                        // StreamReader is never disposed, so the handle stays open while the same
-                        // file is rewritten below.
+                        // StreamReader is disposed once read, before the same file is rewritten
+                        // below.
                         StreamReader sr = new StreamReader(imfile.AbsolutePath);
                         byte[] streamBytes = null;
                         byte[] resizedData;
@@ -145,6 +145,7 @@ namespace SydeNex.Droid.Activities
 
                             streamBytes = memoryStream.ToArray();
                         }          
+                        sr.Dispose();
 
                         // The resized PNG replaces the original file at the same path, so the
                         // full-size image is not kept.
