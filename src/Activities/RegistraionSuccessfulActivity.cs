@@ -43,8 +43,7 @@ namespace SydeNex.Droid.Activities
                 SetContentView(Resource.Layout.activity_registration_successful);
                 RequestedOrientation = ScreenOrientation.Portrait;
                 utility = new Utility();
-                // The connection is opened here and only disposed inside FindControlById when the
-                // mode matches, so in any other mode it stays open.
+                // The connection is opened here and disposed when FindControlById ends.
                 db = new SQLiteConnection(utility.GetDBPath(databaseName));
                 
                 FindControlById();
@@ -113,13 +112,16 @@ namespace SydeNex.Droid.Activities
                         txtViewExhibitorName.Text = leadRetrieval.ExhibitorName;
                         txtViewDeviceName.Text = leadRetrieval.DeviceName;
                     }
-                    db.Dispose();
                 }
             }
 
             catch (Exception ex)
             {
                 utility.LogError(DateTime.Now.ToString(), ex.Message.ToString(), this.ToString() + " " + ex.TargetSite.ToString(), ex);
+            }
+            finally
+            {
+                db.Dispose();
             }
         }
 

@@ -40,8 +40,7 @@ namespace SydeNex.Droid.Activities
                 SetContentView(Resource.Layout.activity_session_activated);
                 RequestedOrientation = ScreenOrientation.Portrait;
                 utility = new Utility();
-                // Disposed only on the session tracking branch; on the access-control branch or in
-                // any other mode the connection stays open.
+                // Disposed when FindControlById ends, whatever the mode.
                 db = new SQLiteConnection(utility.GetDBPath(databaseName));
                 FindControlById();
                 // Runs without awaiting, so the three-second delay does not block OnCreate.
@@ -111,7 +110,6 @@ namespace SydeNex.Droid.Activities
                         txtViewSessionName.Text = sessionTracking.SessionName;
                         txtViewRoom.Text = sessionTracking.SessionRoom;
                     }
-                    db.Dispose();
                 }
                 else if (config == ConfigEntity.LstEvMode.ElementAt(2).ToString())
                 {
@@ -131,6 +129,10 @@ namespace SydeNex.Droid.Activities
             catch (Exception ex)
             {
                 utility.LogError(DateTime.Now.ToString(), ex.Message.ToString(), this.ToString() + " " + ex.TargetSite.ToString(), ex);
+            }
+            finally
+            {
+                db.Dispose();
             }
         }
     }
