@@ -381,6 +381,12 @@ namespace SydeNex.Droid.Activities
                 this.utility.LogError(DateTime.Now.ToString(), ex.Message.ToString(), this.ToString() + " " + ex.TargetSite.ToString(), ex);
             }
         }
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            db?.Dispose();
+        }
+
         /// <summary>
         /// Back does not return to the previous screen. Confirming ends the whole process with
         /// Environment.Exit, and anything typed but not saved is lost.

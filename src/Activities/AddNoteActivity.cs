@@ -218,6 +218,12 @@ namespace SydeNex.Droid.Activities
 
         #region  -------------- Page Life Cycle Methods-------------------
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            db.Dispose();
+        }
+
         /// <summary>
         /// Presents a popup on back button press
         /// </summary>

@@ -414,6 +414,12 @@ namespace SydeNex.Droid.Activities
             return true;
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            db.Dispose();
+        }
+
         /// <summary>
         /// Back does not return to Home. It asks for confirmation, and the confirm button ends the
         /// whole process, not just this screen.

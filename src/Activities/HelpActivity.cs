@@ -146,6 +146,12 @@ namespace SydeNex.Droid.Activities
             Finish();
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            db.Dispose();
+        }
+
         public override void OnBackPressed()
         {
             Android.Support.V7.App.AlertDialog.Builder alert = new Android.Support.V7.App.AlertDialog.Builder(this, Resource.Style.SessionConfirmExitAppDialogTheme);
