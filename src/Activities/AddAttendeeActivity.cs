@@ -168,6 +168,7 @@ namespace SydeNex.Droid.Activities
                     InsertRecordInDatabase();
                     if (queryresult >= 1)
                     {
+                        Utility.LeadId = 0;
                         Toast.MakeText(this, AppResource.AddAttendeeSuccessMessage, ToastLength.Short).Show();
                         this.StartActivity(typeof(HomeActivity));
                         Finish();
@@ -248,7 +249,7 @@ namespace SydeNex.Droid.Activities
         }
         private void ImgbtnMail_Click(object sender, EventArgs e)
         {
-            if (!Regex.Match(txtEditEmail.Text, @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$").Success 
+            if (!Regex.Match(txtEditEmail.Text, @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$").Success 
                 || string.IsNullOrEmpty(txtEditEmail.Text))
             {
                 Toast.MakeText(this, AppResource.ValidationValidEmail, ToastLength.Short).Show();
@@ -380,6 +381,12 @@ namespace SydeNex.Droid.Activities
                 this.utility.LogError(DateTime.Now.ToString(), ex.Message.ToString(), this.ToString() + " " + ex.TargetSite.ToString(), ex);
             }
         }
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            db?.Dispose();
+        }
+
         /// <summary>
         /// Back does not return to the previous screen. Confirming ends the whole process with
         /// Environment.Exit, and anything typed but not saved is lost.

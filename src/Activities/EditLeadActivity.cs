@@ -414,6 +414,12 @@ namespace SydeNex.Droid.Activities
             return true;
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            db.Dispose();
+        }
+
         /// <summary>
         /// Back does not return to Home. It asks for confirmation, and the confirm button ends the
         /// whole process, not just this screen.
@@ -485,7 +491,7 @@ namespace SydeNex.Droid.Activities
         {
             try
             {
-                var ismatch = Regex.Match(txtEditEmail.Text, @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$");
+                var ismatch = Regex.Match(txtEditEmail.Text, @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$");
                 if (!ismatch.Success || string.IsNullOrEmpty(txtEditEmail.Text))
                 {
                     Toast.MakeText(this, AppResource.ValidationEmail, ToastLength.Short).Show();

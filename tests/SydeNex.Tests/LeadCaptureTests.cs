@@ -304,8 +304,8 @@ namespace SydeNex.Tests
             var file = Media("LeadPhoto", "1" + AppResource.pngExtension);
             using (var png = new Bitmap(file))
             {
-                Assert.Equal((600, 600), (png.Width, png.Height));
-                Assert.Equal((Color.Red.ToArgb(), Color.Blue.ToArgb()), (Near(png.GetPixel(580, 20)), Near(png.GetPixel(20, 580))));
+                Assert.Equal((300, 600), (png.Width, png.Height));
+                Assert.Equal((Color.Red.ToArgb(), Color.Blue.ToArgb()), (Near(png.GetPixel(280, 20)), Near(png.GetPixel(20, 580))));
             }
             Assert.Contains("ImgViewPhoto ImageView image=bitmap 200x200", Host.Screen());
             Host.Tap("ImgbtnEditPhoto");
@@ -505,13 +505,17 @@ namespace SydeNex.Tests
         }
 
         [Fact]
-        public void AddLeadMailsAnAddressWhoseDomainEndsInALongerLabel()
+        public void AddLeadAndEditLeadMailAnAddressWhoseDomainEndsInALongerLabel()
         {
             ActivateLead();
             Menu(0);
             Host.Type("txtEditAddLeadEmail", "ann@initech.info");
             Host.Tap("imgbtnAddLeadMail");
             Assert.Equal(Android.Content.Intent.ActionSend, Host.OutsideIntents.Single().Action);
+            Host.Tap("btnDone");
+            Host.Tap("ImgbtnEditLead");
+            Host.Tap("imgbtnMail");
+            Assert.Equal(new[] { "ann@initech.info" }, Host.OutsideIntents.Last().GetStringArrayExtra(Android.Content.Intent.ExtraEmail));
         }
 
         string Toast()
