@@ -269,9 +269,21 @@ namespace SydeNex.Tests
             Host.Tap("btnBadgeID");
             Host.Type("txt_EditAccessKey", "A1002");
             Host.Tap("btnDone");
+            // The second show also gets the qualifier changes made since the last run.
+            var old = Server.Store.Qualifier(202).field_name;
+            lock (Server.Store)
+                Server.Store.EditQualifier(202, "Budget signed off?");
+            try
+            {
+                Host.Tap("txtViewSyncingStatus");
+            }
+            finally
+            {
+                lock (Server.Store)
+                    Server.Store.EditQualifier(202, old);
+            }
 
-            Host.Tap("txtViewSyncingStatus");
-
+            Assert.Equal("Budget signed off?", Rows<QualifierEntity>().Single(q => q.QuestionId == 202).Question);
             Assert.All(Leads(), l => Assert.Equal(0, l.Flag));
             var alpha = Leads().Single(l => l.LeadShowName == Alpha);
             var beta = Leads().Single(l => l.LeadShowName == Beta);
@@ -315,32 +327,6 @@ namespace SydeNex.Tests
             Assert.Equal(("Budget", "text", Alpha, 0), (after[9105].Question, after[9105].FieldType, after[9105].ShowName, after[9105].Flag));
             Assert.Equal(before[101].Question, after[101].Question);
             Assert.Equal(before.Count + 1, after.Count);
-        }
-
-        [Fact]
-        public void EachShowGetsItsQualifierChangesWhenSeveralShowsSyncTogether()
-        {
-            ActivateLead();
-            ScanLead("A1001");
-            Menu(6);
-            Host.Tap("btnAdd");
-            ActivateLead("LRB200002");
-            Host.Tap("btnBadgeID");
-            Host.Type("txt_EditAccessKey", "A1002");
-            Host.Tap("btnDone");
-            var old = Server.Store.Qualifier(202).field_name;
-            lock (Server.Store)
-                Server.Store.EditQualifier(202, "Budget signed off?");
-            try
-            {
-                Host.Tap("txtViewSyncingStatus");
-            }
-            finally
-            {
-                lock (Server.Store)
-                    Server.Store.EditQualifier(202, old);
-            }
-            Assert.Equal("Budget signed off?", Rows<QualifierEntity>().Single(q => q.QuestionId == 202).Question);
         }
 
         [Fact]
