@@ -420,7 +420,7 @@ namespace SydeNex.Droid.Activities
                 {
                     // reset local database and files and settings
                     DropTables();
-                    RemoveAllSharedProferenceValues();
+                    RemoveAllSharedPreferenceValues();
                     DeleteAllFiles();
                     utility.PlaySuccessSound(this);
                     Show_popOverlay();
@@ -494,7 +494,7 @@ namespace SydeNex.Droid.Activities
         {
         }
 
-        public void RemoveAllSharedProferenceValues()
+        public void RemoveAllSharedPreferenceValues()
         {
             // Clears every key, including activation code, mode, last sync time and switch states.
             // The next read of any of them returns its default.
