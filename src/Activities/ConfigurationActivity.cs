@@ -122,7 +122,7 @@ namespace SydeNex.Droid.Activities
                 {
                     List<LeadRetrieval> lstGroupBy = new List<LeadRetrieval>();
 
-                    if (CheckTableExistorNot("LeadRetrieval"))
+                    if (CheckTableExistsOrNot("LeadRetrieval"))
                     {
                          // Keeps one LeadRetrieval row per distinct ShowName, so each show is
                          // checked once below.
@@ -149,7 +149,7 @@ namespace SydeNex.Droid.Activities
                 {
                     List<AttendeeScanMaster> _sessScanMaster = new List<AttendeeScanMaster>();
 
-                    if (CheckTableExistorNot("AttendeeScanMaster"))
+                    if (CheckTableExistsOrNot("AttendeeScanMaster"))
                     {
                          // If the table does not exist yet, the list stays empty and the status
                          // reads Synced.
@@ -508,26 +508,26 @@ namespace SydeNex.Droid.Activities
 
                 if (mode == ConfigEntity.LstEvMode.ElementAt(0).ToString())
                 {
-                    if (CheckTableExistorNot("LeadRetrieval")) db.DropTable<LeadRetrieval>();
-                    if (CheckTableExistorNot("LeadScanMaster")) db.DropTable<LeadScanMaster>();
-                    if (CheckTableExistorNot("ProfileMaster")) db.DropTable<ProfileMaster>();
-                    if (CheckTableExistorNot("DistributionList")) db.DropTable<DistributionList>();
-                    if (CheckTableExistorNot("QualifierEntity")) db.DropTable<QualifierEntity>();
-                    if (CheckTableExistorNot("QualifierResponseEntity")) db.DropTable<QualifierResponseEntity>();
+                    if (CheckTableExistsOrNot("LeadRetrieval")) db.DropTable<LeadRetrieval>();
+                    if (CheckTableExistsOrNot("LeadScanMaster")) db.DropTable<LeadScanMaster>();
+                    if (CheckTableExistsOrNot("ProfileMaster")) db.DropTable<ProfileMaster>();
+                    if (CheckTableExistsOrNot("DistributionList")) db.DropTable<DistributionList>();
+                    if (CheckTableExistsOrNot("QualifierEntity")) db.DropTable<QualifierEntity>();
+                    if (CheckTableExistsOrNot("QualifierResponseEntity")) db.DropTable<QualifierResponseEntity>();
                 }
 
                 else if (mode == ConfigEntity.LstEvMode.ElementAt(1).ToString())
                 {
-                    if (CheckTableExistorNot("ProfileMaster")) db.DropTable<ProfileMaster>();
-                    if (CheckTableExistorNot("SessionTracking")) db.DropTable<SessionTracking>();
-                    if (CheckTableExistorNot("AttendeeScanMaster")) db.DropTable<AttendeeScanMaster>();
+                    if (CheckTableExistsOrNot("ProfileMaster")) db.DropTable<ProfileMaster>();
+                    if (CheckTableExistsOrNot("SessionTracking")) db.DropTable<SessionTracking>();
+                    if (CheckTableExistsOrNot("AttendeeScanMaster")) db.DropTable<AttendeeScanMaster>();
 
                 }
                 else if (mode == ConfigEntity.LstEvMode.ElementAt(2).ToString())
                 {
-                    if (CheckTableExistorNot("ProfileMaster")) db.DropTable<ProfileMaster>();
-                    if (CheckTableExistorNot("AccessControl")) db.DropTable<AccessControl>();
-                    if (CheckTableExistorNot("AccessAttendeeScanMaster")) db.DropTable<AccessAttendeeScanMaster>();
+                    if (CheckTableExistsOrNot("ProfileMaster")) db.DropTable<ProfileMaster>();
+                    if (CheckTableExistsOrNot("AccessControl")) db.DropTable<AccessControl>();
+                    if (CheckTableExistsOrNot("AccessAttendeeScanMaster")) db.DropTable<AccessAttendeeScanMaster>();
 
 
 
@@ -693,7 +693,7 @@ namespace SydeNex.Droid.Activities
         }
 
         #endregion
-        public bool CheckTableExistorNot(string tableName)
+        public bool CheckTableExistsOrNot(string tableName)
         {
 
             var flag = false;

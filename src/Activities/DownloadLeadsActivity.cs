@@ -214,7 +214,7 @@ namespace SydeNex.Droid.Activities
                 List<LeadRetrieval> selectedShow = null;
 
                 // GET LIST OF SHOWS.
-                if (CheckTableExistorNot("LeadRetrieval"))
+                if (CheckTableExistsOrNot("LeadRetrieval"))
                 {
                     // This keeps one row per show name, so each show is checked once however many
                     // LeadRetrieval rows it has.
@@ -245,7 +245,7 @@ namespace SydeNex.Droid.Activities
             }
         }
 
-        public bool CheckTableExistorNot(string tableName)
+        public bool CheckTableExistsOrNot(string tableName)
         {
             bool result = false;
             try

@@ -180,7 +180,7 @@ namespace SydeNex.Droid.Activities
 
                 this.loadingSpinner.Visibility = ViewStates.Gone;
             }
-            public bool CheckTableExistorNot(string tableName)
+            public bool CheckTableExistsOrNot(string tableName)
             {
                 bool b = false;
                 try
