@@ -69,7 +69,7 @@ namespace SydeNex.Droid.Activities
             // To change Status bar color
             if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
             {
-                Window.AddFlags((WindowManagerFlags)Android.Views.WindowManagerFlags.DrawsSystemBarBackgrounds);
+                Window.AddFlags(WindowManagerFlags.DrawsSystemBarBackgrounds);
                 // The status bar colour is only settable from API 21, which is why this is guarded
                 // by the version check.
                 Window.SetStatusBarColor(Resources.GetColor(Resource.Color.status_bar_color));
