@@ -24,7 +24,7 @@ namespace SydeNex.Droid.Activities
         private List<AccessAttendeeScanMaster> lstAccessAttendeeScanMaster;
         private ListView lstAccessAttendees;
         Dictionary<string, int> mapIndex;
-        AccessAttendeeAdaptor adpterListingItem;
+        AccessAttendeeAdaptor adapterListingItem;
         private string databaseName = AppResource.GaltaVelDatabaseName;
         private ImageButton btnRefresh, imgHomeButton;
         private string[] accessList;
@@ -212,8 +212,8 @@ namespace SydeNex.Droid.Activities
 
                     DisplayIndex();
 
-                    adpterListingItem = new AccessAttendeeAdaptor(this, lstAccessAttendeeScanMaster);
-                    lstAccessAttendees.Adapter = adpterListingItem;
+                    adapterListingItem = new AccessAttendeeAdaptor(this, lstAccessAttendeeScanMaster);
+                    lstAccessAttendees.Adapter = adapterListingItem;
                     pd.Dismiss();
                     accessController = null;
                     activationCode = null;
@@ -361,8 +361,8 @@ namespace SydeNex.Droid.Activities
                 accessList = lstAccessAttendeeScanMaster.Select(x => x.AttendeeFirstName).ToArray();
                 GetIndexList(accessList);
                 DisplayIndex();
-                adpterListingItem = new AccessAttendeeAdaptor(this, lstAccessAttendeeScanMaster);
-                lstAccessAttendees.Adapter = adpterListingItem;
+                adapterListingItem = new AccessAttendeeAdaptor(this, lstAccessAttendeeScanMaster);
+                lstAccessAttendees.Adapter = adapterListingItem;
             }
             catch (Exception ex)
             {
@@ -383,8 +383,8 @@ namespace SydeNex.Droid.Activities
                 accessList = accessAttendee.Select(x => x.AttendeeFirstName).ToArray();
                 GetIndexList(accessList);
                 DisplayIndex();
-                adpterListingItem = new AccessAttendeeAdaptor(this, accessAttendee);
-                lstAccessAttendees.Adapter = adpterListingItem;
+                adapterListingItem = new AccessAttendeeAdaptor(this, accessAttendee);
+                lstAccessAttendees.Adapter = adapterListingItem;
             }
             catch (Exception ex)
             {
@@ -404,8 +404,8 @@ namespace SydeNex.Droid.Activities
                 accessList = accessAttendee.Select(x => x.AttendeeFirstName).ToArray();
                 GetIndexList(accessList);
                 DisplayIndex();
-                adpterListingItem = new AccessAttendeeAdaptor(this, accessAttendee);
-                lstAccessAttendees.Adapter = adpterListingItem;
+                adapterListingItem = new AccessAttendeeAdaptor(this, accessAttendee);
+                lstAccessAttendees.Adapter = adapterListingItem;
             }
             catch (Exception ex)
             {

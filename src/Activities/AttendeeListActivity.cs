@@ -27,7 +27,7 @@ namespace SydeNex.Droid.Activities
         List<AttendeeScanMaster> lstAccessAttendeeScanMaster;
 
         ListView lstViewAttendees;
-        ListingItemAdapter adpterListingItem;
+        ListingItemAdapter adapterListingItem;
         TextView txtViewPageName;
         Button imgbtnName, imgbtnCompany, imgbtnTime, imgbtnFirstName;
         ImageButton imgHomeButton;
@@ -185,8 +185,8 @@ namespace SydeNex.Droid.Activities
                     // Newest scans come first, which matches the Time button that SetButtons marks
                     // as selected on open.
                     lstAccessAttendeeScanMaster = lstAccessAttendeeScanMaster.OrderByDescending(x => x.AttendeeCreatedOn).ToList();
-                    adpterListingItem = new ListingItemAdapter(this, lstAccessAttendeeScanMaster);
-                    lstViewAttendees.Adapter = adpterListingItem;
+                    adapterListingItem = new ListingItemAdapter(this, lstAccessAttendeeScanMaster);
+                    lstViewAttendees.Adapter = adapterListingItem;
                 }
                     
             }
@@ -211,8 +211,8 @@ namespace SydeNex.Droid.Activities
                 // the last load do not appear. The sort is ascending and case-sensitive, using the
                 // default string comparer.
                 lstAccessAttendeeScanMaster = lstAccessAttendeeScanMaster.OrderBy(x => x.AttendeeFirstName).ToList();
-                adpterListingItem = new ListingItemAdapter(this, lstAccessAttendeeScanMaster);
-                lstViewAttendees.Adapter = adpterListingItem;
+                adapterListingItem = new ListingItemAdapter(this, lstAccessAttendeeScanMaster);
+                lstViewAttendees.Adapter = adapterListingItem;
             }
             catch (System.Exception ex)
             {
@@ -229,9 +229,9 @@ namespace SydeNex.Droid.Activities
                 // A new adapter is built on each sort instead of updating the old one, so the
                 // scroll position goes back to the top.
                 lstAccessAttendeeScanMaster = lstAccessAttendeeScanMaster.OrderByDescending(x => x.AttendeeCreatedOn).ToList();
-                adpterListingItem = new ListingItemAdapter(this, lstAccessAttendeeScanMaster);
+                adapterListingItem = new ListingItemAdapter(this, lstAccessAttendeeScanMaster);
 
-                lstViewAttendees.Adapter = adpterListingItem;
+                lstViewAttendees.Adapter = adapterListingItem;
             }
             catch (System.Exception ex)
             {
@@ -251,8 +251,8 @@ namespace SydeNex.Droid.Activities
                 SetButtons(AppResource.Company);
                 
                 lstAccessAttendeeScanMaster = lstAccessAttendeeScanMaster.OrderBy(x => x.AttendeeCompany).ToList();
-                adpterListingItem = new ListingItemAdapter(this, lstAccessAttendeeScanMaster);
-                lstViewAttendees.Adapter = adpterListingItem;
+                adapterListingItem = new ListingItemAdapter(this, lstAccessAttendeeScanMaster);
+                lstViewAttendees.Adapter = adapterListingItem;
             }
             catch (System.Exception ex)
             {
@@ -267,9 +267,9 @@ namespace SydeNex.Droid.Activities
                 lstAccessAttendeeScanMaster = db.Table<SydeNex.Droid.Model.AttendeeScanMaster>().Where(z => z.AttendeeSessionId == sID).ToList();
                 SetButtons(AppResource.LastName);
                 lstAccessAttendeeScanMaster = lstAccessAttendeeScanMaster.OrderBy(x => x.AttendeeLastName).ToList();
-                adpterListingItem = new ListingItemAdapter(this, lstAccessAttendeeScanMaster);
+                adapterListingItem = new ListingItemAdapter(this, lstAccessAttendeeScanMaster);
                 
-                lstViewAttendees.Adapter = adpterListingItem;
+                lstViewAttendees.Adapter = adapterListingItem;
             }
             catch (System.Exception ex)
             {
