@@ -325,12 +325,12 @@ namespace SydeNex.Droid.Activities
                 textView.SetText(index, TextView.BufferType.Normal);
                 // This is wired to Touch rather than Click, so it fires for every touch event,
                 // down, move and up, and the jump and toast can repeat during one press.
-                textView.Touch += TextViwClick;
+                textView.Touch += TextViewClick;
                 indexLayout.AddView(textView);
             }
         }
 
-        public void TextViwClick(object sender, EventArgs e)
+        public void TextViewClick(object sender, EventArgs e)
         {
             TextView selectedIndex = (TextView)sender;
             // The index letter's text is used to look up the position, so the displayed text must
