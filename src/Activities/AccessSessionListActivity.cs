@@ -162,7 +162,7 @@ namespace SydeNex.Droid.Activities
                         }
 
 
-                        childLayout.Click += MyButton_Click;
+                        childLayout.Click += ChildLayout_Click;
                         // TransitionName carries the session id as text so the click handler can
                         // read it back from the sender view; it is the value stored as the active
                         // session.
@@ -180,7 +180,7 @@ namespace SydeNex.Droid.Activities
             }
         }
 
-        private void MyButton_Click(object sender, EventArgs e)
+        private void ChildLayout_Click(object sender, EventArgs e)
         {
             try
             {
