@@ -320,10 +320,10 @@ namespace SydeNex.Droid.Activities
         {
             try
             {
-                // Looks up the session chosen at activation. abc is read field by field below, so
+                // Looks up the session chosen at activation. sessionTracking is read field by field below, so
                 // a missing row raises NullReferenceException, which the catch here only logs and
                 // no record is inserted.
-                var abc = db.Table<SydeNex.Droid.Model.SessionTracking>().Where(x => x.SessionId == this.sessionID).FirstOrDefault();
+                var sessionTracking = db.Table<SydeNex.Droid.Model.SessionTracking>().Where(x => x.SessionId == this.sessionID).FirstOrDefault();
                 AttendeeScanMaster attendees = new AttendeeScanMaster();
 
                 // Each record gets a new GUID, so entering the same visitor twice stores two
@@ -338,12 +338,12 @@ namespace SydeNex.Droid.Activities
                 attendees.AttendeePhone = txtEditPhone.Text;
                 attendees.AttendeeKey = string.Empty;
                 attendees.AttendeeSessionId = this.sessionID.ToString();
-                attendees.AttendeeSessionName = abc.SessionName;
-                attendees.AttendeeSessionTime = Convert.ToString(abc.SessionTimeStart);
-                attendees.AttendeeRoom = abc.SessionRoom;
-                attendees.AttendeeActCode = abc.ActivationCode;
+                attendees.AttendeeSessionName = sessionTracking.SessionName;
+                attendees.AttendeeSessionTime = Convert.ToString(sessionTracking.SessionTimeStart);
+                attendees.AttendeeRoom = sessionTracking.SessionRoom;
+                attendees.AttendeeActCode = sessionTracking.ActivationCode;
                 attendees.AttendeeCreatedOn = DateTime.Now;
-                attendees.AttendeeShowName = abc.ShowName;         
+                attendees.AttendeeShowName = sessionTracking.ShowName;         
                 // A zero LeadsReturnTypeId leaves AttendeeTypeId at whatever AttendeeScanMaster
                 // gives it.
                 if (Utility.LeadsReturnTypeId != 0)
@@ -352,8 +352,8 @@ namespace SydeNex.Droid.Activities
                 }
                 // Flag is 1 for every record added from this screen.
                 attendees.Flag = 1;
-                attendees.AttendeeRegGroup = abc.RegGroup;
-                attendees.AttendeeRegType = abc.RegType;
+                attendees.AttendeeRegGroup = sessionTracking.RegGroup;
+                attendees.AttendeeRegType = sessionTracking.RegType;
                 // A lead id is stamped only when one is set and the list is non-empty.
                 // LeadIdAssignFlag is 0 when the id is already in LeadIDList and 1 otherwise; with
                 // no lead id neither field is assigned.
