@@ -92,21 +92,21 @@ namespace SydeNex.Droid.Activities
                 {
                     // FirstOrDefault returns null when no LeadScanMaster row has this LeadId, so
                     // the next line throws and the catch below leaves the name and note empty.
-                    var itemListRetreive = db.Table<LeadScanMaster>().Where(z => z.LeadId == this.LeadId).FirstOrDefault();
-                    txtViewNoteName.Text = itemListRetreive.LeadFirstName + " " + itemListRetreive.LeadLastName;
-                    edittxtNote.Text = itemListRetreive.LeadNotes;                    
+                    var retrievedItem = db.Table<LeadScanMaster>().Where(z => z.LeadId == this.LeadId).FirstOrDefault();
+                    txtViewNoteName.Text = retrievedItem.LeadFirstName + " " + retrievedItem.LeadLastName;
+                    edittxtNote.Text = retrievedItem.LeadNotes;                    
                 }
                 else if(LeadId != 0 && mode == ConfigEntity.LstEvMode.ElementAt(1).ToString())
                 {
-                    var itemListRetreive = db.Table<AttendeeScanMaster>().Where(z=>z.AttendeeId== this.LeadId).FirstOrDefault();
-                    txtViewNoteName.Text = itemListRetreive.AttendeeFirstName + " " + itemListRetreive.AttendeeLastName;
-                    edittxtNote.Text = itemListRetreive.AttendeeNote;
+                    var retrievedItem = db.Table<AttendeeScanMaster>().Where(z=>z.AttendeeId== this.LeadId).FirstOrDefault();
+                    txtViewNoteName.Text = retrievedItem.AttendeeFirstName + " " + retrievedItem.AttendeeLastName;
+                    edittxtNote.Text = retrievedItem.AttendeeNote;
                 }
                 else if (LeadId != 0 && mode == ConfigEntity.LstEvMode.ElementAt(2).ToString())
                 {
-                    var itemListRetreive = db.Table<AccessAttendeeScanMaster>().Where(z => z.AttendeeId == this.LeadId).FirstOrDefault();
-                    txtViewNoteName.Text = itemListRetreive.AttendeeFirstName + " " + itemListRetreive.AttendeeLastName;
-                    edittxtNote.Text = itemListRetreive.AttendeeNote;
+                    var retrievedItem = db.Table<AccessAttendeeScanMaster>().Where(z => z.AttendeeId == this.LeadId).FirstOrDefault();
+                    txtViewNoteName.Text = retrievedItem.AttendeeFirstName + " " + retrievedItem.AttendeeLastName;
+                    edittxtNote.Text = retrievedItem.AttendeeNote;
                 }
                 // Puts the cursor after the loaded note so typing appends to it. This runs even
                 // when no record was loaded, and then it targets the end of the empty text.
