@@ -56,9 +56,9 @@ namespace SydeNex.Droid.Activities
                 RequestedOrientation = ScreenOrientation.Portrait;
                 utility = new Utility();
                 FindControlsById();
-                GetEditLeadDetils();
+                GetEditLeadDetails();
                 // Moves the cursor to the end of the loaded first name, so this must run after
-                // GetEditLeadDetils has filled the field.
+                // GetEditLeadDetails has filled the field.
                 txtEditFirstName.SetSelection(txtEditFirstName.Text.Length);
 
                 // Address rows only change visibility. Their fields are still loaded and saved
@@ -101,7 +101,7 @@ namespace SydeNex.Droid.Activities
         #region Methods
         /// <summary>
         /// Binds every control and wires the listeners. The text watchers are attached here, before
-        /// GetEditLeadDetils sets any text, so loading a lead also runs them.
+        /// GetEditLeadDetails sets any text, so loading a lead also runs them.
         /// </summary>
         void FindControlsById()
         {
@@ -183,7 +183,7 @@ namespace SydeNex.Droid.Activities
                 txtEditPhone.AddTextChangedListener(new MyTextWatcher(txtEditPhone, imgbtnCall, imgbtnText));
                 txtEditMobile.AddTextChangedListener(new MyTextWatcher(txtEditMobile, imgbtnCall1, imgbtnText1));
 
-                // Action buttons start disabled. GetEditLeadDetils and the watchers turn them on
+                // Action buttons start disabled. GetEditLeadDetails and the watchers turn them on
                 // once their field has text.
                 imgbtnMail.Enabled = false;
                 imgbtnCall.Enabled = false;
@@ -193,10 +193,10 @@ namespace SydeNex.Droid.Activities
 
                 // These arrays are handed to SettingFonts together. Add any new field or label
                 // here too, or it keeps the default font.
-                EditText[] editvIdList = { txtEditFirstName, txtEditLastName, txtEditCompany, txtEditJobTitle, txtEditEmail, txtEditPhone, txtEditMobile, txtEditAddress1, txtEditAddress2, txtEditCity, txtEditState, txtEditZip, txtEditCountry };
+                EditText[] editTextList = { txtEditFirstName, txtEditLastName, txtEditCompany, txtEditJobTitle, txtEditEmail, txtEditPhone, txtEditMobile, txtEditAddress1, txtEditAddress2, txtEditCity, txtEditState, txtEditZip, txtEditCountry };
                 TextView[] txtViewList = { txtViewHeading, txtViewShowFirstName, txtViewShowLastName, txtViewShowCompany, txtViewShowJobTitle, txtViewShowEmail, txtViewShowPhone, txtViewShowMobile, txtViewShowAddress1, txtViewShowAddress2, txtViewShowCity, txtViewShowState, txtViewShowZip, txtViewShowCountry };
                 Button[] btnList = { btnCancel, btnDone };
-                utility.SettingFonts(editvIdList, txtViewList, btnList);
+                utility.SettingFonts(editTextList, txtViewList, btnList);
             }
             catch (Exception ex)
             {
@@ -292,7 +292,7 @@ namespace SydeNex.Droid.Activities
         /// Loads the lead named by the "LeadId" extra into the form and sets the initial button
         /// state.
         /// </summary>
-        private void GetEditLeadDetils()
+        private void GetEditLeadDetails()
         {
             // SQLite-net's second argument stores DateTime values as ticks. The connection is kept
             // in db for the later update.
