@@ -167,8 +167,8 @@ namespace SydeNex.Droid.Activities
 
                 var editor = ActivationActivity.sharedPreferences.Edit();
                 var monthnameString = ToMonthName();
-                string h1 = DateTime.Now.Day.ToString();
-                string m1 = DateTime.Now.Year.ToString();
+                string day = DateTime.Now.Day.ToString();
+                string year = DateTime.Now.Year.ToString();
                 string t = DateTime.Now.ToString("tt");
                 // "hh" is the 12-hour clock with a leading zero, and parsing it to int drops that
                 // zero. At 15:07 this gives 3, so the time reads "3:07" followed by the culture's
@@ -177,7 +177,7 @@ namespace SydeNex.Droid.Activities
                 string m = DateTime.Now.ToString("mm");
                 // The month name comes from the current culture, so the stored text is in the
                 // device language. It is kept as display text only and is never parsed back.
-                string combine = monthnameString + " " + h1 + ", " + m1 + AppResource.TimeFormatAt + h.ToString() + ":" + m + t;
+                string combine = monthnameString + " " + day + ", " + year + AppResource.TimeFormatAt + h.ToString() + ":" + m + t;
                 editor.PutString("EP_LastSyncDateTime", combine);
                 // Commit writes synchronously, so the GetSyncingData call below reads the new
                 // value.
