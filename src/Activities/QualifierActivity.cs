@@ -519,8 +519,8 @@ namespace SydeNex.Droid.Activities
                                         {
                                             foreach (string answer in answers1)
                                             {
-                                                QualifierEntity bqi = lstQualifierList[id];
-                                                bqi.Answer += answer + "|";
+                                                QualifierEntity qualifier = lstQualifierList[id];
+                                                qualifier.Answer += answer + "|";
                                             }
                                             lstQualifierList[id].Answer = lstQualifierList[id].Answer.Substring(0, lstQualifierList[id].Answer.Length - 1);
                                         }
@@ -565,8 +565,8 @@ namespace SydeNex.Droid.Activities
                                         {
                                             foreach (string answer in answers2)
                                             {
-                                                QualifierEntity bqi = lstQualifierList[id];
-                                                bqi.Answer += answer + "|";
+                                                QualifierEntity qualifier = lstQualifierList[id];
+                                                qualifier.Answer += answer + "|";
                                             }
                                             lstQualifierList[id].Answer = lstQualifierList[id].Answer.Substring(0, lstQualifierList[id].Answer.Length - 1);
                                         }
