@@ -110,17 +110,17 @@ namespace SydeNex.Droid.Activities
                 // The chosen show's settings replace the current ones in shared preferences before
                 // returning home; the current lead is cleared so it is not carried into another
                 // show.
-                var postion = e.Position;
-                var selectedShow = lstShows[postion].ShowName;
-                var scanOptions = lstShows[postion].ScanOptions;
-                var disableDate = lstShows[postion].DisableDate;
-                var dispalyAddress = lstShows[postion].DispalyAddress;
+                var position = e.Position;
+                var selectedShow = lstShows[position].ShowName;
+                var scanOptions = lstShows[position].ScanOptions;
+                var disableDate = lstShows[position].DisableDate;
+                var displayAddress = lstShows[position].DispalyAddress;
 
                 ActivationActivity.sharedPreferences.Edit().PutString("APIResponseEntity_Show_Name", selectedShow).Commit();
                 ActivationActivity.sharedPreferences.Edit().PutString("APIResponseEntity_Disable_Date", disableDate).Commit();
                 ActivationActivity.sharedPreferences.Edit().PutString("CurrentLeadID", null).Commit();
                 ActivationActivity.sharedPreferences.Edit().PutString("APIResponseEntity_Scan_Options", scanOptions).Commit();
-                ActivationActivity.sharedPreferences.Edit().PutBoolean("EPConfigurationSetting_display_address", dispalyAddress).Commit();
+                ActivationActivity.sharedPreferences.Edit().PutBoolean("EPConfigurationSetting_display_address", displayAddress).Commit();
                 // The activation code comes from the first stored row with this show name; if none
                 // matches, showCode is null and the catch logs the failure without navigating.
                 var showCode = db.Table<LeadRetrieval>().Where(x => x.ShowName == selectedShow).FirstOrDefault();
