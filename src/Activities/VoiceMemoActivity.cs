@@ -639,17 +639,17 @@ namespace SydeNex.Droid.Activities
                 // Duration is in milliseconds; for example 125000 ms gives 125 s, shown as
                 // "02:05".
                 int totalTimeInSecond = player.Duration / 1000;
-                // Despite its name this holds the seconds part, padded to two digits.
-                string minOutput = (totalTimeInSecond % 60) < 10 ? "0" + (totalTimeInSecond % 60).ToString() : (totalTimeInSecond % 60).ToString();
-                // Despite its name this holds whole minutes; durations of 100 minutes or more show
+                // This holds the seconds part, padded to two digits.
+                string secondsOutput = (totalTimeInSecond % 60) < 10 ? "0" + (totalTimeInSecond % 60).ToString() : (totalTimeInSecond % 60).ToString();
+                // This holds whole minutes; durations of 100 minutes or more show
                 // three digits.
-                string maxHourOutput = (totalTimeInSecond / 60) < 10 ? "0" + (totalTimeInSecond / 60).ToString() : (totalTimeInSecond / 60).ToString();
+                string minutesOutput = (totalTimeInSecond / 60) < 10 ? "0" + (totalTimeInSecond / 60).ToString() : (totalTimeInSecond / 60).ToString();
 
                 layoutProgressBar.Visibility = ViewStates.Visible;
                 layoutVolumeBar.Visibility = ViewStates.Visible;
                 progressBar.Max = totalTimeInSecond;
                 //EndTime
-                txtViewEndTimer.Text = string.Format("{0}:{1}", maxHourOutput, minOutput);
+                txtViewEndTimer.Text = string.Format("{0}:{1}", minutesOutput, secondsOutput);
                 //StartTime
                 txtViewStartTimer.Text = "00:00";
 
