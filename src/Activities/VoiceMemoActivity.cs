@@ -372,7 +372,7 @@ namespace SydeNex.Droid.Activities
                 imgbtnPause.Enabled = true;
                 imgbtnPause.SetBackgroundResource(Resource.Drawable.pause_selected);
                 imgBtnReset.Enabled = true;
-                StartPlayerAsync();
+                StartPlayer();
             }
             catch (Exception ex)
             {
@@ -393,7 +393,7 @@ namespace SydeNex.Droid.Activities
                 txtViewPlayPause.Text = "Play";
                 imgbtnPlay.Enabled = true;
                 // Pause keeps the player and its position; Play resumes from there through
-                // StartPlayerAsync.
+                // StartPlayer.
                 player.Pause();
             }
             catch (Exception ex)
@@ -455,10 +455,10 @@ namespace SydeNex.Droid.Activities
             imgBtnReset.Enabled = false;
         }
         /// <summary>
-        /// Despite the name this runs synchronously; it does nothing when no player has been
+        /// This runs synchronously; it does nothing when no player has been
         /// prepared.
         /// </summary>
-        public void StartPlayerAsync()
+        public void StartPlayer()
         {
             try
             {
