@@ -703,8 +703,8 @@ namespace SydeNex.Droid.Activities
 
             // System.Environment.Exit ends the whole process, skipping the normal activity
             // lifecycle.
-            Dialog dialogExitConfirmtion = builder.Create();
-            dialogExitConfirmtion.Show();
+            Dialog dialogExitConfirmation = builder.Create();
+            dialogExitConfirmation.Show();
         }
 
         /// <summary>
