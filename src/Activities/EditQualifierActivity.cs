@@ -261,8 +261,7 @@ namespace SydeNex.Droid.Activities
             public string ToMonthName()
             {
                 // The month name follows the device's current culture.
-                string monthName = System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(DateTime.Now.Month).ToString();
-                return monthName;
+                return System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(DateTime.Now.Month);
 
             }
 
