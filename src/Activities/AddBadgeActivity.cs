@@ -58,7 +58,7 @@ namespace SydeNex.Droid.Activities
             utility = new Utility();
             // The connection is opened once per activity and is shared by every insert and lookup
             // below.
-            db = new SQLiteConnection((utility).GetDBPath(databaseName), true);
+            db = new SQLiteConnection(utility.GetDBPath(databaseName), true);
 
             if (Intent != null)
             {

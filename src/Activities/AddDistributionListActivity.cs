@@ -45,7 +45,7 @@ namespace SydeNex.Droid.Activities
                 // logged and creation continues.
                 FindControlsById();
 
-                db = new SQLiteConnection((utility).GetDBPath(databaseName), true);
+                db = new SQLiteConnection(utility.GetDBPath(databaseName), true);
 
                 //get the current show name
                 currentShowName = ActivationActivity.sharedPreferences.GetString("APIResponseEntity_Show_Name", null);
