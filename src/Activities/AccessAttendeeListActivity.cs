@@ -46,7 +46,7 @@ namespace SydeNex.Droid.Activities
             db = new SQLiteConnection(utility.GetDBPath(databaseName), true);
             // This parse throws if the preference is missing or not numeric, because GetString
             // returns the null default and int.Parse cannot parse it.
-            this.sessionID = sessionID = int.Parse(ActivationActivity.sharedPreferences.GetString("APIResponseEntity_AccessSessionID", null));
+            sessionID = int.Parse(ActivationActivity.sharedPreferences.GetString("APIResponseEntity_AccessSessionID", null));
             AccessControl ac = db.Table<AccessControl>().Where(t => t.SessionId == sessionID).FirstOrDefault();
             if (ac != null)
             {
