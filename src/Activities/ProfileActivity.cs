@@ -141,10 +141,10 @@ namespace SydeNex.Droid.Activities
                 // key.
                 if (db.Table<LeadRetrieval>().Count() > 0)
                 {
-                    var device_key = db.Table<LeadRetrieval>().Where(z => z.ShowName == currentShowName).FirstOrDefault();
-                    if (device_key != null)
+                    var leadRetrieval = db.Table<LeadRetrieval>().Where(z => z.ShowName == currentShowName).FirstOrDefault();
+                    if (leadRetrieval != null)
                     {
-                        deviceKey = device_key.DeviceKey;
+                        deviceKey = leadRetrieval.DeviceKey;
                     }
                 }
             }
@@ -360,10 +360,10 @@ namespace SydeNex.Droid.Activities
             if (txtEditDeviceName.Text == string.Empty)
             {
                 string currentShowName = ActivationActivity.sharedPreferences.GetString("APIResponseEntity_Show_Name", null);
-                var deviceName = db.Table<LeadRetrieval>().Where(x => x.ShowName == currentShowName).FirstOrDefault();
-                if (deviceName != null)
+                var leadRetrieval = db.Table<LeadRetrieval>().Where(x => x.ShowName == currentShowName).FirstOrDefault();
+                if (leadRetrieval != null)
                 {
-                    txtEditDeviceName.Text = deviceName.DeviceName;
+                    txtEditDeviceName.Text = leadRetrieval.DeviceName;
                 }
             }
         }
