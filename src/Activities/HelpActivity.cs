@@ -92,10 +92,10 @@ namespace SydeNex.Droid.Activities
                         // Access control uses its own stored session id key, separate from session
                         // tracking's.
                         int currentSessionID = Int32.Parse(ActivationActivity.sharedPreferences.GetString("APIResponseEntity_AccessSessionID", null));
-                        AccessControl SessionTrackingData = db.Table<AccessControl>().FirstOrDefault(x => x.SessionId == currentSessionID);
-                        if (SessionTrackingData != null)
+                        AccessControl AccessControlData = db.Table<AccessControl>().FirstOrDefault(x => x.SessionId == currentSessionID);
+                        if (AccessControlData != null)
                         {
-                            htmlDocumentHelpText = SessionTrackingData.help_text;
+                            htmlDocumentHelpText = AccessControlData.help_text;
                         }
                     }
                     // The help text is inserted as raw HTML inside a fixed wrapper that applies
