@@ -24,7 +24,7 @@ namespace SydeNex.Droid.Activities
         /// time sorts reorder it in memory, while the company and last-name sorts reload it from
         /// the database first.
         /// </summary>
-        List<AttendeeScanMaster> lstAccessAttendeeScanMaster;
+        List<AttendeeScanMaster> lstAttendeeScanMaster;
 
         ListView lstViewAttendees;
         ListingItemAdapter adapterListingItem;
@@ -179,13 +179,13 @@ namespace SydeNex.Droid.Activities
                 
                 // ToList returns an empty list when the session has no scans, never null. In that
                 // case the adapter is still bound and the list simply shows empty.
-                lstAccessAttendeeScanMaster = db.Table<SydeNex.Droid.Model.AttendeeScanMaster>().Where(z => z.AttendeeSessionId == sID).ToList();
-                if(lstAccessAttendeeScanMaster!=null)
+                lstAttendeeScanMaster = db.Table<SydeNex.Droid.Model.AttendeeScanMaster>().Where(z => z.AttendeeSessionId == sID).ToList();
+                if(lstAttendeeScanMaster!=null)
                 {
                     // Newest scans come first, which matches the Time button that SetButtons marks
                     // as selected on open.
-                    lstAccessAttendeeScanMaster = lstAccessAttendeeScanMaster.OrderByDescending(x => x.AttendeeCreatedOn).ToList();
-                    adapterListingItem = new ListingItemAdapter(this, lstAccessAttendeeScanMaster);
+                    lstAttendeeScanMaster = lstAttendeeScanMaster.OrderByDescending(x => x.AttendeeCreatedOn).ToList();
+                    adapterListingItem = new ListingItemAdapter(this, lstAttendeeScanMaster);
                     lstViewAttendees.Adapter = adapterListingItem;
                 }
                     
@@ -210,8 +210,8 @@ namespace SydeNex.Droid.Activities
                 // This sorts whatever is already loaded without re-querying, so scans added since
                 // the last load do not appear. The sort is ascending and case-sensitive, using the
                 // default string comparer.
-                lstAccessAttendeeScanMaster = lstAccessAttendeeScanMaster.OrderBy(x => x.AttendeeFirstName).ToList();
-                adapterListingItem = new ListingItemAdapter(this, lstAccessAttendeeScanMaster);
+                lstAttendeeScanMaster = lstAttendeeScanMaster.OrderBy(x => x.AttendeeFirstName).ToList();
+                adapterListingItem = new ListingItemAdapter(this, lstAttendeeScanMaster);
                 lstViewAttendees.Adapter = adapterListingItem;
             }
             catch (System.Exception ex)
@@ -228,8 +228,8 @@ namespace SydeNex.Droid.Activities
 
                 // A new adapter is built on each sort instead of updating the old one, so the
                 // scroll position goes back to the top.
-                lstAccessAttendeeScanMaster = lstAccessAttendeeScanMaster.OrderByDescending(x => x.AttendeeCreatedOn).ToList();
-                adapterListingItem = new ListingItemAdapter(this, lstAccessAttendeeScanMaster);
+                lstAttendeeScanMaster = lstAttendeeScanMaster.OrderByDescending(x => x.AttendeeCreatedOn).ToList();
+                adapterListingItem = new ListingItemAdapter(this, lstAttendeeScanMaster);
 
                 lstViewAttendees.Adapter = adapterListingItem;
             }
@@ -246,12 +246,12 @@ namespace SydeNex.Droid.Activities
             {
                 // Reloading before sorting picks up scans stored since the screen opened, unlike
                 // the time and first-name sorts.
-                lstAccessAttendeeScanMaster = db.Table<SydeNex.Droid.Model.AttendeeScanMaster>().Where(z => z.AttendeeSessionId == sID).ToList();
+                lstAttendeeScanMaster = db.Table<SydeNex.Droid.Model.AttendeeScanMaster>().Where(z => z.AttendeeSessionId == sID).ToList();
 
                 SetButtons(AppResource.Company);
                 
-                lstAccessAttendeeScanMaster = lstAccessAttendeeScanMaster.OrderBy(x => x.AttendeeCompany).ToList();
-                adapterListingItem = new ListingItemAdapter(this, lstAccessAttendeeScanMaster);
+                lstAttendeeScanMaster = lstAttendeeScanMaster.OrderBy(x => x.AttendeeCompany).ToList();
+                adapterListingItem = new ListingItemAdapter(this, lstAttendeeScanMaster);
                 lstViewAttendees.Adapter = adapterListingItem;
             }
             catch (System.Exception ex)
@@ -264,10 +264,10 @@ namespace SydeNex.Droid.Activities
         {
             try
             {
-                lstAccessAttendeeScanMaster = db.Table<SydeNex.Droid.Model.AttendeeScanMaster>().Where(z => z.AttendeeSessionId == sID).ToList();
+                lstAttendeeScanMaster = db.Table<SydeNex.Droid.Model.AttendeeScanMaster>().Where(z => z.AttendeeSessionId == sID).ToList();
                 SetButtons(AppResource.LastName);
-                lstAccessAttendeeScanMaster = lstAccessAttendeeScanMaster.OrderBy(x => x.AttendeeLastName).ToList();
-                adapterListingItem = new ListingItemAdapter(this, lstAccessAttendeeScanMaster);
+                lstAttendeeScanMaster = lstAttendeeScanMaster.OrderBy(x => x.AttendeeLastName).ToList();
+                adapterListingItem = new ListingItemAdapter(this, lstAttendeeScanMaster);
                 
                 lstViewAttendees.Adapter = adapterListingItem;
             }
