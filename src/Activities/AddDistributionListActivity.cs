@@ -180,7 +180,7 @@ namespace SydeNex.Droid.Activities
                 // Left empty, with Flag set to 1.
                 distributionList.EVDistributionID = string.Empty;
                 distributionList.Showname = currentShowName;
-                distributionList.Flag = 1;
+                distributionList.Flag = (int)FalgEnum.Added;
 
 
                 queryresult = db.Insert(distributionList);

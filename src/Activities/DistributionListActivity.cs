@@ -117,7 +117,7 @@ namespace SydeNex.Droid.Activities
                                 dislist.Email = (string)results["email"];
                                 // New rows start with Flag 0; other screens may read this value,
                                 // so keep the starting value unless they change with it.
-                                dislist.Flag = 0;
+                                dislist.Flag = (int)FalgEnum.NoAction;
 
                                 // A recipient counts as already stored only when show name, first
                                 // name, last name and e-mail all match, so repeated fetches add no

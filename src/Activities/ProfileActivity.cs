@@ -445,7 +445,7 @@ namespace SydeNex.Droid.Activities
                     // Flag = 1 marks the row as not yet sent; PostDeviceProfileData resets it to 0
                     // only after the server reports success, so an offline save stays pending.
                     db.Query<ProfileMaster>("update ProfileMaster set FirstName = ?, LastName = ?, Company = ?, Email = ?, Phone = ?, Flag = ?,DeviceName=?,DeviceNumber =?"
-                     + "WHERE ProfileId = ?", txtEditFirstName.Text, txtEditLastName.Text, txtEditCompany.Text, txtEditEmail.Text, txtEditCellPhone.Text, 1, txtEditDeviceName.Text, txtEditDeviceNumber.Text, profileID);
+                     + "WHERE ProfileId = ?", txtEditFirstName.Text, txtEditLastName.Text, txtEditCompany.Text, txtEditEmail.Text, txtEditCellPhone.Text, (int)FalgEnum.Added, txtEditDeviceName.Text, txtEditDeviceNumber.Text, profileID);
 
                     // The LeadRetrieval device name is kept in step with the profile so that
                     // GetValueOfLead shows the same name on the next visit.
@@ -476,7 +476,7 @@ namespace SydeNex.Droid.Activities
                     // New rows are stored under the current show, the one GetProfileDetails loads.
                     profileMaster.ShowName = currentShowName;
                     profileMaster.CreatedOn = DateTime.Now.ToString();
-                    profileMaster.Flag = 1;
+                    profileMaster.Flag = (int)FalgEnum.Added;
                     profileMaster.DeviceNumber = txtEditDeviceNumber.Text;
 
                     // SQLite-net Insert returns the number of rows added, so 1 means the row was
@@ -552,7 +552,7 @@ namespace SydeNex.Droid.Activities
 
                 // Sends the newest profile still flagged 1, which need not be the row just edited
                 // if several rows are pending.
-                var checkProfileData = db.Table<ProfileMaster>().OrderByDescending(y => y.ProfileId).Where(b => b.Flag == 1).FirstOrDefault();
+                var checkProfileData = db.Table<ProfileMaster>().OrderByDescending(y => y.ProfileId).Where(b => b.Flag == (int)FalgEnum.Added).FirstOrDefault();
                 if (checkProfileData != null)
                 {
                     DeviceProfileRootObject objPost = new DeviceProfileRootObject()
@@ -582,7 +582,7 @@ namespace SydeNex.Droid.Activities
 
                         if (jsonResult["success"] != null && (bool)jsonResult["success"])
                         {
-                            db.Query<ProfileMaster>("update ProfileMaster set Flag = ? WHERE ProfileId = ?", 0, checkProfileData.ProfileId);
+                            db.Query<ProfileMaster>("update ProfileMaster set Flag = ? WHERE ProfileId = ?", (int)FalgEnum.NoAction, checkProfileData.ProfileId);
                         }
                     }
                 }
