@@ -173,7 +173,7 @@ namespace SydeNex.Droid.Activities
                                     accessAttendeelist.AttendeeCreatedOn = (string)authorized_attendees["entry_time"];
                                     accessAttendeelist.AttendeeShowName = accessController.ShowName;
                                     accessAttendeelist.AttendeeEntryType = AppResource.EntryType;
-                                    accessAttendeelist.Flag = 0;
+                                    accessAttendeelist.Flag = (int)FalgEnum.NoAction;
                                     // An attendee is matched on session name, session id and
                                     // access key together. A row stored under a different session
                                     // name for the same id is therefore not found, and a second
@@ -188,7 +188,7 @@ namespace SydeNex.Droid.Activities
                                         // Flag is reset to 0 whenever the entry time is
                                         // overwritten from the server. Query is used only to run
                                         // the UPDATE; the rows it returns are ignored.
-                                        db.Query<AccessAttendeeScanMaster>("update AccessAttendeeScanMaster set AttendeeCreatedOn = ?, Flag = ? WHERE AttendeeKey = ? and AttendeeSessionName = ? and AttendeeSessionId = ?", accessAttendeelist.AttendeeCreatedOn, 0, accessAttendeelist.AttendeeKey, this.CurrentSessionName, this.strSessionID);
+                                        db.Query<AccessAttendeeScanMaster>("update AccessAttendeeScanMaster set AttendeeCreatedOn = ?, Flag = ? WHERE AttendeeKey = ? and AttendeeSessionName = ? and AttendeeSessionId = ?", accessAttendeelist.AttendeeCreatedOn, (int)FalgEnum.NoAction, accessAttendeelist.AttendeeKey, this.CurrentSessionName, this.strSessionID);
                                     }
                                 }
                             }

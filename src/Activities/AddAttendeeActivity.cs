@@ -351,7 +351,7 @@ namespace SydeNex.Droid.Activities
                     attendees.AttendeeTypeId = Utility.LeadsReturnTypeId;
                 }
                 // Flag is 1 for every record added from this screen.
-                attendees.Flag = 1;
+                attendees.Flag = (int)FalgEnum.Added;
                 attendees.AttendeeRegGroup = sessionTracking.RegGroup;
                 attendees.AttendeeRegType = sessionTracking.RegType;
                 // A lead id is stamped only when one is set and the list is non-empty.

@@ -187,7 +187,7 @@ namespace SydeNex.Droid.Activities
             attendeeScanInfo.AttendeeActCode = sessionDetail.ActivationCode;
             attendeeScanInfo.AttendeeCreatedOn = DateTime.Now;
             attendeeScanInfo.AttendeeShowName = sessionDetail.ShowName;
-            attendeeScanInfo.Flag = 1;
+            attendeeScanInfo.Flag = (int)FalgEnum.Added;
 
             // Navigation happens only when the insert reports at least one row. Otherwise the
             // typed key stays in the field.
@@ -244,7 +244,7 @@ namespace SydeNex.Droid.Activities
                 // A hand-typed key has no attendee details to check against, so the entry is
                 // stored as "UnAuthorized".
                 accessAttendeeScanMaster.AttendeeEntryType = "UnAuthorized";
-                accessAttendeeScanMaster.Flag = 1;
+                accessAttendeeScanMaster.Flag = (int)FalgEnum.Added;
 
                 db.Insert(accessAttendeeScanMaster);
                 var ID = db.Table<AccessAttendeeScanMaster>().Max(x => x.AttendeeId);
@@ -274,7 +274,7 @@ namespace SydeNex.Droid.Activities
 
                 // The update matches on the same three fields as the lookup, so every row sharing
                 // that key and session is overwritten, not only the one that was read.
-                db.Query<AccessAttendeeScanMaster>("update AccessAttendeeScanMaster set AttendeeGUId = ?, AttendeeCompany = ?, AttendeeJobTitle = ?, AttendeeEmail = ?, AttendeeMobile = ?, AttendeePhone = ?, AttendeeRoom = ?, AttendeeCreatedOn = ?, AttendeeShowName = ?, Flag = ? WHERE AttendeeKey = ? and AttendeeSessionId =? and AttendeeSessionName = ?", attendeeDetails.AttendeeGUId, attendeeDetails.AttendeeCompany, attendeeDetails.AttendeeJobTitle, attendeeDetails.AttendeeEmail, attendeeDetails.AttendeeMobile, attendeeDetails.AttendeePhone, attendeeDetails.AttendeeRoom, attendeeDetails.AttendeeCreatedOn, attendeeDetails.AttendeeShowName, 1, attendeeDetails.AttendeeKey, currentSessionId, currentSessionName);
+                db.Query<AccessAttendeeScanMaster>("update AccessAttendeeScanMaster set AttendeeGUId = ?, AttendeeCompany = ?, AttendeeJobTitle = ?, AttendeeEmail = ?, AttendeeMobile = ?, AttendeePhone = ?, AttendeeRoom = ?, AttendeeCreatedOn = ?, AttendeeShowName = ?, Flag = ? WHERE AttendeeKey = ? and AttendeeSessionId =? and AttendeeSessionName = ?", attendeeDetails.AttendeeGUId, attendeeDetails.AttendeeCompany, attendeeDetails.AttendeeJobTitle, attendeeDetails.AttendeeEmail, attendeeDetails.AttendeeMobile, attendeeDetails.AttendeePhone, attendeeDetails.AttendeeRoom, attendeeDetails.AttendeeCreatedOn, attendeeDetails.AttendeeShowName, (int)FalgEnum.Added, attendeeDetails.AttendeeKey, currentSessionId, currentSessionName);
                 txtAccessKey.Text = string.Empty;
                 StartActivity(typeof(HomeActivity));
                 Finish();
@@ -329,7 +329,7 @@ namespace SydeNex.Droid.Activities
                 leadScanMaster.LeadCreatedOn = DateTime.Now;
                 leadScanMaster.LeadVoiceMemo = string.Empty;
                 leadScanMaster.LeadSession = string.Empty;
-                leadScanMaster.Flag = 1;
+                leadScanMaster.Flag = (int)FalgEnum.Added;
 
                 if (db.Insert(leadScanMaster) > 0)
                 {

@@ -166,13 +166,13 @@ namespace SydeNex.Droid.Activities
                         // Setting Flag to 1 marks the row as changed so it is picked up for
                         // upload. An id that matches no row updates nothing, and the toast still
                         // reports success.
-                        db.Query<LeadScanMaster>("update LeadScanMaster set LeadNotes=? , Flag = ? WHERE LeadId = ?", edittxtNote.Text.Trim(),1,LeadId);
+                        db.Query<LeadScanMaster>("update LeadScanMaster set LeadNotes=? , Flag = ? WHERE LeadId = ?", edittxtNote.Text.Trim(),(int)FalgEnum.Added,LeadId);
                         Toast.MakeText(this, AppResource.NoteUpdated, ToastLength.Short).Show();
                     }
 
                     else if (LeadId != 0 && mode == ConfigEntity.LstEvMode.ElementAt(1).ToString())
                     {
-                        db.Query<AttendeeScanMaster>("update AttendeeScanMaster set AttendeeNote=? , Flag = ? WHERE AttendeeId = ?", edittxtNote.Text.Trim(),1,LeadId);
+                        db.Query<AttendeeScanMaster>("update AttendeeScanMaster set AttendeeNote=? , Flag = ? WHERE AttendeeId = ?", edittxtNote.Text.Trim(),(int)FalgEnum.Added,LeadId);
                         Toast.MakeText(this, AppResource.NoteUpdated, ToastLength.Short).Show();
                     }
 
@@ -180,7 +180,7 @@ namespace SydeNex.Droid.Activities
 
                     else if (LeadId != 0 && mode == ConfigEntity.LstEvMode.ElementAt(2).ToString())
                     {
-                        db.Query<AccessAttendeeScanMaster>("update AccessAttendeeScanMaster set AttendeeNote=? , Flag = ? WHERE AttendeeId = ?", edittxtNote.Text.Trim(), 1, LeadId);
+                        db.Query<AccessAttendeeScanMaster>("update AccessAttendeeScanMaster set AttendeeNote=? , Flag = ? WHERE AttendeeId = ?", edittxtNote.Text.Trim(), (int)FalgEnum.Added, LeadId);
                         Toast.MakeText(this, AppResource.NoteUpdated, ToastLength.Short).Show();
                     }
                     // Home is always started after a non-empty note, even when no branch matched
