@@ -1070,7 +1070,7 @@ namespace SydeNex.Droid.Activities
                             qualifierEntity.ActivationCode = sharedPreferences.GetString("ActivationInfo_ActivationCode", null);
                             qualifierEntity.ShowName = (string)jobject["show_name"];
                             // New questions are stored with flag 0.
-                            qualifierEntity.Flag = 0;
+                            qualifierEntity.Flag = (int)FalgEnum.NoAction;
 
                             db.Insert(qualifierEntity);
                         }

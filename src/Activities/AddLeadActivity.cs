@@ -224,7 +224,7 @@ namespace SydeNex.Droid.Activities
 
                 leadscanmaster = new LeadScanMaster();
                 leadscanmaster.LeadFirstName = txtEditFirstName.Text;
-                leadscanmaster.Flag = 1;
+                leadscanmaster.Flag = (int)FalgEnum.Added;
                 leadscanmaster.LeadLastName = txtEditLastName.Text;
                 // Each lead gets its own GUID string, independent of the database-assigned LeadId.
                 leadscanmaster.LeadGUId = Convert.ToString(Guid.NewGuid());

@@ -157,7 +157,7 @@ namespace SydeNex.Droid.Activities
 
                         // Only LeadScanMaster is flagged, whatever the event mode. A LeadId of 0
                         // or an unknown id matches no row.
-                        db.Query<LeadScanMaster>("update LeadScanMaster set Flag = ? WHERE LeadId = ?", 1, LeadId);
+                        db.Query<LeadScanMaster>("update LeadScanMaster set Flag = ? WHERE LeadId = ?", (int)FalgEnum.Added, LeadId);
 
                     }
 

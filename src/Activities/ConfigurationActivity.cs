@@ -135,7 +135,7 @@ namespace SydeNex.Droid.Activities
 
                             // Rows with Flag 1 for this show count as unsent. A single such row
                             // anywhere marks the whole status as Pending.
-                            var _leadScanMFlagTrue = db.Table<LeadScanMaster>().Where(x => x.LeadShowName == showdata.ShowName && x.Flag == 1).ToList();
+                            var _leadScanMFlagTrue = db.Table<LeadScanMaster>().Where(x => x.LeadShowName == showdata.ShowName && x.Flag == (int)FalgEnum.Added).ToList();
                         if (_leadScanMFlagTrue.Count != 0)
                         {
                             flag = false;
@@ -153,7 +153,7 @@ namespace SydeNex.Droid.Activities
                     {
                          // If the table does not exist yet, the list stays empty and the status
                          // reads Synced.
-                         _sessScanMaster = db.Table<AttendeeScanMaster>().Where(x => x.Flag == 1).ToList();
+                         _sessScanMaster = db.Table<AttendeeScanMaster>().Where(x => x.Flag == (int)FalgEnum.Added).ToList();
                     }
                    
 

@@ -225,7 +225,7 @@ namespace SydeNex.Droid.Activities
                 foreach (LeadRetrieval showdata in selectedShow)
                 {
                     // CHECK FOR PENDING SCANS.
-                    var lsm = db.Table<LeadScanMaster>().Where(x => x.LeadShowName == showdata.ShowName && x.Flag == 1).ToList();
+                    var lsm = db.Table<LeadScanMaster>().Where(x => x.LeadShowName == showdata.ShowName && x.Flag == (int)FalgEnum.Added).ToList();
                     if (lsm.Count != 0)
                     {
                         isEverythingSync = false;

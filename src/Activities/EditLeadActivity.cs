@@ -380,7 +380,7 @@ namespace SydeNex.Droid.Activities
                 // The parameters are positional and must stay in the same order as the ?
                 // placeholders. LeadId comes last to match the WHERE clause. Flag is set to 1 on
                 // every save.
-                db.Query<LeadScanMaster>("update LeadScanMaster set LeadFirstName = ?, LeadLastName = ?, LeadCompany = ?, LeadJobTitle = ?, LeadEmail = ?, LeadPhone = ?, LeadMobile = ?, Flag = ? , LeadAddress=?, LeadAddress2=?, LeadCity=?, LeadState=?,LeadZip=?,LeadCountry=? WHERE LeadId = ?", txtEditFirstName.Text, txtEditLastName.Text, txtEditCompany.Text, txtEditJobTitle.Text, txtEditEmail.Text, txtEditPhone.Text, txtEditMobile.Text, 1, txtEditAddress1.Text, txtEditAddress2.Text, txtEditCity.Text, txtEditState.Text, txtEditZip.Text, txtEditCountry.Text, LeadId);
+                db.Query<LeadScanMaster>("update LeadScanMaster set LeadFirstName = ?, LeadLastName = ?, LeadCompany = ?, LeadJobTitle = ?, LeadEmail = ?, LeadPhone = ?, LeadMobile = ?, Flag = ? , LeadAddress=?, LeadAddress2=?, LeadCity=?, LeadState=?,LeadZip=?,LeadCountry=? WHERE LeadId = ?", txtEditFirstName.Text, txtEditLastName.Text, txtEditCompany.Text, txtEditJobTitle.Text, txtEditEmail.Text, txtEditPhone.Text, txtEditMobile.Text, (int)FalgEnum.Added, txtEditAddress1.Text, txtEditAddress2.Text, txtEditCity.Text, txtEditState.Text, txtEditZip.Text, txtEditCountry.Text, LeadId);
                 Toast.MakeText(this, AppResource.LeadDetailsMessage, ToastLength.Short).Show();
             }
             else

@@ -142,7 +142,7 @@ namespace SydeNex.Droid.Activities
                         db.Insert(qualifierResponseEntity);
                     }
                     // Flag = 1 on the lead row is what marks it as qualified.
-                    db.Query<LeadScanMaster>("update LeadScanMaster set Flag = ? WHERE LeadId = ?", 1, LeadId);
+                    db.Query<LeadScanMaster>("update LeadScanMaster set Flag = ? WHERE LeadId = ?", (int)FalgEnum.Added, LeadId);
                 }
                 else
                 {
@@ -182,7 +182,7 @@ namespace SydeNex.Droid.Activities
                         }
                     }
                     // The lead is flagged as qualified again on every later save as well.
-                    db.Query<LeadScanMaster>("update LeadScanMaster set Flag = ? WHERE LeadId = ?", 1, LeadId);
+                    db.Query<LeadScanMaster>("update LeadScanMaster set Flag = ? WHERE LeadId = ?", (int)FalgEnum.Added, LeadId);
                 }
             }
             catch (Exception ex)

@@ -417,7 +417,7 @@ namespace SydeNex.Droid.Activities
                     recorder.Stop();
                 }
                 // Query is used here only to run the update; the returned list is not used.
-                db.Query<LeadScanMaster>("update LeadScanMaster set Flag = ? WHERE LeadId = ?", 1, LeadId);
+                db.Query<LeadScanMaster>("update LeadScanMaster set Flag = ? WHERE LeadId = ?", (int)FalgEnum.Added, LeadId);
                 StartActivity(typeof(HomeActivity));
                 Finish();
             }
