@@ -263,9 +263,9 @@ namespace SydeNex.Droid.Activities
                             // names the state the button will switch to next.
                             zxingFlashButton.Click += (e, s) =>
                             {
-                                var ld = (Button)e;
-                                if (scanner.IsTorchOn) ld.Text = AppResource.FlashOn;
-                                else ld.Text = AppResource.FlashOFF;
+                                var flashButton = (Button)e;
+                                if (scanner.IsTorchOn) flashButton.Text = AppResource.FlashOn;
+                                else flashButton.Text = AppResource.FlashOFF;
 
                                 scanner.ToggleTorch();
                             };
