@@ -118,9 +118,9 @@ namespace SydeNex.Droid.Adapters
             for (int j = 0; j < lstAttendess.Count; j++)
             {
                 // Matching is case-sensitive, so "a" and "A" become separate sections.
-                string lkp = lstAttendess[j].AttendeeFirstName[0].ToString();
-                if (!alphabetIndex.ContainsKey(lkp))
-                    alphabetIndex.Add(lkp, j);
+                string initial = lstAttendess[j].AttendeeFirstName[0].ToString();
+                if (!alphabetIndex.ContainsKey(initial))
+                    alphabetIndex.Add(initial, j);
             }
 
             // Sections follow the dictionary's key order, which matches first-seen order, and that
