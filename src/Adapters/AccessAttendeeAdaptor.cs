@@ -71,7 +71,7 @@ namespace SydeNex.Droid.Adapters
                     DateTime dtscanOn = DateTime.Parse(lstAttendess[position].AttendeeCreatedOn.Replace("T", " "), culture);
                     // The hour is parsed back to an int to drop the leading zero, so 09:05 PM
                     // shows as "9:05PM".
-                    txtViewDateAndTime.Text = lstAttendess[position].AttendeeFirstName + " - " + dtscanOn.Day.ToString() + " " + ToMonthNameAbb(dtscanOn) + ", " + dtscanOn.Year.ToString() + AppResource.TimeFormatAt + (Int32.Parse(dtscanOn.ToString("hh"))).ToString() + ":" + dtscanOn.ToString("mm") + dtscanOn.ToString("tt");
+                    txtViewDateAndTime.Text = lstAttendess[position].AttendeeFirstName + " - " + dtscanOn.Day.ToString() + " " + ToAbbreviatedMonthName(dtscanOn) + ", " + dtscanOn.Year.ToString() + AppResource.TimeFormatAt + (Int32.Parse(dtscanOn.ToString("hh"))).ToString() + ":" + dtscanOn.ToString("mm") + dtscanOn.ToString("tt");
 
                     // A creation time other than "00" means the badge was scanned; the entry type
                     // then picks the icon, and any value other than unauthorised or duplicate
@@ -104,7 +104,7 @@ namespace SydeNex.Droid.Adapters
             return view;
         }
 
-        public string ToMonthNameAbb(DateTime scantime) =>
+        public string ToAbbreviatedMonthName(DateTime scantime) =>
                System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.GetAbbreviatedMonthName(scantime.Month);
 
         /// <summary>
