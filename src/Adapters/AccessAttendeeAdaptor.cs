@@ -17,7 +17,7 @@ namespace SydeNex.Droid.Adapters
     /// </summary>
     public class AccessAttendeeAdaptor : BaseAdapter<AccessAttendeeScanMaster>, ISectionIndexer
     {
-        List<AccessAttendeeScanMaster> lstAttendess;
+        List<AccessAttendeeScanMaster> lstAttendees;
         private Activity context;
         private ImageView authImageType;
         private System.Globalization.CultureInfo culture;
@@ -35,7 +35,7 @@ namespace SydeNex.Droid.Adapters
             // Sorted by first name so entries sharing an initial sit together; the section index
             // depends on this order. The caller's list is copied, so later changes to it are not
             // seen here.
-            lstAttendess = lstAccessAttendee.OrderBy(t => t.AttendeeFirstName).ToList<AccessAttendeeScanMaster>();
+            lstAttendees = lstAccessAttendee.OrderBy(t => t.AttendeeFirstName).ToList<AccessAttendeeScanMaster>();
             BuildSectionIndexer();
         }
         public override long GetItemId(int position)
@@ -44,12 +44,12 @@ namespace SydeNex.Droid.Adapters
         }
         public override AccessAttendeeScanMaster this[int position]
         {
-            get { return lstAttendess[position]; }
+            get { return lstAttendees[position]; }
         }
 
         public override int Count
         {
-            get { return lstAttendess.Count; }
+            get { return lstAttendees.Count; }
         }
 
         public override View GetView(int position, View convertView, ViewGroup parent)
@@ -61,26 +61,26 @@ namespace SydeNex.Droid.Adapters
                 txtViewName = view.FindViewById<TextView>(Resource.Id.txtViewName);
                 txtViewDateAndTime = view.FindViewById<TextView>(Resource.Id.txtViewDateAndTime);
                 authImageType = view.FindViewById<ImageView>(Resource.Id.authImageType);
-                txtViewName.Text = string.Format("{0} {1}", lstAttendess[position].AttendeeFirstName, lstAttendess[position].AttendeeLastName);
+                txtViewName.Text = string.Format("{0} {1}", lstAttendees[position].AttendeeFirstName, lstAttendees[position].AttendeeLastName);
 
                 Utility utility = new Utility();
                 utility.SettingFonts(null, new TextView[] { txtViewDateAndTime, txtViewName }, null);
-                if (string.IsNullOrEmpty(lstAttendess[position].AttendeeCreatedOn) == false && lstAttendess[position].AttendeeCreatedOn != "00")
+                if (string.IsNullOrEmpty(lstAttendees[position].AttendeeCreatedOn) == false && lstAttendees[position].AttendeeCreatedOn != "00")
                 {
                     //:::::::::::::::: change date format on event listing item :::::::::::::
-                    DateTime dtscanOn = DateTime.Parse(lstAttendess[position].AttendeeCreatedOn.Replace("T", " "), culture);
+                    DateTime dtscanOn = DateTime.Parse(lstAttendees[position].AttendeeCreatedOn.Replace("T", " "), culture);
                     // The hour is parsed back to an int to drop the leading zero, so 09:05 PM
                     // shows as "9:05PM".
-                    txtViewDateAndTime.Text = lstAttendess[position].AttendeeFirstName + " - " + dtscanOn.Day.ToString() + " " + ToAbbreviatedMonthName(dtscanOn) + ", " + dtscanOn.Year.ToString() + AppResource.TimeFormatAt + (Int32.Parse(dtscanOn.ToString("hh"))).ToString() + ":" + dtscanOn.ToString("mm") + dtscanOn.ToString("tt");
+                    txtViewDateAndTime.Text = lstAttendees[position].AttendeeFirstName + " - " + dtscanOn.Day.ToString() + " " + ToAbbreviatedMonthName(dtscanOn) + ", " + dtscanOn.Year.ToString() + AppResource.TimeFormatAt + (Int32.Parse(dtscanOn.ToString("hh"))).ToString() + ":" + dtscanOn.ToString("mm") + dtscanOn.ToString("tt");
 
                     // A creation time other than "00" means the badge was scanned; the entry type
                     // then picks the icon, and any value other than unauthorised or duplicate
                     // counts as authorised.
-                    if (lstAttendess[position].AttendeeEntryType == AppResource.AttendeeUnAuthorized)
+                    if (lstAttendees[position].AttendeeEntryType == AppResource.AttendeeUnAuthorized)
                     {
                         authImageType.SetImageResource((Resource.Drawable.scan_err));
                     }
-                    else if (lstAttendess[position].AttendeeEntryType == AppResource.DuplicateEntry)
+                    else if (lstAttendees[position].AttendeeEntryType == AppResource.DuplicateEntry)
                     {
                         authImageType.SetImageResource((Resource.Drawable.scan_warning));
                     }
@@ -115,10 +115,10 @@ namespace SydeNex.Droid.Adapters
         {
             alphabetIndex = new Dictionary<string, int>();
 
-            for (int j = 0; j < lstAttendess.Count; j++)
+            for (int j = 0; j < lstAttendees.Count; j++)
             {
                 // Matching is case-sensitive, so "a" and "A" become separate sections.
-                string initial = lstAttendess[j].AttendeeFirstName[0].ToString();
+                string initial = lstAttendees[j].AttendeeFirstName[0].ToString();
                 if (!alphabetIndex.ContainsKey(initial))
                     alphabetIndex.Add(initial, j);
             }
