@@ -55,7 +55,7 @@ namespace SydeNex.Droid.Adapters
                 txtViewCompany = view.FindViewById<TextView>(Resource.Id.txtViewDescription);
               
                 // A lead without a company value shows an empty company.
-                txtViewCompany.Text = Convert.ToString(lstLeads[position].AttendeeCompany);
+                txtViewCompany.Text = lstLeads[position].AttendeeCompany;
                 txtViewName.Text = lstLeads[position].AttendeeFirstName+" "+ lstLeads[position].AttendeeLastName;
 
                 var dtscanOn = lstLeads[position].AttendeeCreatedOn;
