@@ -984,7 +984,7 @@ namespace SydeNex.Droid.Fragments
         /// Returns true only when sqlite_master holds exactly one table with this name. Any error
         /// is logged and gives false.
         /// </summary>
-        public bool CheckTableExistorNot(string tableName)
+        public bool CheckTableExistsOrNot(string tableName)
         {
             bool tableExistsOrNot = false;
             try
@@ -1016,7 +1016,7 @@ namespace SydeNex.Droid.Fragments
             {
                 List<LeadRetrieval> showList = new List<LeadRetrieval>();
                 bool isSynced = true;
-                if (CheckTableExistorNot("LeadRetrieval"))
+                if (CheckTableExistsOrNot("LeadRetrieval"))
                 {
                     // Grouping by show name keeps one LeadRetrieval row per show, so each show is
                     // checked once.
