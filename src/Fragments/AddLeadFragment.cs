@@ -513,7 +513,7 @@ namespace SydeNex.Droid.Fragments
                             // rows to show the pending label.
                             leadScanMasterObj.Flag = 1;
                             // The four posts run in order on the UI thread. The id must be read
-                            // back and stored in CurrentLeadID before RecordInsertedSucceessfully
+                            // back and stored in CurrentLeadID before RecordInsertedSuccessfully
                             // runs, because GetLastAddedLeadDetails reloads the lead from that
                             // preference.
                             context.RunOnUiThread(() => { leadID = db.Insert(leadScanMasterObj); });
@@ -522,7 +522,7 @@ namespace SydeNex.Droid.Fragments
                             // current show name.
                             context.RunOnUiThread(() => { leadID = db.Table<LeadScanMaster>().Max(x => x.LeadId); });
                             context.RunOnUiThread(() => { ActivationActivity.sharedPreferences.Edit().PutString("CurrentLeadID", Convert.ToString(leadID)).Commit(); });
-                            context.RunOnUiThread(() => { RecordInsertedSucceessfully(); });
+                            context.RunOnUiThread(() => { RecordInsertedSuccessfully(); });
                         }
                         else
                         {
@@ -571,7 +571,7 @@ namespace SydeNex.Droid.Fragments
                         context.RunOnUiThread(() => { leadID = db.Insert(leadScanMasterObj); });
                         context.RunOnUiThread(() => { leadID = db.Table<LeadScanMaster>().Max(x => x.LeadId); });
                         context.RunOnUiThread(() => { ActivationActivity.sharedPreferences.Edit().PutString("CurrentLeadID", Convert.ToString(leadID)).Commit(); });
-                        context.RunOnUiThread(() => { RecordInsertedSucceessfully(); });
+                        context.RunOnUiThread(() => { RecordInsertedSuccessfully(); });
                     }
                     else
                     {
@@ -590,7 +590,7 @@ namespace SydeNex.Droid.Fragments
             }
         }
 
-        private void RecordInsertedSucceessfully()
+        private void RecordInsertedSuccessfully()
         {
             try
             {
