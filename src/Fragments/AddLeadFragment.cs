@@ -685,8 +685,7 @@ namespace SydeNex.Droid.Fragments
 
         public string ToMonthName()
         {
-            string monthName = CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(DateTime.Now.Month);
-            return monthName;
+            return CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(DateTime.Now.Month);
         }
 
         /// <summary>
@@ -975,8 +974,7 @@ namespace SydeNex.Droid.Fragments
 
         public string ToMonthName(DateTime scantime)
         {
-            string monthName = CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(scantime.Month);
-            return monthName;
+            return CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(scantime.Month);
         }
 
 
