@@ -511,7 +511,7 @@ namespace SydeNex.Droid.Fragments
                             leadScanMasterObj.LeadSession = string.Empty;
                             // Flag 1 marks the row as not yet synced. CheckStatus counts these
                             // rows to show the pending label.
-                            leadScanMasterObj.Flag = 1;
+                            leadScanMasterObj.Flag = (int)FalgEnum.Added;
                             // The four posts run in order on the UI thread. The id must be read
                             // back and stored in CurrentLeadID before RecordInsertedSuccessfully
                             // runs, because GetLastAddedLeadDetails reloads the lead from that
@@ -567,7 +567,7 @@ namespace SydeNex.Droid.Fragments
                         leadScanMasterObj.LeadCreatedOn = DateTime.Now;
                         leadScanMasterObj.LeadVoiceMemo = string.Empty;
                         leadScanMasterObj.LeadSession = string.Empty;
-                        leadScanMasterObj.Flag = 1;
+                        leadScanMasterObj.Flag = (int)FalgEnum.Added;
                         context.RunOnUiThread(() => { leadID = db.Insert(leadScanMasterObj); });
                         context.RunOnUiThread(() => { leadID = db.Table<LeadScanMaster>().Max(x => x.LeadId); });
                         context.RunOnUiThread(() => { ActivationActivity.sharedPreferences.Edit().PutString("CurrentLeadID", Convert.ToString(leadID)).Commit(); });
@@ -1023,7 +1023,7 @@ namespace SydeNex.Droid.Fragments
 
                 foreach (LeadRetrieval showdata in showList)
                 {
-                    List<LeadScanMaster> lsm = db.Table<LeadScanMaster>().Where(x => x.LeadShowName == showdata.ShowName && x.Flag == 1).ToList();
+                    List<LeadScanMaster> lsm = db.Table<LeadScanMaster>().Where(x => x.LeadShowName == showdata.ShowName && x.Flag == (int)FalgEnum.Added).ToList();
                     if (lsm.Count != 0)
                     {
                         isSynced = false;
