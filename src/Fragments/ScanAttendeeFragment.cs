@@ -403,7 +403,7 @@ namespace SydeNex.Droid.Fragments
                                     AttendeeActCode = session.ActivationCode,
                                     AttendeeCreatedOn = DateTime.Now,
                                     AttendeeShowName =session.ShowName,
-                                    Flag = 1
+                                    Flag = (int)FalgEnum.Added
                                 };
 
                                 // Insert returns the number of rows added, not a key. So
@@ -470,7 +470,7 @@ namespace SydeNex.Droid.Fragments
                                 AttendeeActCode = session.ActivationCode,
                                 AttendeeCreatedOn = DateTime.Now,
                                 AttendeeShowName =session.ShowName,
-                                Flag = 1
+                                Flag = (int)FalgEnum.Added
                             };
 
                             attendeeID = db.Insert(attendeeScanMaster);
