@@ -433,12 +433,12 @@ namespace SydeNex.Droid.Fragments
                             // pattern (yyyy-MM-ddTHH:mm:ss), which sorts in time order as text.
                             // The newest scan comes first only while every stored time uses that
                             // shape.
-                            var rightfind = db.Table<AccessAttendeeScanMaster>().Where(z => z.AttendeeSessionId == (sID) && z.AttendeeCreatedOn != null && z.AttendeeCreatedOn != "00" && z.AttendeeCreatedOn != "").OrderByDescending(x => x.AttendeeCreatedOn).First();
+                            var lastAddedAttendee = db.Table<AccessAttendeeScanMaster>().Where(z => z.AttendeeSessionId == (sID) && z.AttendeeCreatedOn != null && z.AttendeeCreatedOn != "00" && z.AttendeeCreatedOn != "").OrderByDescending(x => x.AttendeeCreatedOn).First();
 
                             // The note button opens the note for this most recent attendee.
-                            attendeeID = rightfind.AttendeeId;
+                            attendeeID = lastAddedAttendee.AttendeeId;
                             // The note button label tells the user whether a note already exists.
-                            if (string.IsNullOrEmpty(rightfind.AttendeeNote))
+                            if (string.IsNullOrEmpty(lastAddedAttendee.AttendeeNote))
                             {
                                 btnAddNote.Text = AppResource.AddNote;
                             }
@@ -446,10 +446,10 @@ namespace SydeNex.Droid.Fragments
                             {
                                 btnAddNote.Text = AppResource.AddNoteNew;
                             }
-                            string strAttendeefullname = rightfind.AttendeeFirstName + " " + rightfind.AttendeeLastName;
+                            string strAttendeefullname = lastAddedAttendee.AttendeeFirstName + " " + lastAddedAttendee.AttendeeLastName;
                             txtViewAttendeeName.Text = strAttendeefullname;
-                            txtViewCompany.Text = rightfind.AttendeeCompany;
-                            DateTime scantime = Convert.ToDateTime(rightfind.AttendeeCreatedOn);
+                            txtViewCompany.Text = lastAddedAttendee.AttendeeCompany;
+                            DateTime scantime = Convert.ToDateTime(lastAddedAttendee.AttendeeCreatedOn);
                             // int.Parse of the "hh" text drops the leading zero, so 09:05 PM shows
                             // as "9:05PM".
                             txtViewScanTime.Text = AppResource.ScannedOn + " " + ToMonthName(scantime) + " " + scantime.Day + ", " + scantime.Year + " " + AppResource.TimeFormatAt + " " + int.Parse(scantime.ToString(AppResource.TimeFormathh)) + ":" + scantime.ToString(AppResource.TimeFormatmm) + scantime.ToString(AppResource.TimeFormattt);
