@@ -665,9 +665,9 @@ namespace SydeNex.Droid.Fragments
                             context.RunOnUiThread(() => { GetAttendeeCountAndLastAddedAttendeeDetails(); });
                             // The continuous-scan setting decides whether scanning resumes after a
                             // guest is admitted.
-                            String AllowUnauthorized = ActivationActivity.sharedPreferences.GetString("EPConfigurationSetting_ContinueScan", null);
+                            String continueScan = ActivationActivity.sharedPreferences.GetString("EPConfigurationSetting_ContinueScan", null);
                             context.RunOnUiThread(() => { GetScanStats(); });
-                            if (AllowUnauthorized == ConfigEntity.UISwitchValues.ElementAt(0))
+                            if (continueScan == ConfigEntity.UISwitchValues.ElementAt(0))
                             {
                                 //Continue scan
                                 fromUnauthorized = true;
@@ -709,9 +709,9 @@ namespace SydeNex.Droid.Fragments
                             attendeeID = this.db.Insert(currentAccessAttendeelist);
                             attendeeID = db.Table<AccessAttendeeScanMaster>().Max(x => x.AttendeeId);
                             context.RunOnUiThread(() => { GetAttendeeCountAndLastAddedAttendeeDetails(); });
-                            String AllowUnauthorized = ActivationActivity.sharedPreferences.GetString("EPConfigurationSetting_ContinueScan", null);
+                            String continueScan = ActivationActivity.sharedPreferences.GetString("EPConfigurationSetting_ContinueScan", null);
                             context.RunOnUiThread(() => { GetScanStats(); });
-                            if (AllowUnauthorized == ConfigEntity.UISwitchValues.ElementAt(0))
+                            if (continueScan == ConfigEntity.UISwitchValues.ElementAt(0))
                             {
                                 //Continue scan
                                 fromUnauthorized = true;
