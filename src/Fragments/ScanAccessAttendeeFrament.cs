@@ -396,10 +396,10 @@ namespace SydeNex.Droid.Fragments
                 // A session id of 0 leaves the counts and last-attendee panel unchanged.
                 if (sessionID != 0)
                 {
-                    AccessControl currentAccessAttendeelist = db.Table<AccessControl>().Where(x => x.SessionId == sessionID).FirstOrDefault();
-                    if (currentAccessAttendeelist != null)
+                    AccessControl currentSession = db.Table<AccessControl>().Where(x => x.SessionId == sessionID).FirstOrDefault();
+                    if (currentSession != null)
                     {
-                        txtView.Text = currentAccessAttendeelist.ShowName;
+                        txtView.Text = currentSession.ShowName;
                         string sID = sessionID.ToString();
                         // Any row with an entry time counts toward this total; "00", empty and
                         // null mean the attendee has not entered.
@@ -469,17 +469,17 @@ namespace SydeNex.Droid.Fragments
                 if (db.Table<AccessControl>().Count() > 0)
                 {
                     sessionID.ToString();
-                    var currentAccessAttendeelist = db.Table<AccessControl>().Where(z => z.SessionId == sessionID).FirstOrDefault();
-                    if (currentAccessAttendeelist != null)
+                    var currentSession = db.Table<AccessControl>().Where(z => z.SessionId == sessionID).FirstOrDefault();
+                    if (currentSession != null)
                     {
-                        strSessionRoomName = currentAccessAttendeelist.SessionRoom;
-                        strSessionShowName = currentAccessAttendeelist.ShowName;
-                        currentSessionName = currentAccessAttendeelist.SessionName;
-                        activationCode = currentAccessAttendeelist.ActivationCode;
-                        txtViewSessionRoom.Text = currentAccessAttendeelist.SessionRoom + ",";
+                        strSessionRoomName = currentSession.SessionRoom;
+                        strSessionShowName = currentSession.ShowName;
+                        currentSessionName = currentSession.SessionName;
+                        activationCode = currentSession.ActivationCode;
+                        txtViewSessionRoom.Text = currentSession.SessionRoom + ",";
                         // Session times always use a 12-hour "hh:mm tt" pattern, for example
                         // "09:00 AM-10:30 AM".
-                        txtViewSessionTime.Text = currentAccessAttendeelist.SessionTimeStart.ToString("hh:mm tt") + "-" + currentAccessAttendeelist.SessionTimeEnd.ToString("hh:mm tt");
+                        txtViewSessionTime.Text = currentSession.SessionTimeStart.ToString("hh:mm tt") + "-" + currentSession.SessionTimeEnd.ToString("hh:mm tt");
                     }
                 }
             }
@@ -503,13 +503,13 @@ namespace SydeNex.Droid.Fragments
                 {
                     // The session name used here must already be set, so
                     // PopulateSelectSessionInfoEntityClass has to run before this method.
-                    var currentAccessAttendeelist = db.Table<AccessControl>().Where(t => t.SessionName == currentSessionName && t.SessionId == sessionID).FirstOrDefault();
-                    String activationcode = currentAccessAttendeelist.ActivationCode;
+                    var currentSession = db.Table<AccessControl>().Where(t => t.SessionName == currentSessionName && t.SessionId == sessionID).FirstOrDefault();
+                    String activationcode = currentSession.ActivationCode;
 
                     ServiceHelper serviceHelper = new ServiceHelper();
                     // The request path is "/{DeviceKey}/{sessionID}", for example "/abc/42" for
                     // session 42.
-                    string EventAPIURL = "/" + currentAccessAttendeelist.DeviceKey + "/" + Convert.ToString(this.sessionID);
+                    string EventAPIURL = "/" + currentSession.DeviceKey + "/" + Convert.ToString(this.sessionID);
                     var jsonResult = await serviceHelper.GetRequest(EventAPIURL, "authorized_attendees", true);
                     if (jsonResult != null)
                     {
@@ -542,7 +542,7 @@ namespace SydeNex.Droid.Fragments
                                     // entry_time may be null or empty for attendees who have not
                                     // entered; the counts treat such rows as pending.
                                     currentAccessAttendeelist1.AttendeeCreatedOn = (string)item["entry_time"];
-                                    currentAccessAttendeelist1.AttendeeShowName = currentAccessAttendeelist.ShowName;
+                                    currentAccessAttendeelist1.AttendeeShowName = currentSession.ShowName;
                                     currentAccessAttendeelist1.AttendeeEntryType = "Authorized";
                                     currentAccessAttendeelist1.Flag = 0;
                                     // An existing row is found by access key, session name and
