@@ -635,32 +635,32 @@ namespace SydeNex.Droid.Fragments
                         var listCount = db.Table<AccessAttendeeScanMaster>().Where(z => z.AttendeeKey == attendeeKey && z.AttendeeSessionName == currentSessionName && z.AttendeeSessionId == strSessionID).FirstOrDefault();
                         if (listCount == null)
                         {
-                            AccessAttendeeScanMaster currentAccessAttendeelist = new AccessAttendeeScanMaster();
-                            currentAccessAttendeelist.AttendeeGUId = Guid.NewGuid().ToString();
-                            currentAccessAttendeelist.AttendeeFirstName = lstattendeevalue.ElementAt(0);
-                            currentAccessAttendeelist.AttendeeLastName = lstattendeevalue.ElementAt(1);
-                            currentAccessAttendeelist.AttendeeCompany = lstattendeevalue.ElementAt(2);
-                            currentAccessAttendeelist.AttendeeJobTitle = lstattendeevalue.ElementAt(3);
-                            currentAccessAttendeelist.AttendeeEmail = lstattendeevalue.ElementAt(5);
-                            currentAccessAttendeelist.AttendeeMobile = lstattendeevalue.ElementAt(6);
-                            currentAccessAttendeelist.AttendeePhone = lstattendeevalue.ElementAt(4);
-                            currentAccessAttendeelist.AttendeeKey = lstattendeevalue.ElementAt(7);
-                            currentAccessAttendeelist.AttendeeSessionId = strSessionID;
-                            currentAccessAttendeelist.AttendeeSessionName = currentSessionName;
-                            currentAccessAttendeelist.AttendeeSessionTime = String.Empty;
-                            currentAccessAttendeelist.AttendeeRoom = strSessionRoomName;
-                            currentAccessAttendeelist.AttendeeActCode = activationCode;
+                            AccessAttendeeScanMaster guest = new AccessAttendeeScanMaster();
+                            guest.AttendeeGUId = Guid.NewGuid().ToString();
+                            guest.AttendeeFirstName = lstattendeevalue.ElementAt(0);
+                            guest.AttendeeLastName = lstattendeevalue.ElementAt(1);
+                            guest.AttendeeCompany = lstattendeevalue.ElementAt(2);
+                            guest.AttendeeJobTitle = lstattendeevalue.ElementAt(3);
+                            guest.AttendeeEmail = lstattendeevalue.ElementAt(5);
+                            guest.AttendeeMobile = lstattendeevalue.ElementAt(6);
+                            guest.AttendeePhone = lstattendeevalue.ElementAt(4);
+                            guest.AttendeeKey = lstattendeevalue.ElementAt(7);
+                            guest.AttendeeSessionId = strSessionID;
+                            guest.AttendeeSessionName = currentSessionName;
+                            guest.AttendeeSessionTime = String.Empty;
+                            guest.AttendeeRoom = strSessionRoomName;
+                            guest.AttendeeActCode = activationCode;
                             // The "s" pattern keeps local times sortable as text; see the ordering
                             // of the last scan.
-                            currentAccessAttendeelist.AttendeeCreatedOn = DateTime.Now.ToString("s");
-                            currentAccessAttendeelist.AttendeeShowName = strSessionShowName;
+                            guest.AttendeeCreatedOn = DateTime.Now.ToString("s");
+                            guest.AttendeeShowName = strSessionShowName;
                             // The entry type "UnAuthorized" and Flag 1 mark a guest admitted
                             // without being on the downloaded list.
-                            currentAccessAttendeelist.AttendeeEntryType = "UnAuthorized";
-                            currentAccessAttendeelist.Flag = 1;
+                            guest.AttendeeEntryType = "UnAuthorized";
+                            guest.Flag = 1;
                             // Insert returns a row count, not the new id, so the id is read back
                             // next as the highest AttendeeId.
-                            attendeeID = this.db.Insert(currentAccessAttendeelist);
+                            attendeeID = this.db.Insert(guest);
                             attendeeID = db.Table<AccessAttendeeScanMaster>().Max(x => x.AttendeeId);
                             context.RunOnUiThread(() => { GetAttendeeCountAndLastAddedAttendeeDetails(); });
                             // The continuous-scan setting decides whether scanning resumes after a
@@ -687,26 +687,26 @@ namespace SydeNex.Droid.Fragments
                         var listCount = db.Table<AccessAttendeeScanMaster>().Where(z => z.AttendeeKey == attendeeKey && z.AttendeeSessionName == currentSessionName && z.AttendeeSessionId == strSessionID).FirstOrDefault();
                         if (listCount == null)
                         {
-                            var currentAccessAttendeelist = new AccessAttendeeScanMaster();
-                            currentAccessAttendeelist.AttendeeGUId = Guid.NewGuid().ToString();
-                            currentAccessAttendeelist.AttendeeFirstName = string.Empty;
-                            currentAccessAttendeelist.AttendeeLastName = string.Empty;
-                            currentAccessAttendeelist.AttendeeCompany = string.Empty;
-                            currentAccessAttendeelist.AttendeeJobTitle = string.Empty;
-                            currentAccessAttendeelist.AttendeeEmail = string.Empty;
-                            currentAccessAttendeelist.AttendeeMobile = string.Empty;
-                            currentAccessAttendeelist.AttendeePhone = string.Empty;
-                            currentAccessAttendeelist.AttendeeKey = attendeeKey;
-                            currentAccessAttendeelist.AttendeeSessionId = strSessionID;
-                            currentAccessAttendeelist.AttendeeSessionName = currentSessionName;
-                            currentAccessAttendeelist.AttendeeSessionTime = String.Empty;
-                            currentAccessAttendeelist.AttendeeRoom = strSessionRoomName;
-                            currentAccessAttendeelist.AttendeeActCode = activationCode;
-                            currentAccessAttendeelist.AttendeeCreatedOn = DateTime.Now.ToString("s");
-                            currentAccessAttendeelist.AttendeeShowName = strSessionShowName;
-                            currentAccessAttendeelist.AttendeeEntryType = "UnAuthorized";
-                            currentAccessAttendeelist.Flag = 1;
-                            attendeeID = this.db.Insert(currentAccessAttendeelist);
+                            var guest = new AccessAttendeeScanMaster();
+                            guest.AttendeeGUId = Guid.NewGuid().ToString();
+                            guest.AttendeeFirstName = string.Empty;
+                            guest.AttendeeLastName = string.Empty;
+                            guest.AttendeeCompany = string.Empty;
+                            guest.AttendeeJobTitle = string.Empty;
+                            guest.AttendeeEmail = string.Empty;
+                            guest.AttendeeMobile = string.Empty;
+                            guest.AttendeePhone = string.Empty;
+                            guest.AttendeeKey = attendeeKey;
+                            guest.AttendeeSessionId = strSessionID;
+                            guest.AttendeeSessionName = currentSessionName;
+                            guest.AttendeeSessionTime = String.Empty;
+                            guest.AttendeeRoom = strSessionRoomName;
+                            guest.AttendeeActCode = activationCode;
+                            guest.AttendeeCreatedOn = DateTime.Now.ToString("s");
+                            guest.AttendeeShowName = strSessionShowName;
+                            guest.AttendeeEntryType = "UnAuthorized";
+                            guest.Flag = 1;
+                            attendeeID = this.db.Insert(guest);
                             attendeeID = db.Table<AccessAttendeeScanMaster>().Max(x => x.AttendeeId);
                             context.RunOnUiThread(() => { GetAttendeeCountAndLastAddedAttendeeDetails(); });
                             String continueScan = ActivationActivity.sharedPreferences.GetString("EPConfigurationSetting_ContinueScan", null);
