@@ -524,45 +524,45 @@ namespace SydeNex.Droid.Fragments
                             {
                                 foreach (var item in apiResponse["attendees"])
                                 {
-                                    var currentAccessAttendeelist1 = new AccessAttendeeScanMaster();
-                                    currentAccessAttendeelist1.AttendeeGUId = string.Empty;
-                                    currentAccessAttendeelist1.AttendeeFirstName = (string)item["fname"];
-                                    currentAccessAttendeelist1.AttendeeLastName = (string)item["lname"];
-                                    currentAccessAttendeelist1.AttendeeCompany = String.Empty;
-                                    currentAccessAttendeelist1.AttendeeJobTitle = String.Empty;
-                                    currentAccessAttendeelist1.AttendeeEmail = String.Empty;
-                                    currentAccessAttendeelist1.AttendeeMobile = String.Empty;
-                                    currentAccessAttendeelist1.AttendeePhone = String.Empty;
-                                    currentAccessAttendeelist1.AttendeeKey = (string)item["access_key"];
-                                    currentAccessAttendeelist1.AttendeeSessionId = sessionID.ToString();
-                                    currentAccessAttendeelist1.AttendeeSessionName = currentSessionName;
-                                    currentAccessAttendeelist1.AttendeeSessionTime = String.Empty;
-                                    currentAccessAttendeelist1.AttendeeRoom = String.Empty;
-                                    currentAccessAttendeelist1.AttendeeActCode = activationcode;
+                                    var attendee = new AccessAttendeeScanMaster();
+                                    attendee.AttendeeGUId = string.Empty;
+                                    attendee.AttendeeFirstName = (string)item["fname"];
+                                    attendee.AttendeeLastName = (string)item["lname"];
+                                    attendee.AttendeeCompany = String.Empty;
+                                    attendee.AttendeeJobTitle = String.Empty;
+                                    attendee.AttendeeEmail = String.Empty;
+                                    attendee.AttendeeMobile = String.Empty;
+                                    attendee.AttendeePhone = String.Empty;
+                                    attendee.AttendeeKey = (string)item["access_key"];
+                                    attendee.AttendeeSessionId = sessionID.ToString();
+                                    attendee.AttendeeSessionName = currentSessionName;
+                                    attendee.AttendeeSessionTime = String.Empty;
+                                    attendee.AttendeeRoom = String.Empty;
+                                    attendee.AttendeeActCode = activationcode;
                                     // entry_time may be null or empty for attendees who have not
                                     // entered; the counts treat such rows as pending.
-                                    currentAccessAttendeelist1.AttendeeCreatedOn = (string)item["entry_time"];
-                                    currentAccessAttendeelist1.AttendeeShowName = currentSession.ShowName;
-                                    currentAccessAttendeelist1.AttendeeEntryType = "Authorized";
-                                    currentAccessAttendeelist1.Flag = 0;
+                                    attendee.AttendeeCreatedOn = (string)item["entry_time"];
+                                    attendee.AttendeeShowName = currentSession.ShowName;
+                                    attendee.AttendeeEntryType = "Authorized";
+                                    attendee.Flag = 0;
                                     // An existing row is found by access key, session name and
                                     // session id together. A key already stored for this session
                                     // is never inserted twice.
-                                    var records = this.db.Table<AccessAttendeeScanMaster>().Where(t => t.AttendeeSessionName == this.currentSessionName && t.AttendeeSessionId == this.strSessionID && t.AttendeeKey == currentAccessAttendeelist1.AttendeeKey).FirstOrDefault();
+                                    var records = this.db.Table<AccessAttendeeScanMaster>().Where(t => t.AttendeeSessionName == this.currentSessionName && t.AttendeeSessionId == this.strSessionID && t.AttendeeKey == attendee.AttendeeKey).FirstOrDefault();
                                     if (records == null)
                                     {
-                                        this.db.Insert(currentAccessAttendeelist1);
+                                        this.db.Insert(attendee);
                                     }
                                     else
                                     {
                                         // The server entry time is copied only when it is
                                         // non-empty. An empty value from the server never clears a
                                         // time recorded locally.
-                                        if(!string.IsNullOrEmpty(currentAccessAttendeelist1.AttendeeCreatedOn))
+                                        if(!string.IsNullOrEmpty(attendee.AttendeeCreatedOn))
                                         { 
                                             // Flag 0 marks a time that came from the server. Local
                                             // scans and admitted guests set Flag 1.
-                                            this.db.Query<AccessAttendeeScanMaster>("update AccessAttendeeScanMaster set AttendeeCreatedOn = ?, Flag = ?" + " WHERE AttendeeKey = ? and AttendeeSessionName = ? and AttendeeSessionId = ?", currentAccessAttendeelist1.AttendeeCreatedOn, 0, currentAccessAttendeelist1.AttendeeKey, this.currentSessionName, this.strSessionID);
+                                            this.db.Query<AccessAttendeeScanMaster>("update AccessAttendeeScanMaster set AttendeeCreatedOn = ?, Flag = ?" + " WHERE AttendeeKey = ? and AttendeeSessionName = ? and AttendeeSessionId = ?", attendee.AttendeeCreatedOn, 0, attendee.AttendeeKey, this.currentSessionName, this.strSessionID);
                                         }
                                     }
                                 }
