@@ -632,8 +632,8 @@ namespace SydeNex.Droid.Fragments
                         string attendeeKey = lstattendeevalue.ElementAt(7);
                         // The guest is inserted only if the key is still unknown for this session.
                         // A second confirm for the same key adds nothing.
-                        var listCount = db.Table<AccessAttendeeScanMaster>().Where(z => z.AttendeeKey == attendeeKey && z.AttendeeSessionName == currentSessionName && z.AttendeeSessionId == strSessionID).FirstOrDefault();
-                        if (listCount == null)
+                        var listedAttendee = db.Table<AccessAttendeeScanMaster>().Where(z => z.AttendeeKey == attendeeKey && z.AttendeeSessionName == currentSessionName && z.AttendeeSessionId == strSessionID).FirstOrDefault();
+                        if (listedAttendee == null)
                         {
                             AccessAttendeeScanMaster guest = new AccessAttendeeScanMaster();
                             guest.AttendeeGUId = Guid.NewGuid().ToString();
@@ -684,8 +684,8 @@ namespace SydeNex.Droid.Fragments
                     else//Codabar
                     {
                         string attendeeKey = Attendeevalue;
-                        var listCount = db.Table<AccessAttendeeScanMaster>().Where(z => z.AttendeeKey == attendeeKey && z.AttendeeSessionName == currentSessionName && z.AttendeeSessionId == strSessionID).FirstOrDefault();
-                        if (listCount == null)
+                        var listedAttendee = db.Table<AccessAttendeeScanMaster>().Where(z => z.AttendeeKey == attendeeKey && z.AttendeeSessionName == currentSessionName && z.AttendeeSessionId == strSessionID).FirstOrDefault();
+                        if (listedAttendee == null)
                         {
                             var guest = new AccessAttendeeScanMaster();
                             guest.AttendeeGUId = Guid.NewGuid().ToString();
@@ -782,8 +782,8 @@ namespace SydeNex.Droid.Fragments
                         {
                             // Only field 7, the access key, is used to match the downloaded list.
                             string attendeeKey = value.ElementAt(7);
-                            AccessAttendeeScanMaster listCount = db.Table<AccessAttendeeScanMaster>().Where(z => z.AttendeeKey == attendeeKey && z.AttendeeSessionName == currentSessionName && z.AttendeeSessionId == strSessionID).FirstOrDefault();
-                            if (listCount == null)
+                            AccessAttendeeScanMaster listedAttendee = db.Table<AccessAttendeeScanMaster>().Where(z => z.AttendeeKey == attendeeKey && z.AttendeeSessionName == currentSessionName && z.AttendeeSessionId == strSessionID).FirstOrDefault();
+                            if (listedAttendee == null)
                             {
                                 // An unknown badge gives a 1-second vibration before the admit
                                 // dialog appears.
@@ -811,20 +811,20 @@ namespace SydeNex.Droid.Fragments
                                 // Contact fields are filled from the badge, the time is set to now
                                 // and Flag is set to 1. The first and last names from the download
                                 // are kept.
-                                if (listCount.AttendeeCreatedOn == "00" || string.IsNullOrEmpty(listCount.AttendeeCreatedOn))
+                                if (listedAttendee.AttendeeCreatedOn == "00" || string.IsNullOrEmpty(listedAttendee.AttendeeCreatedOn))
                                 {
-                                    listCount.AttendeeGUId = Convert.ToString(Guid.NewGuid());
-                                    listCount.AttendeeCompany = value.ElementAt(2);
-                                    listCount.AttendeeJobTitle = value.ElementAt(3);
-                                    listCount.AttendeeEmail = value.ElementAt(5);
-                                    listCount.AttendeeMobile = value.ElementAt(6);
-                                    listCount.AttendeePhone = value.ElementAt(4);
-                                    listCount.AttendeeKey = value.ElementAt(7);
-                                    listCount.AttendeeSessionTime = string.Empty;
-                                    listCount.AttendeeRoom = strSessionRoomName;
-                                    listCount.AttendeeCreatedOn = DateTime.Now.ToString("s");
-                                    listCount.AttendeeShowName = strSessionShowName;
-                                    db.Query<AccessAttendeeScanMaster>("update AccessAttendeeScanMaster set AttendeeGUId = ?, AttendeeCompany = ?, AttendeeJobTitle = ?, AttendeeEmail = ?, AttendeeMobile = ?, AttendeePhone = ?, AttendeeRoom = ?, AttendeeCreatedOn = ?, AttendeeShowName = ?, Flag = ?" + " WHERE AttendeeKey = ? and AttendeeSessionId =? and AttendeeSessionName = ?", listCount.AttendeeGUId, listCount.AttendeeCompany, listCount.AttendeeJobTitle, listCount.AttendeeEmail, listCount.AttendeeMobile, listCount.AttendeePhone, listCount.AttendeeRoom, listCount.AttendeeCreatedOn, listCount.AttendeeShowName, 1, listCount.AttendeeKey, strSessionID, currentSessionName);
+                                    listedAttendee.AttendeeGUId = Convert.ToString(Guid.NewGuid());
+                                    listedAttendee.AttendeeCompany = value.ElementAt(2);
+                                    listedAttendee.AttendeeJobTitle = value.ElementAt(3);
+                                    listedAttendee.AttendeeEmail = value.ElementAt(5);
+                                    listedAttendee.AttendeeMobile = value.ElementAt(6);
+                                    listedAttendee.AttendeePhone = value.ElementAt(4);
+                                    listedAttendee.AttendeeKey = value.ElementAt(7);
+                                    listedAttendee.AttendeeSessionTime = string.Empty;
+                                    listedAttendee.AttendeeRoom = strSessionRoomName;
+                                    listedAttendee.AttendeeCreatedOn = DateTime.Now.ToString("s");
+                                    listedAttendee.AttendeeShowName = strSessionShowName;
+                                    db.Query<AccessAttendeeScanMaster>("update AccessAttendeeScanMaster set AttendeeGUId = ?, AttendeeCompany = ?, AttendeeJobTitle = ?, AttendeeEmail = ?, AttendeeMobile = ?, AttendeePhone = ?, AttendeeRoom = ?, AttendeeCreatedOn = ?, AttendeeShowName = ?, Flag = ?" + " WHERE AttendeeKey = ? and AttendeeSessionId =? and AttendeeSessionName = ?", listedAttendee.AttendeeGUId, listedAttendee.AttendeeCompany, listedAttendee.AttendeeJobTitle, listedAttendee.AttendeeEmail, listedAttendee.AttendeeMobile, listedAttendee.AttendeePhone, listedAttendee.AttendeeRoom, listedAttendee.AttendeeCreatedOn, listedAttendee.AttendeeShowName, 1, listedAttendee.AttendeeKey, strSessionID, currentSessionName);
                                     vibrator.Vibrate(1000);
                                     if (String.IsNullOrEmpty(ActivationActivity.sharedPreferences.GetString("EPConfigurationSetting_SoundState", null)) || ActivationActivity.sharedPreferences.GetString("EPConfigurationSetting_SoundState", null) == ConfigEntity.UISwitchValues.ElementAt(0))
                                     {
@@ -860,8 +860,8 @@ namespace SydeNex.Droid.Fragments
                         string attendeeKey = result.Text;
                         stringresult = result.Text;
                         attendeeKey = result.Text;
-                        AccessAttendeeScanMaster listCount = db.Table<AccessAttendeeScanMaster>().Where(z => z.AttendeeKey == attendeeKey && z.AttendeeSessionName == currentSessionName && z.AttendeeSessionId == strSessionID).FirstOrDefault();
-                        if (listCount == null)
+                        AccessAttendeeScanMaster listedAttendee = db.Table<AccessAttendeeScanMaster>().Where(z => z.AttendeeKey == attendeeKey && z.AttendeeSessionName == currentSessionName && z.AttendeeSessionId == strSessionID).FirstOrDefault();
+                        if (listedAttendee == null)
                         {
                             vibrator.Vibrate(1000);
                             if (String.IsNullOrEmpty(ActivationActivity.sharedPreferences.GetString("EPConfigurationSetting_SoundState", null)) || ActivationActivity.sharedPreferences.GetString("EPConfigurationSetting_SoundState", null) == ConfigEntity.UISwitchValues.ElementAt(0))
@@ -882,20 +882,20 @@ namespace SydeNex.Droid.Fragments
                             // This follows the same admit-or-duplicate rule as the QR branch.
                             // Because a barcode carries only the key, the contact fields are
                             // blanked.
-                            if (listCount.AttendeeCreatedOn == "00" || string.IsNullOrEmpty(listCount.AttendeeCreatedOn))
+                            if (listedAttendee.AttendeeCreatedOn == "00" || string.IsNullOrEmpty(listedAttendee.AttendeeCreatedOn))
                             {
-                                listCount.AttendeeGUId = Convert.ToString(Guid.NewGuid());
-                                listCount.AttendeeCompany = string.Empty;
-                                listCount.AttendeeJobTitle = string.Empty;
-                                listCount.AttendeeEmail = string.Empty;
-                                listCount.AttendeeMobile = string.Empty;
-                                listCount.AttendeePhone = string.Empty;
-                                listCount.AttendeeKey = result.Text;
-                                listCount.AttendeeSessionTime = string.Empty;
-                                listCount.AttendeeRoom = strSessionRoomName;
-                                listCount.AttendeeCreatedOn = DateTime.Now.ToString("s");
-                                listCount.AttendeeShowName = strSessionShowName;
-                                db.Query<AccessAttendeeScanMaster>("update AccessAttendeeScanMaster set AttendeeGUId = ?, AttendeeCompany = ?, AttendeeJobTitle = ?, AttendeeEmail = ?, AttendeeMobile = ?, AttendeePhone = ?, AttendeeRoom = ?, AttendeeCreatedOn = ?, AttendeeShowName = ?, Flag = ?" + " WHERE AttendeeKey = ? and AttendeeSessionId =? and AttendeeSessionName = ?", listCount.AttendeeGUId, listCount.AttendeeCompany, listCount.AttendeeJobTitle, listCount.AttendeeEmail, listCount.AttendeeMobile, listCount.AttendeePhone, listCount.AttendeeRoom, listCount.AttendeeCreatedOn, listCount.AttendeeShowName, 1, listCount.AttendeeKey, strSessionID, currentSessionName);
+                                listedAttendee.AttendeeGUId = Convert.ToString(Guid.NewGuid());
+                                listedAttendee.AttendeeCompany = string.Empty;
+                                listedAttendee.AttendeeJobTitle = string.Empty;
+                                listedAttendee.AttendeeEmail = string.Empty;
+                                listedAttendee.AttendeeMobile = string.Empty;
+                                listedAttendee.AttendeePhone = string.Empty;
+                                listedAttendee.AttendeeKey = result.Text;
+                                listedAttendee.AttendeeSessionTime = string.Empty;
+                                listedAttendee.AttendeeRoom = strSessionRoomName;
+                                listedAttendee.AttendeeCreatedOn = DateTime.Now.ToString("s");
+                                listedAttendee.AttendeeShowName = strSessionShowName;
+                                db.Query<AccessAttendeeScanMaster>("update AccessAttendeeScanMaster set AttendeeGUId = ?, AttendeeCompany = ?, AttendeeJobTitle = ?, AttendeeEmail = ?, AttendeeMobile = ?, AttendeePhone = ?, AttendeeRoom = ?, AttendeeCreatedOn = ?, AttendeeShowName = ?, Flag = ?" + " WHERE AttendeeKey = ? and AttendeeSessionId =? and AttendeeSessionName = ?", listedAttendee.AttendeeGUId, listedAttendee.AttendeeCompany, listedAttendee.AttendeeJobTitle, listedAttendee.AttendeeEmail, listedAttendee.AttendeeMobile, listedAttendee.AttendeePhone, listedAttendee.AttendeeRoom, listedAttendee.AttendeeCreatedOn, listedAttendee.AttendeeShowName, 1, listedAttendee.AttendeeKey, strSessionID, currentSessionName);
                                 vibrator.Vibrate(1000);
                                 if (String.IsNullOrEmpty(ActivationActivity.sharedPreferences.GetString("EPConfigurationSetting_SoundState", null)) || ActivationActivity.sharedPreferences.GetString("EPConfigurationSetting_SoundState", null) == ConfigEntity.UISwitchValues.ElementAt(0))
                                 {
