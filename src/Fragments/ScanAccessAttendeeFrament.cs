@@ -544,7 +544,7 @@ namespace SydeNex.Droid.Fragments
                                     attendee.AttendeeCreatedOn = (string)item["entry_time"];
                                     attendee.AttendeeShowName = currentSession.ShowName;
                                     attendee.AttendeeEntryType = "Authorized";
-                                    attendee.Flag = 0;
+                                    attendee.Flag = (int)FalgEnum.NoAction;
                                     // An existing row is found by access key, session name and
                                     // session id together. A key already stored for this session
                                     // is never inserted twice.
@@ -562,7 +562,7 @@ namespace SydeNex.Droid.Fragments
                                         { 
                                             // Flag 0 marks a time that came from the server. Local
                                             // scans and admitted guests set Flag 1.
-                                            this.db.Query<AccessAttendeeScanMaster>("update AccessAttendeeScanMaster set AttendeeCreatedOn = ?, Flag = ?" + " WHERE AttendeeKey = ? and AttendeeSessionName = ? and AttendeeSessionId = ?", attendee.AttendeeCreatedOn, 0, attendee.AttendeeKey, this.currentSessionName, this.strSessionID);
+                                            this.db.Query<AccessAttendeeScanMaster>("update AccessAttendeeScanMaster set AttendeeCreatedOn = ?, Flag = ?" + " WHERE AttendeeKey = ? and AttendeeSessionName = ? and AttendeeSessionId = ?", attendee.AttendeeCreatedOn, (int)FalgEnum.NoAction, attendee.AttendeeKey, this.currentSessionName, this.strSessionID);
                                         }
                                     }
                                 }
@@ -657,7 +657,7 @@ namespace SydeNex.Droid.Fragments
                             // The entry type "UnAuthorized" and Flag 1 mark a guest admitted
                             // without being on the downloaded list.
                             guest.AttendeeEntryType = "UnAuthorized";
-                            guest.Flag = 1;
+                            guest.Flag = (int)FalgEnum.Added;
                             // Insert returns a row count, not the new id, so the id is read back
                             // next as the highest AttendeeId.
                             attendeeID = this.db.Insert(guest);
@@ -705,7 +705,7 @@ namespace SydeNex.Droid.Fragments
                             guest.AttendeeCreatedOn = DateTime.Now.ToString("s");
                             guest.AttendeeShowName = strSessionShowName;
                             guest.AttendeeEntryType = "UnAuthorized";
-                            guest.Flag = 1;
+                            guest.Flag = (int)FalgEnum.Added;
                             attendeeID = this.db.Insert(guest);
                             attendeeID = db.Table<AccessAttendeeScanMaster>().Max(x => x.AttendeeId);
                             context.RunOnUiThread(() => { GetAttendeeCountAndLastAddedAttendeeDetails(); });
@@ -824,7 +824,7 @@ namespace SydeNex.Droid.Fragments
                                     listedAttendee.AttendeeRoom = strSessionRoomName;
                                     listedAttendee.AttendeeCreatedOn = DateTime.Now.ToString("s");
                                     listedAttendee.AttendeeShowName = strSessionShowName;
-                                    db.Query<AccessAttendeeScanMaster>("update AccessAttendeeScanMaster set AttendeeGUId = ?, AttendeeCompany = ?, AttendeeJobTitle = ?, AttendeeEmail = ?, AttendeeMobile = ?, AttendeePhone = ?, AttendeeRoom = ?, AttendeeCreatedOn = ?, AttendeeShowName = ?, Flag = ?" + " WHERE AttendeeKey = ? and AttendeeSessionId =? and AttendeeSessionName = ?", listedAttendee.AttendeeGUId, listedAttendee.AttendeeCompany, listedAttendee.AttendeeJobTitle, listedAttendee.AttendeeEmail, listedAttendee.AttendeeMobile, listedAttendee.AttendeePhone, listedAttendee.AttendeeRoom, listedAttendee.AttendeeCreatedOn, listedAttendee.AttendeeShowName, 1, listedAttendee.AttendeeKey, strSessionID, currentSessionName);
+                                    db.Query<AccessAttendeeScanMaster>("update AccessAttendeeScanMaster set AttendeeGUId = ?, AttendeeCompany = ?, AttendeeJobTitle = ?, AttendeeEmail = ?, AttendeeMobile = ?, AttendeePhone = ?, AttendeeRoom = ?, AttendeeCreatedOn = ?, AttendeeShowName = ?, Flag = ?" + " WHERE AttendeeKey = ? and AttendeeSessionId =? and AttendeeSessionName = ?", listedAttendee.AttendeeGUId, listedAttendee.AttendeeCompany, listedAttendee.AttendeeJobTitle, listedAttendee.AttendeeEmail, listedAttendee.AttendeeMobile, listedAttendee.AttendeePhone, listedAttendee.AttendeeRoom, listedAttendee.AttendeeCreatedOn, listedAttendee.AttendeeShowName, (int)FalgEnum.Added, listedAttendee.AttendeeKey, strSessionID, currentSessionName);
                                     vibrator.Vibrate(1000);
                                     if (String.IsNullOrEmpty(ActivationActivity.sharedPreferences.GetString("EPConfigurationSetting_SoundState", null)) || ActivationActivity.sharedPreferences.GetString("EPConfigurationSetting_SoundState", null) == ConfigEntity.UISwitchValues.ElementAt(0))
                                     {
@@ -895,7 +895,7 @@ namespace SydeNex.Droid.Fragments
                                 listedAttendee.AttendeeRoom = strSessionRoomName;
                                 listedAttendee.AttendeeCreatedOn = DateTime.Now.ToString("s");
                                 listedAttendee.AttendeeShowName = strSessionShowName;
-                                db.Query<AccessAttendeeScanMaster>("update AccessAttendeeScanMaster set AttendeeGUId = ?, AttendeeCompany = ?, AttendeeJobTitle = ?, AttendeeEmail = ?, AttendeeMobile = ?, AttendeePhone = ?, AttendeeRoom = ?, AttendeeCreatedOn = ?, AttendeeShowName = ?, Flag = ?" + " WHERE AttendeeKey = ? and AttendeeSessionId =? and AttendeeSessionName = ?", listedAttendee.AttendeeGUId, listedAttendee.AttendeeCompany, listedAttendee.AttendeeJobTitle, listedAttendee.AttendeeEmail, listedAttendee.AttendeeMobile, listedAttendee.AttendeePhone, listedAttendee.AttendeeRoom, listedAttendee.AttendeeCreatedOn, listedAttendee.AttendeeShowName, 1, listedAttendee.AttendeeKey, strSessionID, currentSessionName);
+                                db.Query<AccessAttendeeScanMaster>("update AccessAttendeeScanMaster set AttendeeGUId = ?, AttendeeCompany = ?, AttendeeJobTitle = ?, AttendeeEmail = ?, AttendeeMobile = ?, AttendeePhone = ?, AttendeeRoom = ?, AttendeeCreatedOn = ?, AttendeeShowName = ?, Flag = ?" + " WHERE AttendeeKey = ? and AttendeeSessionId =? and AttendeeSessionName = ?", listedAttendee.AttendeeGUId, listedAttendee.AttendeeCompany, listedAttendee.AttendeeJobTitle, listedAttendee.AttendeeEmail, listedAttendee.AttendeeMobile, listedAttendee.AttendeePhone, listedAttendee.AttendeeRoom, listedAttendee.AttendeeCreatedOn, listedAttendee.AttendeeShowName, (int)FalgEnum.Added, listedAttendee.AttendeeKey, strSessionID, currentSessionName);
                                 vibrator.Vibrate(1000);
                                 if (String.IsNullOrEmpty(ActivationActivity.sharedPreferences.GetString("EPConfigurationSetting_SoundState", null)) || ActivationActivity.sharedPreferences.GetString("EPConfigurationSetting_SoundState", null) == ConfigEntity.UISwitchValues.ElementAt(0))
                                 {
