@@ -468,7 +468,6 @@ namespace SydeNex.Droid.Fragments
             {
                 if (db.Table<AccessControl>().Count() > 0)
                 {
-                    sessionID.ToString();
                     var currentSession = db.Table<AccessControl>().Where(z => z.SessionId == sessionID).FirstOrDefault();
                     if (currentSession != null)
                     {
