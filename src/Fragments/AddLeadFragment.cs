@@ -511,9 +511,9 @@ namespace SydeNex.Droid.Fragments
                             leadScanMasterObj.LeadSession = string.Empty;
                             // Flag 1 marks the row as not yet synced. CheckStatus counts these
                             // rows to show the pending label.
-                            leadScanMasterObj.Flag = 1;
+                            leadScanMasterObj.Flag = (int)FalgEnum.Added;
                             // The four posts run in order on the UI thread. The id must be read
-                            // back and stored in CurrentLeadID before RecordInsertedSucceessfully
+                            // back and stored in CurrentLeadID before RecordInsertedSuccessfully
                             // runs, because GetLastAddedLeadDetails reloads the lead from that
                             // preference.
                             context.RunOnUiThread(() => { leadID = db.Insert(leadScanMasterObj); });
@@ -522,7 +522,7 @@ namespace SydeNex.Droid.Fragments
                             // current show name.
                             context.RunOnUiThread(() => { leadID = db.Table<LeadScanMaster>().Max(x => x.LeadId); });
                             context.RunOnUiThread(() => { ActivationActivity.sharedPreferences.Edit().PutString("CurrentLeadID", Convert.ToString(leadID)).Commit(); });
-                            context.RunOnUiThread(() => { RecordInsertedSucceessfully(); });
+                            context.RunOnUiThread(() => { RecordInsertedSuccessfully(); });
                         }
                         else
                         {
@@ -567,11 +567,11 @@ namespace SydeNex.Droid.Fragments
                         leadScanMasterObj.LeadCreatedOn = DateTime.Now;
                         leadScanMasterObj.LeadVoiceMemo = string.Empty;
                         leadScanMasterObj.LeadSession = string.Empty;
-                        leadScanMasterObj.Flag = 1;
+                        leadScanMasterObj.Flag = (int)FalgEnum.Added;
                         context.RunOnUiThread(() => { leadID = db.Insert(leadScanMasterObj); });
                         context.RunOnUiThread(() => { leadID = db.Table<LeadScanMaster>().Max(x => x.LeadId); });
                         context.RunOnUiThread(() => { ActivationActivity.sharedPreferences.Edit().PutString("CurrentLeadID", Convert.ToString(leadID)).Commit(); });
-                        context.RunOnUiThread(() => { RecordInsertedSucceessfully(); });
+                        context.RunOnUiThread(() => { RecordInsertedSuccessfully(); });
                     }
                     else
                     {
@@ -590,7 +590,7 @@ namespace SydeNex.Droid.Fragments
             }
         }
 
-        private void RecordInsertedSucceessfully()
+        private void RecordInsertedSuccessfully()
         {
             try
             {
@@ -685,8 +685,7 @@ namespace SydeNex.Droid.Fragments
 
         public string ToMonthName()
         {
-            string monthName = CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(DateTime.Now.Month);
-            return monthName;
+            return CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(DateTime.Now.Month);
         }
 
         /// <summary>
@@ -975,8 +974,7 @@ namespace SydeNex.Droid.Fragments
 
         public string ToMonthName(DateTime scantime)
         {
-            string monthName = CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(scantime.Month);
-            return monthName;
+            return CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(scantime.Month);
         }
 
 
@@ -984,7 +982,7 @@ namespace SydeNex.Droid.Fragments
         /// Returns true only when sqlite_master holds exactly one table with this name. Any error
         /// is logged and gives false.
         /// </summary>
-        public bool CheckTableExistorNot(string tableName)
+        public bool CheckTableExistsOrNot(string tableName)
         {
             bool tableExistsOrNot = false;
             try
@@ -1016,7 +1014,7 @@ namespace SydeNex.Droid.Fragments
             {
                 List<LeadRetrieval> showList = new List<LeadRetrieval>();
                 bool isSynced = true;
-                if (CheckTableExistorNot("LeadRetrieval"))
+                if (CheckTableExistsOrNot("LeadRetrieval"))
                 {
                     // Grouping by show name keeps one LeadRetrieval row per show, so each show is
                     // checked once.
@@ -1025,7 +1023,7 @@ namespace SydeNex.Droid.Fragments
 
                 foreach (LeadRetrieval showdata in showList)
                 {
-                    List<LeadScanMaster> lsm = db.Table<LeadScanMaster>().Where(x => x.LeadShowName == showdata.ShowName && x.Flag == 1).ToList();
+                    List<LeadScanMaster> lsm = db.Table<LeadScanMaster>().Where(x => x.LeadShowName == showdata.ShowName && x.Flag == (int)FalgEnum.Added).ToList();
                     if (lsm.Count != 0)
                     {
                         isSynced = false;

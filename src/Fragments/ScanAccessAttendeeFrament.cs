@@ -396,10 +396,10 @@ namespace SydeNex.Droid.Fragments
                 // A session id of 0 leaves the counts and last-attendee panel unchanged.
                 if (sessionID != 0)
                 {
-                    AccessControl currentAccessAttendeelist = db.Table<AccessControl>().Where(x => x.SessionId == sessionID).FirstOrDefault();
-                    if (currentAccessAttendeelist != null)
+                    AccessControl currentSession = db.Table<AccessControl>().Where(x => x.SessionId == sessionID).FirstOrDefault();
+                    if (currentSession != null)
                     {
-                        txtView.Text = currentAccessAttendeelist.ShowName;
+                        txtView.Text = currentSession.ShowName;
                         string sID = sessionID.ToString();
                         // Any row with an entry time counts toward this total; "00", empty and
                         // null mean the attendee has not entered.
@@ -433,12 +433,12 @@ namespace SydeNex.Droid.Fragments
                             // pattern (yyyy-MM-ddTHH:mm:ss), which sorts in time order as text.
                             // The newest scan comes first only while every stored time uses that
                             // shape.
-                            var rightfind = db.Table<AccessAttendeeScanMaster>().Where(z => z.AttendeeSessionId == (sID) && z.AttendeeCreatedOn != null && z.AttendeeCreatedOn != "00" && z.AttendeeCreatedOn != "").OrderByDescending(x => x.AttendeeCreatedOn).First();
+                            var lastAddedAttendee = db.Table<AccessAttendeeScanMaster>().Where(z => z.AttendeeSessionId == (sID) && z.AttendeeCreatedOn != null && z.AttendeeCreatedOn != "00" && z.AttendeeCreatedOn != "").OrderByDescending(x => x.AttendeeCreatedOn).First();
 
                             // The note button opens the note for this most recent attendee.
-                            attendeeID = rightfind.AttendeeId;
+                            attendeeID = lastAddedAttendee.AttendeeId;
                             // The note button label tells the user whether a note already exists.
-                            if (string.IsNullOrEmpty(rightfind.AttendeeNote))
+                            if (string.IsNullOrEmpty(lastAddedAttendee.AttendeeNote))
                             {
                                 btnAddNote.Text = AppResource.AddNote;
                             }
@@ -446,10 +446,10 @@ namespace SydeNex.Droid.Fragments
                             {
                                 btnAddNote.Text = AppResource.AddNoteNew;
                             }
-                            string strAttendeefullname = rightfind.AttendeeFirstName + " " + rightfind.AttendeeLastName;
+                            string strAttendeefullname = lastAddedAttendee.AttendeeFirstName + " " + lastAddedAttendee.AttendeeLastName;
                             txtViewAttendeeName.Text = strAttendeefullname;
-                            txtViewCompany.Text = rightfind.AttendeeCompany;
-                            DateTime scantime = Convert.ToDateTime(rightfind.AttendeeCreatedOn);
+                            txtViewCompany.Text = lastAddedAttendee.AttendeeCompany;
+                            DateTime scantime = Convert.ToDateTime(lastAddedAttendee.AttendeeCreatedOn);
                             // int.Parse of the "hh" text drops the leading zero, so 09:05 PM shows
                             // as "9:05PM".
                             txtViewScanTime.Text = AppResource.ScannedOn + " " + ToMonthName(scantime) + " " + scantime.Day + ", " + scantime.Year + " " + AppResource.TimeFormatAt + " " + int.Parse(scantime.ToString(AppResource.TimeFormathh)) + ":" + scantime.ToString(AppResource.TimeFormatmm) + scantime.ToString(AppResource.TimeFormattt);
@@ -468,18 +468,17 @@ namespace SydeNex.Droid.Fragments
             {
                 if (db.Table<AccessControl>().Count() > 0)
                 {
-                    sessionID.ToString();
-                    var currentAccessAttendeelist = db.Table<AccessControl>().Where(z => z.SessionId == sessionID).FirstOrDefault();
-                    if (currentAccessAttendeelist != null)
+                    var currentSession = db.Table<AccessControl>().Where(z => z.SessionId == sessionID).FirstOrDefault();
+                    if (currentSession != null)
                     {
-                        strSessionRoomName = currentAccessAttendeelist.SessionRoom;
-                        strSessionShowName = currentAccessAttendeelist.ShowName;
-                        currentSessionName = currentAccessAttendeelist.SessionName;
-                        activationCode = currentAccessAttendeelist.ActivationCode;
-                        txtViewSessionRoom.Text = currentAccessAttendeelist.SessionRoom + ",";
+                        strSessionRoomName = currentSession.SessionRoom;
+                        strSessionShowName = currentSession.ShowName;
+                        currentSessionName = currentSession.SessionName;
+                        activationCode = currentSession.ActivationCode;
+                        txtViewSessionRoom.Text = currentSession.SessionRoom + ",";
                         // Session times always use a 12-hour "hh:mm tt" pattern, for example
                         // "09:00 AM-10:30 AM".
-                        txtViewSessionTime.Text = currentAccessAttendeelist.SessionTimeStart.ToString("hh:mm tt") + "-" + currentAccessAttendeelist.SessionTimeEnd.ToString("hh:mm tt");
+                        txtViewSessionTime.Text = currentSession.SessionTimeStart.ToString("hh:mm tt") + "-" + currentSession.SessionTimeEnd.ToString("hh:mm tt");
                     }
                 }
             }
@@ -503,13 +502,13 @@ namespace SydeNex.Droid.Fragments
                 {
                     // The session name used here must already be set, so
                     // PopulateSelectSessionInfoEntityClass has to run before this method.
-                    var currentAccessAttendeelist = db.Table<AccessControl>().Where(t => t.SessionName == currentSessionName && t.SessionId == sessionID).FirstOrDefault();
-                    String activationcode = currentAccessAttendeelist.ActivationCode;
+                    var currentSession = db.Table<AccessControl>().Where(t => t.SessionName == currentSessionName && t.SessionId == sessionID).FirstOrDefault();
+                    String activationcode = currentSession.ActivationCode;
 
                     ServiceHelper serviceHelper = new ServiceHelper();
                     // The request path is "/{DeviceKey}/{sessionID}", for example "/abc/42" for
                     // session 42.
-                    string EventAPIURL = "/" + currentAccessAttendeelist.DeviceKey + "/" + Convert.ToString(this.sessionID);
+                    string EventAPIURL = "/" + currentSession.DeviceKey + "/" + Convert.ToString(this.sessionID);
                     var jsonResult = await serviceHelper.GetRequest(EventAPIURL, "authorized_attendees", true);
                     if (jsonResult != null)
                     {
@@ -524,45 +523,45 @@ namespace SydeNex.Droid.Fragments
                             {
                                 foreach (var item in apiResponse["attendees"])
                                 {
-                                    var currentAccessAttendeelist1 = new AccessAttendeeScanMaster();
-                                    currentAccessAttendeelist1.AttendeeGUId = string.Empty;
-                                    currentAccessAttendeelist1.AttendeeFirstName = (string)item["fname"];
-                                    currentAccessAttendeelist1.AttendeeLastName = (string)item["lname"];
-                                    currentAccessAttendeelist1.AttendeeCompany = String.Empty;
-                                    currentAccessAttendeelist1.AttendeeJobTitle = String.Empty;
-                                    currentAccessAttendeelist1.AttendeeEmail = String.Empty;
-                                    currentAccessAttendeelist1.AttendeeMobile = String.Empty;
-                                    currentAccessAttendeelist1.AttendeePhone = String.Empty;
-                                    currentAccessAttendeelist1.AttendeeKey = (string)item["access_key"];
-                                    currentAccessAttendeelist1.AttendeeSessionId = sessionID.ToString();
-                                    currentAccessAttendeelist1.AttendeeSessionName = currentSessionName;
-                                    currentAccessAttendeelist1.AttendeeSessionTime = String.Empty;
-                                    currentAccessAttendeelist1.AttendeeRoom = String.Empty;
-                                    currentAccessAttendeelist1.AttendeeActCode = activationcode;
+                                    var attendee = new AccessAttendeeScanMaster();
+                                    attendee.AttendeeGUId = string.Empty;
+                                    attendee.AttendeeFirstName = (string)item["fname"];
+                                    attendee.AttendeeLastName = (string)item["lname"];
+                                    attendee.AttendeeCompany = String.Empty;
+                                    attendee.AttendeeJobTitle = String.Empty;
+                                    attendee.AttendeeEmail = String.Empty;
+                                    attendee.AttendeeMobile = String.Empty;
+                                    attendee.AttendeePhone = String.Empty;
+                                    attendee.AttendeeKey = (string)item["access_key"];
+                                    attendee.AttendeeSessionId = sessionID.ToString();
+                                    attendee.AttendeeSessionName = currentSessionName;
+                                    attendee.AttendeeSessionTime = String.Empty;
+                                    attendee.AttendeeRoom = String.Empty;
+                                    attendee.AttendeeActCode = activationcode;
                                     // entry_time may be null or empty for attendees who have not
                                     // entered; the counts treat such rows as pending.
-                                    currentAccessAttendeelist1.AttendeeCreatedOn = (string)item["entry_time"];
-                                    currentAccessAttendeelist1.AttendeeShowName = currentAccessAttendeelist.ShowName;
-                                    currentAccessAttendeelist1.AttendeeEntryType = "Authorized";
-                                    currentAccessAttendeelist1.Flag = 0;
+                                    attendee.AttendeeCreatedOn = (string)item["entry_time"];
+                                    attendee.AttendeeShowName = currentSession.ShowName;
+                                    attendee.AttendeeEntryType = "Authorized";
+                                    attendee.Flag = (int)FalgEnum.NoAction;
                                     // An existing row is found by access key, session name and
                                     // session id together. A key already stored for this session
                                     // is never inserted twice.
-                                    var records = this.db.Table<AccessAttendeeScanMaster>().Where(t => t.AttendeeSessionName == this.currentSessionName && t.AttendeeSessionId == this.strSessionID && t.AttendeeKey == currentAccessAttendeelist1.AttendeeKey).FirstOrDefault();
+                                    var records = this.db.Table<AccessAttendeeScanMaster>().Where(t => t.AttendeeSessionName == this.currentSessionName && t.AttendeeSessionId == this.strSessionID && t.AttendeeKey == attendee.AttendeeKey).FirstOrDefault();
                                     if (records == null)
                                     {
-                                        this.db.Insert(currentAccessAttendeelist1);
+                                        this.db.Insert(attendee);
                                     }
                                     else
                                     {
                                         // The server entry time is copied only when it is
                                         // non-empty. An empty value from the server never clears a
                                         // time recorded locally.
-                                        if(!string.IsNullOrEmpty(currentAccessAttendeelist1.AttendeeCreatedOn))
+                                        if(!string.IsNullOrEmpty(attendee.AttendeeCreatedOn))
                                         { 
                                             // Flag 0 marks a time that came from the server. Local
                                             // scans and admitted guests set Flag 1.
-                                            this.db.Query<AccessAttendeeScanMaster>("update AccessAttendeeScanMaster set AttendeeCreatedOn = ?, Flag = ?" + " WHERE AttendeeKey = ? and AttendeeSessionName = ? and AttendeeSessionId = ?", currentAccessAttendeelist1.AttendeeCreatedOn, 0, currentAccessAttendeelist1.AttendeeKey, this.currentSessionName, this.strSessionID);
+                                            this.db.Query<AccessAttendeeScanMaster>("update AccessAttendeeScanMaster set AttendeeCreatedOn = ?, Flag = ?" + " WHERE AttendeeKey = ? and AttendeeSessionName = ? and AttendeeSessionId = ?", attendee.AttendeeCreatedOn, (int)FalgEnum.NoAction, attendee.AttendeeKey, this.currentSessionName, this.strSessionID);
                                         }
                                     }
                                 }
@@ -632,42 +631,42 @@ namespace SydeNex.Droid.Fragments
                         string attendeeKey = lstattendeevalue.ElementAt(7);
                         // The guest is inserted only if the key is still unknown for this session.
                         // A second confirm for the same key adds nothing.
-                        var listCount = db.Table<AccessAttendeeScanMaster>().Where(z => z.AttendeeKey == attendeeKey && z.AttendeeSessionName == currentSessionName && z.AttendeeSessionId == strSessionID).FirstOrDefault();
-                        if (listCount == null)
+                        var listedAttendee = db.Table<AccessAttendeeScanMaster>().Where(z => z.AttendeeKey == attendeeKey && z.AttendeeSessionName == currentSessionName && z.AttendeeSessionId == strSessionID).FirstOrDefault();
+                        if (listedAttendee == null)
                         {
-                            AccessAttendeeScanMaster currentAccessAttendeelist = new AccessAttendeeScanMaster();
-                            currentAccessAttendeelist.AttendeeGUId = Guid.NewGuid().ToString();
-                            currentAccessAttendeelist.AttendeeFirstName = lstattendeevalue.ElementAt(0);
-                            currentAccessAttendeelist.AttendeeLastName = lstattendeevalue.ElementAt(1);
-                            currentAccessAttendeelist.AttendeeCompany = lstattendeevalue.ElementAt(2);
-                            currentAccessAttendeelist.AttendeeJobTitle = lstattendeevalue.ElementAt(3);
-                            currentAccessAttendeelist.AttendeeEmail = lstattendeevalue.ElementAt(5);
-                            currentAccessAttendeelist.AttendeeMobile = lstattendeevalue.ElementAt(6);
-                            currentAccessAttendeelist.AttendeePhone = lstattendeevalue.ElementAt(4);
-                            currentAccessAttendeelist.AttendeeKey = lstattendeevalue.ElementAt(7);
-                            currentAccessAttendeelist.AttendeeSessionId = strSessionID;
-                            currentAccessAttendeelist.AttendeeSessionName = currentSessionName;
-                            currentAccessAttendeelist.AttendeeSessionTime = String.Empty;
-                            currentAccessAttendeelist.AttendeeRoom = strSessionRoomName;
-                            currentAccessAttendeelist.AttendeeActCode = activationCode;
+                            AccessAttendeeScanMaster guest = new AccessAttendeeScanMaster();
+                            guest.AttendeeGUId = Guid.NewGuid().ToString();
+                            guest.AttendeeFirstName = lstattendeevalue.ElementAt(0);
+                            guest.AttendeeLastName = lstattendeevalue.ElementAt(1);
+                            guest.AttendeeCompany = lstattendeevalue.ElementAt(2);
+                            guest.AttendeeJobTitle = lstattendeevalue.ElementAt(3);
+                            guest.AttendeeEmail = lstattendeevalue.ElementAt(5);
+                            guest.AttendeeMobile = lstattendeevalue.ElementAt(6);
+                            guest.AttendeePhone = lstattendeevalue.ElementAt(4);
+                            guest.AttendeeKey = lstattendeevalue.ElementAt(7);
+                            guest.AttendeeSessionId = strSessionID;
+                            guest.AttendeeSessionName = currentSessionName;
+                            guest.AttendeeSessionTime = String.Empty;
+                            guest.AttendeeRoom = strSessionRoomName;
+                            guest.AttendeeActCode = activationCode;
                             // The "s" pattern keeps local times sortable as text; see the ordering
                             // of the last scan.
-                            currentAccessAttendeelist.AttendeeCreatedOn = DateTime.Now.ToString("s");
-                            currentAccessAttendeelist.AttendeeShowName = strSessionShowName;
+                            guest.AttendeeCreatedOn = DateTime.Now.ToString("s");
+                            guest.AttendeeShowName = strSessionShowName;
                             // The entry type "UnAuthorized" and Flag 1 mark a guest admitted
                             // without being on the downloaded list.
-                            currentAccessAttendeelist.AttendeeEntryType = "UnAuthorized";
-                            currentAccessAttendeelist.Flag = 1;
+                            guest.AttendeeEntryType = "UnAuthorized";
+                            guest.Flag = (int)FalgEnum.Added;
                             // Insert returns a row count, not the new id, so the id is read back
                             // next as the highest AttendeeId.
-                            attendeeID = this.db.Insert(currentAccessAttendeelist);
+                            attendeeID = this.db.Insert(guest);
                             attendeeID = db.Table<AccessAttendeeScanMaster>().Max(x => x.AttendeeId);
                             context.RunOnUiThread(() => { GetAttendeeCountAndLastAddedAttendeeDetails(); });
                             // The continuous-scan setting decides whether scanning resumes after a
                             // guest is admitted.
-                            String AllowUnauthorized = ActivationActivity.sharedPreferences.GetString("EPConfigurationSetting_ContinueScan", null);
+                            String continueScan = ActivationActivity.sharedPreferences.GetString("EPConfigurationSetting_ContinueScan", null);
                             context.RunOnUiThread(() => { GetScanStats(); });
-                            if (AllowUnauthorized == ConfigEntity.UISwitchValues.ElementAt(0))
+                            if (continueScan == ConfigEntity.UISwitchValues.ElementAt(0))
                             {
                                 //Continue scan
                                 fromUnauthorized = true;
@@ -684,34 +683,34 @@ namespace SydeNex.Droid.Fragments
                     else//Codabar
                     {
                         string attendeeKey = Attendeevalue;
-                        var listCount = db.Table<AccessAttendeeScanMaster>().Where(z => z.AttendeeKey == attendeeKey && z.AttendeeSessionName == currentSessionName && z.AttendeeSessionId == strSessionID).FirstOrDefault();
-                        if (listCount == null)
+                        var listedAttendee = db.Table<AccessAttendeeScanMaster>().Where(z => z.AttendeeKey == attendeeKey && z.AttendeeSessionName == currentSessionName && z.AttendeeSessionId == strSessionID).FirstOrDefault();
+                        if (listedAttendee == null)
                         {
-                            var currentAccessAttendeelist = new AccessAttendeeScanMaster();
-                            currentAccessAttendeelist.AttendeeGUId = Guid.NewGuid().ToString();
-                            currentAccessAttendeelist.AttendeeFirstName = string.Empty;
-                            currentAccessAttendeelist.AttendeeLastName = string.Empty;
-                            currentAccessAttendeelist.AttendeeCompany = string.Empty;
-                            currentAccessAttendeelist.AttendeeJobTitle = string.Empty;
-                            currentAccessAttendeelist.AttendeeEmail = string.Empty;
-                            currentAccessAttendeelist.AttendeeMobile = string.Empty;
-                            currentAccessAttendeelist.AttendeePhone = string.Empty;
-                            currentAccessAttendeelist.AttendeeKey = attendeeKey;
-                            currentAccessAttendeelist.AttendeeSessionId = strSessionID;
-                            currentAccessAttendeelist.AttendeeSessionName = currentSessionName;
-                            currentAccessAttendeelist.AttendeeSessionTime = String.Empty;
-                            currentAccessAttendeelist.AttendeeRoom = strSessionRoomName;
-                            currentAccessAttendeelist.AttendeeActCode = activationCode;
-                            currentAccessAttendeelist.AttendeeCreatedOn = DateTime.Now.ToString("s");
-                            currentAccessAttendeelist.AttendeeShowName = strSessionShowName;
-                            currentAccessAttendeelist.AttendeeEntryType = "UnAuthorized";
-                            currentAccessAttendeelist.Flag = 1;
-                            attendeeID = this.db.Insert(currentAccessAttendeelist);
+                            var guest = new AccessAttendeeScanMaster();
+                            guest.AttendeeGUId = Guid.NewGuid().ToString();
+                            guest.AttendeeFirstName = string.Empty;
+                            guest.AttendeeLastName = string.Empty;
+                            guest.AttendeeCompany = string.Empty;
+                            guest.AttendeeJobTitle = string.Empty;
+                            guest.AttendeeEmail = string.Empty;
+                            guest.AttendeeMobile = string.Empty;
+                            guest.AttendeePhone = string.Empty;
+                            guest.AttendeeKey = attendeeKey;
+                            guest.AttendeeSessionId = strSessionID;
+                            guest.AttendeeSessionName = currentSessionName;
+                            guest.AttendeeSessionTime = String.Empty;
+                            guest.AttendeeRoom = strSessionRoomName;
+                            guest.AttendeeActCode = activationCode;
+                            guest.AttendeeCreatedOn = DateTime.Now.ToString("s");
+                            guest.AttendeeShowName = strSessionShowName;
+                            guest.AttendeeEntryType = "UnAuthorized";
+                            guest.Flag = (int)FalgEnum.Added;
+                            attendeeID = this.db.Insert(guest);
                             attendeeID = db.Table<AccessAttendeeScanMaster>().Max(x => x.AttendeeId);
                             context.RunOnUiThread(() => { GetAttendeeCountAndLastAddedAttendeeDetails(); });
-                            String AllowUnauthorized = ActivationActivity.sharedPreferences.GetString("EPConfigurationSetting_ContinueScan", null);
+                            String continueScan = ActivationActivity.sharedPreferences.GetString("EPConfigurationSetting_ContinueScan", null);
                             context.RunOnUiThread(() => { GetScanStats(); });
-                            if (AllowUnauthorized == ConfigEntity.UISwitchValues.ElementAt(0))
+                            if (continueScan == ConfigEntity.UISwitchValues.ElementAt(0))
                             {
                                 //Continue scan
                                 fromUnauthorized = true;
@@ -782,8 +781,8 @@ namespace SydeNex.Droid.Fragments
                         {
                             // Only field 7, the access key, is used to match the downloaded list.
                             string attendeeKey = value.ElementAt(7);
-                            AccessAttendeeScanMaster listCount = db.Table<AccessAttendeeScanMaster>().Where(z => z.AttendeeKey == attendeeKey && z.AttendeeSessionName == currentSessionName && z.AttendeeSessionId == strSessionID).FirstOrDefault();
-                            if (listCount == null)
+                            AccessAttendeeScanMaster listedAttendee = db.Table<AccessAttendeeScanMaster>().Where(z => z.AttendeeKey == attendeeKey && z.AttendeeSessionName == currentSessionName && z.AttendeeSessionId == strSessionID).FirstOrDefault();
+                            if (listedAttendee == null)
                             {
                                 // An unknown badge gives a 1-second vibration before the admit
                                 // dialog appears.
@@ -811,20 +810,20 @@ namespace SydeNex.Droid.Fragments
                                 // Contact fields are filled from the badge, the time is set to now
                                 // and Flag is set to 1. The first and last names from the download
                                 // are kept.
-                                if (listCount.AttendeeCreatedOn == "00" || string.IsNullOrEmpty(listCount.AttendeeCreatedOn))
+                                if (listedAttendee.AttendeeCreatedOn == "00" || string.IsNullOrEmpty(listedAttendee.AttendeeCreatedOn))
                                 {
-                                    listCount.AttendeeGUId = Convert.ToString(Guid.NewGuid());
-                                    listCount.AttendeeCompany = value.ElementAt(2);
-                                    listCount.AttendeeJobTitle = value.ElementAt(3);
-                                    listCount.AttendeeEmail = value.ElementAt(5);
-                                    listCount.AttendeeMobile = value.ElementAt(6);
-                                    listCount.AttendeePhone = value.ElementAt(4);
-                                    listCount.AttendeeKey = value.ElementAt(7);
-                                    listCount.AttendeeSessionTime = string.Empty;
-                                    listCount.AttendeeRoom = strSessionRoomName;
-                                    listCount.AttendeeCreatedOn = DateTime.Now.ToString("s");
-                                    listCount.AttendeeShowName = strSessionShowName;
-                                    db.Query<AccessAttendeeScanMaster>("update AccessAttendeeScanMaster set AttendeeGUId = ?, AttendeeCompany = ?, AttendeeJobTitle = ?, AttendeeEmail = ?, AttendeeMobile = ?, AttendeePhone = ?, AttendeeRoom = ?, AttendeeCreatedOn = ?, AttendeeShowName = ?, Flag = ?" + " WHERE AttendeeKey = ? and AttendeeSessionId =? and AttendeeSessionName = ?", listCount.AttendeeGUId, listCount.AttendeeCompany, listCount.AttendeeJobTitle, listCount.AttendeeEmail, listCount.AttendeeMobile, listCount.AttendeePhone, listCount.AttendeeRoom, listCount.AttendeeCreatedOn, listCount.AttendeeShowName, 1, listCount.AttendeeKey, strSessionID, currentSessionName);
+                                    listedAttendee.AttendeeGUId = Convert.ToString(Guid.NewGuid());
+                                    listedAttendee.AttendeeCompany = value.ElementAt(2);
+                                    listedAttendee.AttendeeJobTitle = value.ElementAt(3);
+                                    listedAttendee.AttendeeEmail = value.ElementAt(5);
+                                    listedAttendee.AttendeeMobile = value.ElementAt(6);
+                                    listedAttendee.AttendeePhone = value.ElementAt(4);
+                                    listedAttendee.AttendeeKey = value.ElementAt(7);
+                                    listedAttendee.AttendeeSessionTime = string.Empty;
+                                    listedAttendee.AttendeeRoom = strSessionRoomName;
+                                    listedAttendee.AttendeeCreatedOn = DateTime.Now.ToString("s");
+                                    listedAttendee.AttendeeShowName = strSessionShowName;
+                                    db.Query<AccessAttendeeScanMaster>("update AccessAttendeeScanMaster set AttendeeGUId = ?, AttendeeCompany = ?, AttendeeJobTitle = ?, AttendeeEmail = ?, AttendeeMobile = ?, AttendeePhone = ?, AttendeeRoom = ?, AttendeeCreatedOn = ?, AttendeeShowName = ?, Flag = ?" + " WHERE AttendeeKey = ? and AttendeeSessionId =? and AttendeeSessionName = ?", listedAttendee.AttendeeGUId, listedAttendee.AttendeeCompany, listedAttendee.AttendeeJobTitle, listedAttendee.AttendeeEmail, listedAttendee.AttendeeMobile, listedAttendee.AttendeePhone, listedAttendee.AttendeeRoom, listedAttendee.AttendeeCreatedOn, listedAttendee.AttendeeShowName, (int)FalgEnum.Added, listedAttendee.AttendeeKey, strSessionID, currentSessionName);
                                     vibrator.Vibrate(1000);
                                     if (String.IsNullOrEmpty(ActivationActivity.sharedPreferences.GetString("EPConfigurationSetting_SoundState", null)) || ActivationActivity.sharedPreferences.GetString("EPConfigurationSetting_SoundState", null) == ConfigEntity.UISwitchValues.ElementAt(0))
                                     {
@@ -860,8 +859,8 @@ namespace SydeNex.Droid.Fragments
                         string attendeeKey = result.Text;
                         stringresult = result.Text;
                         attendeeKey = result.Text;
-                        AccessAttendeeScanMaster listCount = db.Table<AccessAttendeeScanMaster>().Where(z => z.AttendeeKey == attendeeKey && z.AttendeeSessionName == currentSessionName && z.AttendeeSessionId == strSessionID).FirstOrDefault();
-                        if (listCount == null)
+                        AccessAttendeeScanMaster listedAttendee = db.Table<AccessAttendeeScanMaster>().Where(z => z.AttendeeKey == attendeeKey && z.AttendeeSessionName == currentSessionName && z.AttendeeSessionId == strSessionID).FirstOrDefault();
+                        if (listedAttendee == null)
                         {
                             vibrator.Vibrate(1000);
                             if (String.IsNullOrEmpty(ActivationActivity.sharedPreferences.GetString("EPConfigurationSetting_SoundState", null)) || ActivationActivity.sharedPreferences.GetString("EPConfigurationSetting_SoundState", null) == ConfigEntity.UISwitchValues.ElementAt(0))
@@ -882,20 +881,20 @@ namespace SydeNex.Droid.Fragments
                             // This follows the same admit-or-duplicate rule as the QR branch.
                             // Because a barcode carries only the key, the contact fields are
                             // blanked.
-                            if (listCount.AttendeeCreatedOn == "00" || string.IsNullOrEmpty(listCount.AttendeeCreatedOn))
+                            if (listedAttendee.AttendeeCreatedOn == "00" || string.IsNullOrEmpty(listedAttendee.AttendeeCreatedOn))
                             {
-                                listCount.AttendeeGUId = Convert.ToString(Guid.NewGuid());
-                                listCount.AttendeeCompany = string.Empty;
-                                listCount.AttendeeJobTitle = string.Empty;
-                                listCount.AttendeeEmail = string.Empty;
-                                listCount.AttendeeMobile = string.Empty;
-                                listCount.AttendeePhone = string.Empty;
-                                listCount.AttendeeKey = result.Text;
-                                listCount.AttendeeSessionTime = string.Empty;
-                                listCount.AttendeeRoom = strSessionRoomName;
-                                listCount.AttendeeCreatedOn = DateTime.Now.ToString("s");
-                                listCount.AttendeeShowName = strSessionShowName;
-                                db.Query<AccessAttendeeScanMaster>("update AccessAttendeeScanMaster set AttendeeGUId = ?, AttendeeCompany = ?, AttendeeJobTitle = ?, AttendeeEmail = ?, AttendeeMobile = ?, AttendeePhone = ?, AttendeeRoom = ?, AttendeeCreatedOn = ?, AttendeeShowName = ?, Flag = ?" + " WHERE AttendeeKey = ? and AttendeeSessionId =? and AttendeeSessionName = ?", listCount.AttendeeGUId, listCount.AttendeeCompany, listCount.AttendeeJobTitle, listCount.AttendeeEmail, listCount.AttendeeMobile, listCount.AttendeePhone, listCount.AttendeeRoom, listCount.AttendeeCreatedOn, listCount.AttendeeShowName, 1, listCount.AttendeeKey, strSessionID, currentSessionName);
+                                listedAttendee.AttendeeGUId = Convert.ToString(Guid.NewGuid());
+                                listedAttendee.AttendeeCompany = string.Empty;
+                                listedAttendee.AttendeeJobTitle = string.Empty;
+                                listedAttendee.AttendeeEmail = string.Empty;
+                                listedAttendee.AttendeeMobile = string.Empty;
+                                listedAttendee.AttendeePhone = string.Empty;
+                                listedAttendee.AttendeeKey = result.Text;
+                                listedAttendee.AttendeeSessionTime = string.Empty;
+                                listedAttendee.AttendeeRoom = strSessionRoomName;
+                                listedAttendee.AttendeeCreatedOn = DateTime.Now.ToString("s");
+                                listedAttendee.AttendeeShowName = strSessionShowName;
+                                db.Query<AccessAttendeeScanMaster>("update AccessAttendeeScanMaster set AttendeeGUId = ?, AttendeeCompany = ?, AttendeeJobTitle = ?, AttendeeEmail = ?, AttendeeMobile = ?, AttendeePhone = ?, AttendeeRoom = ?, AttendeeCreatedOn = ?, AttendeeShowName = ?, Flag = ?" + " WHERE AttendeeKey = ? and AttendeeSessionId =? and AttendeeSessionName = ?", listedAttendee.AttendeeGUId, listedAttendee.AttendeeCompany, listedAttendee.AttendeeJobTitle, listedAttendee.AttendeeEmail, listedAttendee.AttendeeMobile, listedAttendee.AttendeePhone, listedAttendee.AttendeeRoom, listedAttendee.AttendeeCreatedOn, listedAttendee.AttendeeShowName, (int)FalgEnum.Added, listedAttendee.AttendeeKey, strSessionID, currentSessionName);
                                 vibrator.Vibrate(1000);
                                 if (String.IsNullOrEmpty(ActivationActivity.sharedPreferences.GetString("EPConfigurationSetting_SoundState", null)) || ActivationActivity.sharedPreferences.GetString("EPConfigurationSetting_SoundState", null) == ConfigEntity.UISwitchValues.ElementAt(0))
                                 {
