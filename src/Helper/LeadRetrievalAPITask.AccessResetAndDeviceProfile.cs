@@ -27,7 +27,7 @@ namespace SydeNex.Droid.Helper
                 var dummy = new ResetDeviceRootObject();
 
                 List<AccessControl> accessControlData = new List<AccessControl>();
-                if (CheckTableExistorNot("AccessControl"))
+                if (CheckTableExistsOrNot("AccessControl"))
                 {
                     using (var conn = new SQLiteConnection(GetDBPath(databaseName), true))
                     {
@@ -170,7 +170,7 @@ namespace SydeNex.Droid.Helper
                 // ConfigEntity.LstEvMode; any other mode uploads nothing.
                 if ((!string.IsNullOrEmpty(ActivationActivity.sharedPreferences.GetString("APIResponseEntity_EPMode", null))) && ActivationActivity.sharedPreferences.GetString("APIResponseEntity_EPMode", null) == ConfigEntity.LstEvMode.ElementAt(0).ToString())
                 {
-                    if (CheckTableExistorNot("LeadRetrieval"))
+                    if (CheckTableExistsOrNot("LeadRetrieval"))
                     {
                         List<LeadRetrieval> ShowTable = null;
 

@@ -24,7 +24,7 @@ namespace SydeNex.Droid.Helper
 
                 // Without the SessionTracking table the list stays empty, so nothing is posted but
                 // the broadcast still goes out.
-                if (CheckTableExistorNot("SessionTracking"))
+                if (CheckTableExistsOrNot("SessionTracking"))
                 {
                     using (SQLiteConnection db = new SQLiteConnection(GetDBPath(databaseName), true))
                     {

@@ -27,7 +27,7 @@ namespace SydeNex.Droid.Helper
                 List<LeadRetrieval> lst = new List<LeadRetrieval>();
                 //It checks whether the LeadRetrieval table exist.
 
-                if (CheckTableExistorNot("LeadRetrieval"))
+                if (CheckTableExistsOrNot("LeadRetrieval"))
                 {
 
                     using (var conn = new SQLite.SQLiteConnection(utility.GetDBPath(databaseName), true))

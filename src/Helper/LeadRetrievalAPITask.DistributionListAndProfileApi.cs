@@ -21,7 +21,7 @@ namespace SydeNex.Droid.Helper
         {
             try
             {
-                if (CheckTableExistorNot("LeadRetrieval"))
+                if (CheckTableExistsOrNot("LeadRetrieval"))
                 {
                     List<LeadRetrieval> dataList;
                     using (SQLiteConnection database = new SQLiteConnection(GetDBPath(databaseName), true))
@@ -131,7 +131,7 @@ namespace SydeNex.Droid.Helper
                 // missing or empty preference skips the whole upload.
                 if (!string.IsNullOrEmpty(ActivationActivity.sharedPreferences.GetString("APIResponseEntity_EPMode", null)) && ActivationActivity.sharedPreferences.GetString("APIResponseEntity_EPMode", null) == ConfigEntity.LstEvMode.ElementAt(0).ToString())
                 {
-                    if (CheckTableExistorNot("LeadRetrieval"))
+                    if (CheckTableExistsOrNot("LeadRetrieval"))
                     {
                         List<LeadRetrieval> dataList;
 

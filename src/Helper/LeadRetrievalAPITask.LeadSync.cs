@@ -28,7 +28,7 @@ namespace SydeNex.Droid.Helper
 
 
                 List<LeadRetrieval> lstShows = new List<LeadRetrieval>();
-                if (CheckTableExistorNot("LeadRetrieval"))
+                if (CheckTableExistsOrNot("LeadRetrieval"))
                 {
                     using (var database = new SQLite.SQLiteConnection(GetDBPath(databaseName), true))
                     {

@@ -38,7 +38,7 @@ namespace SydeNex.Droid.Helper
                 List<LeadRetrieval> deviceKeys = new List<LeadRetrieval>();
                 // When the LeadRetrieval table is absent, no device is loaded and an empty device
                 // list is posted.
-                if (CheckTableExistorNot("LeadRetrieval"))
+                if (CheckTableExistsOrNot("LeadRetrieval"))
                 {
                     using (SQLiteConnection database = new SQLiteConnection(GetDBPath(databaseName)))
                     {
@@ -243,7 +243,7 @@ namespace SydeNex.Droid.Helper
                 
                 //get device keys
                 List<SessionTracking> deviceKeys = new List<SessionTracking>();
-                if (CheckTableExistorNot("SessionTracking"))
+                if (CheckTableExistsOrNot("SessionTracking"))
                 {
                     using (SQLiteConnection database = new SQLiteConnection(GetDBPath(databaseName)))
                     {

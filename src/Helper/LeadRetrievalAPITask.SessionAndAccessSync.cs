@@ -18,7 +18,7 @@ namespace SydeNex.Droid.Helper
             try
             {
                 List<SessionTracking> lstLeadRetrieval = new List<SessionTracking>();
-                if (CheckTableExistorNot("SessionTracking"))
+                if (CheckTableExistsOrNot("SessionTracking"))
                 {
                     using (var db = new SQLite.SQLiteConnection(GetDBPath(databaseName)))
                     {
@@ -134,7 +134,7 @@ namespace SydeNex.Droid.Helper
             try
             {
                 List<AccessControl> lstLeadRetrieval = new List<AccessControl>();
-                if (CheckTableExistorNot("AccessControl"))
+                if (CheckTableExistsOrNot("AccessControl"))
                 {
                     using (var db = new SQLite.SQLiteConnection(GetDBPath(databaseName)))
                     {

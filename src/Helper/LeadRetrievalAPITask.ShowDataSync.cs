@@ -28,7 +28,7 @@ namespace SydeNex.Droid.Helper
             try
             {
                 List<LeadRetrieval> showdata = new List<LeadRetrieval>();
-                if (CheckTableExistorNot("LeadRetrieval"))
+                if (CheckTableExistsOrNot("LeadRetrieval"))
                 {
                     using (var conn = new SQLiteConnection(utility.GetDBPath(databaseName), true))
                     {

@@ -58,7 +58,7 @@ namespace SydeNex.Droid.Helper
             {
                 // Checking first avoids querying a table that has not been created yet on a fresh
                 // install.
-                if (CheckTableExistorNot("LeadRetrieval"))
+                if (CheckTableExistsOrNot("LeadRetrieval"))
                 {
                     LeadRetrieval showdata;
                     using (var conn = new SQLiteConnection(GetDBPath(databaseName), true))
@@ -83,7 +83,7 @@ namespace SydeNex.Droid.Helper
         /// Check Table Database
         /// 
 
-        public bool CheckTableExistorNot(string tableName)
+        public bool CheckTableExistsOrNot(string tableName)
         {
             // Looks the table up in sqlite_master. The name is bound as a parameter, not spliced
             // into the SQL. It returns false when the table is missing or the query fails.
