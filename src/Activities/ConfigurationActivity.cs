@@ -398,7 +398,7 @@ namespace SydeNex.Droid.Activities
 
                 }) == ConfigEntity.LstEvMode.ElementAt(1).ToString())
                 {
-                    readyforReset = await leadRetrieval.ResetDeviceAterKLM();
+                    readyforReset = await leadRetrieval.ResetSessionTrackingDevice();
                 }
 
                 //AC

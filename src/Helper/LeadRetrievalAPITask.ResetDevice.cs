@@ -229,12 +229,12 @@ namespace SydeNex.Droid.Helper
         #endregion
 
 
-        #region Reset Device KLM
+        #region Reset Session Tracking Device
         /// <summary>
         /// Session variant: collects attendee scans from every session tracked per device and posts
         /// them to the same reset_device endpoint.
         /// </summary>
-        async public Task<bool> ResetDeviceAterKLM()
+        async public Task<bool> ResetSessionTrackingDevice()
         {
             bool IsSuccess = false;
             try
