@@ -408,7 +408,7 @@ namespace SydeNex.Droid.Activities
 
                 }) == ConfigEntity.LstEvMode.ElementAt(2).ToString())
                 {
-                    readyforReset = await leadRetrieval.AddDeviceDataAPI();
+                    readyforReset = await leadRetrieval.ResetAccessControlDevice();
                 }
                 
 

@@ -19,7 +19,7 @@ namespace SydeNex.Droid.Helper
         /// returns true only when the server answers with "success": true. Any exception is logged
         /// and reported as false.
         /// </summary>
-        public async Task<bool> AddDeviceDataAPI()
+        public async Task<bool> ResetAccessControlDevice()
         {
             bool isSucess = false;
             try
