@@ -123,7 +123,7 @@ namespace SydeNex.Droid.Helper
         /// Uploads the newest pending profile of each show and marks it synced once the server
         /// reports success.
         /// </summary>
-        public async Task LeadRetrievalLeadTypeAndCommentApi()
+        public async Task UploadDeviceProfileApi()
         {
             try
             {
