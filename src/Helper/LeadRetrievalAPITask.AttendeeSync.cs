@@ -16,7 +16,7 @@ namespace SydeNex.Droid.Helper
         /// Uploads unsent scans (Flag 1) one session at a time, then broadcasts the session-synced
         /// intent, even when nothing was sent or an error was caught.
         /// </summary>
-        public async System.Threading.Tasks.Task PostSynAttendeeData()
+        public async System.Threading.Tasks.Task PostSyncAttendeeData()
         {
             try
             {
