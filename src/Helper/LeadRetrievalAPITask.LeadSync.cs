@@ -197,11 +197,11 @@ namespace SydeNex.Droid.Helper
                                 {
                                     using (var database = new SQLite.SQLiteConnection(GetDBPath(databaseName), true))
                                     {
-                                        var guidnt = (string) jsonobj["leads"][i]["guid"];
+                                        var guid = (string) jsonobj["leads"][i]["guid"];
                                         // Returned leads whose GUID is not stored locally are
                                         // skipped silently.
                                         var scanquerySql =
-                                            database.Table<LeadScanMaster>().Where(x => x.LeadGUId == guidnt).ToList();
+                                            database.Table<LeadScanMaster>().Where(x => x.LeadGUId == guid).ToList();
 
                                         if (scanquerySql.Count > 0)
                                         {
@@ -225,7 +225,7 @@ namespace SydeNex.Droid.Helper
                                                 (string) jsonobj["leads"][i]["contact_info"]["state"],
                                                 (string) jsonobj["leads"][i]["contact_info"]["zip"],
                                                 (string) jsonobj["leads"][i]["contact_info"]["country"],
-                                                guidnt);
+                                                guid);
                                         }
                                     }
                                 }
