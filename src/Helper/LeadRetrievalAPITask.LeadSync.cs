@@ -151,15 +151,15 @@ namespace SydeNex.Droid.Helper
                             "/Android/data/" + Application.Context.PackageName + "/files/LeadPhoto/";
                         string strLeadPhotoFileName = strLeadPhotoDirectory + ld.LeadId.ToString() +
                                                       AppResource.pngExtension;
-                        string pngBase64FileNameWithPrifex = null;
+                        string pngBase64FileNameWithPrefix = null;
                         if (System.IO.File.Exists(strLeadPhotoFileName))
                         {
                             byte[] pngfileAsBytes = System.IO.File.ReadAllBytes(strLeadPhotoFileName);
                             string pngBase64File = System.Convert.ToBase64String(pngfileAsBytes);
-                            pngBase64FileNameWithPrifex = AppResource.MineTypePng + pngBase64File;
+                            pngBase64FileNameWithPrefix = AppResource.MineTypePng + pngBase64File;
                         }
 
-                        leadObj.photo = pngBase64FileNameWithPrifex;
+                        leadObj.photo = pngBase64FileNameWithPrefix;
                         // Format "s" gives a sortable local time without offset, e.g.
                         // 2020-03-05T14:07:09.
                         leadObj.scan_time = string.Format("{0:s}", ld.LeadCreatedOn);
