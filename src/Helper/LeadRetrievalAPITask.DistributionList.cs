@@ -84,9 +84,9 @@ namespace SydeNex.Droid.Helper
                         string jsonData = JsonConvert.SerializeObject(objDist);
 
 
-                        ServiceHelper serviceHep = new ServiceHelper();
+                        ServiceHelper serviceHelper = new ServiceHelper();
                         JObject responseParseO = null;
-                        var data = await serviceHep.PostRequest(jsonData, "update_distribution_list", true);
+                        var data = await serviceHelper.PostRequest(jsonData, "update_distribution_list", true);
 
                         // Error pages can come back as a normal string, so the known not-found and
                         // server-error texts are filtered out here before JObject.Parse would
