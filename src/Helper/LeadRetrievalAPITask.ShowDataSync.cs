@@ -92,7 +92,7 @@ namespace SydeNex.Droid.Helper
                         var notes = new Notes();
                         notes.note = ld.LeadNotes;
 
-                        var filId = ld.LeadId.ToString();
+                        var fileId = ld.LeadId.ToString();
                         //Path to save the file in local folder
                         var voicepath = Android.OS.Environment.GetExternalStoragePublicDirectory(string.Empty).ToString() +
                             "/Android/data/" + Application.Context.PackageName + "/files/" +
@@ -100,7 +100,7 @@ namespace SydeNex.Droid.Helper
 
                         // Voice memos are stored under the lead's numeric LeadId, not its GUID, so
                         // the file name must keep matching that id.
-                        var name = string.Format("{0}" + AppResource.VoiceMemoExtension, filId);
+                        var name = string.Format("{0}" + AppResource.VoiceMemoExtension, fileId);
                         var path = System.IO.Path.Combine(voicepath, name);
 
                         //File to Base 64
@@ -116,7 +116,7 @@ namespace SydeNex.Droid.Helper
                         notes.voice_note = base64VoiceNote;
                         lead.notes = notes;
 
-                        var qulifier = new List<Qualifier>();
+                        var qualifiers = new List<Qualifier>();
 
                         var qrElist = new List<QualifierResponseEntity>();
                         using (var conn = new SQLiteConnection(utility.GetDBPath(databaseName), true))
@@ -127,9 +127,9 @@ namespace SydeNex.Droid.Helper
 
                         foreach (var qr in qrElist)
                         {
-                            qulifier.Add(new Qualifier() { question_id = qr.QuestionId, answer = qr.Answer });
+                            qualifiers.Add(new Qualifier() { question_id = qr.QuestionId, answer = qr.Answer });
                         }
-                        lead.qualifiers = qulifier;
+                        lead.qualifiers = qualifiers;
 
                         //File to Base 64
                         var ph_path = Android.OS.Environment.GetExternalStoragePublicDirectory(string.Empty).ToString() +
