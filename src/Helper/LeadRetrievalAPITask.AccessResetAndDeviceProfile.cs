@@ -21,7 +21,7 @@ namespace SydeNex.Droid.Helper
         /// </summary>
         public async Task<bool> ResetAccessControlDevice()
         {
-            bool isSucess = false;
+            bool isSuccess = false;
             try
             {
                 var dummy = new ResetDeviceRootObject();
@@ -126,12 +126,12 @@ namespace SydeNex.Droid.Helper
                 bool boolsuccess = false;
                 ServiceHelper sh = new ServiceHelper();
                 JObject json = null;
-                string ApiResponce = await sh.PostRequest(dummyjson, "reset_device", true);
+                string ApiResponse = await sh.PostRequest(dummyjson, "reset_device", true);
                 // Error pages returned as text are filtered out before parsing, because
                 // JObject.Parse would throw on HTML.
-                if (ApiResponce != null && ApiResponce != string.Empty && !ApiResponce.Contains(AppResource.ErrorPageNotFound) && !ApiResponce.Contains(AppResource.ErrorInternalServerError))
+                if (ApiResponse != null && ApiResponse != string.Empty && !ApiResponse.Contains(AppResource.ErrorPageNotFound) && !ApiResponse.Contains(AppResource.ErrorInternalServerError))
                 {
-                    json = JObject.Parse(ApiResponce);
+                    json = JObject.Parse(ApiResponse);
 
                     // A missing "success" key counts as failure, and so does a false value.
                     if (json["success"] != null)
@@ -147,7 +147,7 @@ namespace SydeNex.Droid.Helper
                     }
                 }
 
-                isSucess = boolsuccess;
+                isSuccess = boolsuccess;
 
             }
             catch (Exception ex)
@@ -155,7 +155,7 @@ namespace SydeNex.Droid.Helper
                 utility.LogError(DateTime.Now.ToString(), ex.Message.ToString(), this.ToString() + " " + ex.TargetSite.ToString(), ex);
             }
 
-            return isSucess;
+            return isSuccess;
         }
 
         /// <summary>
@@ -211,10 +211,10 @@ namespace SydeNex.Droid.Helper
 
                                 ServiceHelper sh = new ServiceHelper();
                                 JObject json = null;
-                                string ApiResponce = await sh.PostRequest(dummyjson, "device_profile", true);
-                                if (ApiResponce != null && ApiResponce != string.Empty && !ApiResponce.Contains(AppResource.ErrorPageNotFound) && !ApiResponce.Contains(AppResource.ErrorInternalServerError))
+                                string ApiResponse = await sh.PostRequest(dummyjson, "device_profile", true);
+                                if (ApiResponse != null && ApiResponse != string.Empty && !ApiResponse.Contains(AppResource.ErrorPageNotFound) && !ApiResponse.Contains(AppResource.ErrorInternalServerError))
                                 {
-                                    json = JObject.Parse(ApiResponce);
+                                    json = JObject.Parse(ApiResponse);
 
                                     if (json["success"] != null)
                                     {
