@@ -24,7 +24,7 @@ namespace SydeNex.Droid.Helper
             bool isSuccess = false;
             try
             {
-                var dummy = new ResetDeviceRootObject();
+                var rootObj = new ResetDeviceRootObject();
 
                 List<AccessControl> accessControlData = new List<AccessControl>();
                 if (CheckTableExistsOrNot("AccessControl"))
@@ -120,13 +120,13 @@ namespace SydeNex.Droid.Helper
 
                     devices.Add(device);
                 }
-                dummy.devices = devices;
-                var dummyjson = JsonConvert.SerializeObject(dummy);
+                rootObj.devices = devices;
+                var requestJson = JsonConvert.SerializeObject(rootObj);
 
                 bool boolsuccess = false;
                 ServiceHelper sh = new ServiceHelper();
                 JObject json = null;
-                string ApiResponse = await sh.PostRequest(dummyjson, "reset_device", true);
+                string ApiResponse = await sh.PostRequest(requestJson, "reset_device", true);
                 // Error pages returned as text are filtered out before parsing, because
                 // JObject.Parse would throw on HTML.
                 if (ApiResponse != null && ApiResponse != string.Empty && !ApiResponse.Contains(AppResource.ErrorPageNotFound) && !ApiResponse.Contains(AppResource.ErrorInternalServerError))
@@ -195,8 +195,8 @@ namespace SydeNex.Droid.Helper
 
                             if (profileMaster != null)
                             {
-                                var dummy = new DeviceProfileRootObject();
-                                dummy.device_key = showdata.DeviceKey;
+                                var profile = new DeviceProfileRootObject();
+                                profile.device_key = showdata.DeviceKey;
                                 var deviceInfo = new DeviceInfo();
                                 deviceInfo.device_name = profileMaster.DeviceName;
                                 deviceInfo.fname = profileMaster.FirstName;
@@ -205,13 +205,13 @@ namespace SydeNex.Droid.Helper
                                 deviceInfo.email = profileMaster.Email;
                                 deviceInfo.mobile = profileMaster.Phone;
                                 deviceInfo.device_number = profileMaster.DeviceNumber;
-                                dummy.device_info = deviceInfo;
+                                profile.device_info = deviceInfo;
 
-                                var dummyjson = JsonConvert.SerializeObject(dummy);
+                                var requestJson = JsonConvert.SerializeObject(profile);
 
                                 ServiceHelper sh = new ServiceHelper();
                                 JObject json = null;
-                                string ApiResponse = await sh.PostRequest(dummyjson, "device_profile", true);
+                                string ApiResponse = await sh.PostRequest(requestJson, "device_profile", true);
                                 if (ApiResponse != null && ApiResponse != string.Empty && !ApiResponse.Contains(AppResource.ErrorPageNotFound) && !ApiResponse.Contains(AppResource.ErrorInternalServerError))
                                 {
                                     json = JObject.Parse(ApiResponse);
