@@ -17,7 +17,7 @@ namespace SydeNex.Droid.Helper
         {
             try
             {
-                List<SessionTracking> lstLeadRetrieval = new List<SessionTracking>();
+                List<SessionTracking> lstSessions = new List<SessionTracking>();
                 if (CheckTableExistsOrNot("SessionTracking"))
                 {
                     using (var db = new SQLite.SQLiteConnection(GetDBPath(databaseName)))
@@ -25,10 +25,10 @@ namespace SydeNex.Droid.Helper
                         // This reads one row per SessionId: the one whose SessionName sorts first.
                         // Its DeviceKey and SessionName then stand for the whole session in the
                         // request and in any rows written back.
-                        lstLeadRetrieval = db.Table<SessionTracking>().GroupBy(lr => lr.SessionId).Select(x => x.OrderBy(y => y.SessionName).First()).ToList();
+                        lstSessions = db.Table<SessionTracking>().GroupBy(lr => lr.SessionId).Select(x => x.OrderBy(y => y.SessionName).First()).ToList();
                     }
                 }
-                foreach (var ev in lstLeadRetrieval)
+                foreach (var ev in lstSessions)
                 {
                     var strsessionid = ev.SessionId.ToString();
                     List<AttendeeScanMaster> lstAtt_Scan;
@@ -133,7 +133,7 @@ namespace SydeNex.Droid.Helper
         {
             try
             {
-                List<AccessControl> lstLeadRetrieval = new List<AccessControl>();
+                List<AccessControl> lstSessions = new List<AccessControl>();
                 if (CheckTableExistsOrNot("AccessControl"))
                 {
                     using (var db = new SQLite.SQLiteConnection(GetDBPath(databaseName)))
@@ -141,10 +141,10 @@ namespace SydeNex.Droid.Helper
                         // This reads one row per SessionId, as in the session sync. The chosen row
                         // also supplies ShowName, which is copied into each row stored from the
                         // reply.
-                        lstLeadRetrieval = db.Table<AccessControl>().GroupBy(lr => lr.SessionId).Select(x => x.OrderBy(y => y.SessionName).First()).ToList();
+                        lstSessions = db.Table<AccessControl>().GroupBy(lr => lr.SessionId).Select(x => x.OrderBy(y => y.SessionName).First()).ToList();
                     }
                 }
-                foreach (var ev in lstLeadRetrieval)
+                foreach (var ev in lstSessions)
                 {
                     var strsessionid = ev.SessionId.ToString();
                     var mainAccessKey = ev.ShowName;
