@@ -147,7 +147,7 @@ namespace SydeNex.Droid.Helper
                 foreach (var ev in lstSessions)
                 {
                     var strsessionid = ev.SessionId.ToString();
-                    var mainAccessKey = ev.ShowName;
+                    var showName = ev.ShowName;
                     List<AccessAttendeeScanMaster> lstAtt_Scan;
                     using (var db = new SQLite.SQLiteConnection(GetDBPath(databaseName)))
                     {
@@ -236,7 +236,7 @@ namespace SydeNex.Droid.Helper
                                         // AttendeeCreatedOn may hold a different text format than
                                         // locally created rows.
                                         objAtt.AttendeeCreatedOn = (string)jToken["scan_time"];
-                                        objAtt.AttendeeShowName = mainAccessKey;
+                                        objAtt.AttendeeShowName = showName;
                                         objAtt.AttendeeEntryType = "Authorized";
                                         objAtt.Flag = 0;
                                         // If the server returns a lead the device does not hold,
