@@ -201,7 +201,7 @@ namespace SydeNex.Droid.Helper
                             }
                             else if (result["leads"] != null)
                             {
-                                foreach (var jToken in (IEnumerable<JToken>)result["leads"])
+                                foreach (var jToken in result["leads"])
                                 {
                                     // The reply may list leads for other sessions. Only those
                                     // whose session_id text equals this session's id are applied,
