@@ -270,9 +270,9 @@ namespace SydeNex.Droid.Helper
                         lstData = database1.Table<SessionTracking>().Where(st => st.DeviceKey == deviceKeyData.DeviceKey).ToList();
                     }
                     List<Lead> lstLeads = new List<Lead>();
-                    foreach (var strsessionnumber in lstData)
+                    foreach (var sessionData in lstData)
                     {
-                        var strsessionid = strsessionnumber.SessionId.ToString();
+                        var strsessionid = sessionData.SessionId.ToString();
                         using (SQLiteConnection con = new SQLiteConnection(GetDBPath(databaseName)))
                         {
                             // The count adds up across every SessionTracking row of this device,
