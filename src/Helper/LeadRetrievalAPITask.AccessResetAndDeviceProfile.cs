@@ -190,7 +190,7 @@ namespace SydeNex.Droid.Helper
                                 // Takes the highest ProfileId among pending profiles for the show;
                                 // older pending rows for that show are neither sent nor cleared
                                 // here.
-                                profileMaster = conn.Table<ProfileMaster>().OrderByDescending(y => y.ProfileId).Where(b => b.Flag == 1 && b.ShowName == showdata.ShowName).FirstOrDefault();
+                                profileMaster = conn.Table<ProfileMaster>().OrderByDescending(y => y.ProfileId).Where(b => b.Flag == (int)FalgEnum.Added && b.ShowName == showdata.ShowName).FirstOrDefault();
                             }
 
                             if (profileMaster != null)
@@ -228,7 +228,7 @@ namespace SydeNex.Droid.Helper
                                             {
                                                 // Sets Flag to 0 only for the profile that was sent,
                                                 // keyed by ProfileId.
-                                                conn.Query<ProfileMaster>("update ProfileMaster set Flag = ? WHERE ProfileId = ?", 0, profileMaster.ProfileId);
+                                                conn.Query<ProfileMaster>("update ProfileMaster set Flag = ? WHERE ProfileId = ?", (int)FalgEnum.NoAction, profileMaster.ProfileId);
                                             }
                                         }
                                     }

@@ -59,7 +59,7 @@ namespace SydeNex.Droid.Helper
                     {
                         // Only rows with Flag == 1 are sent, so a show with no local changes makes
                         // no request at all.
-                        distributionList = conn.Table<DistributionList>().Where(x => x.Showname == showdata.ShowName && x.Flag == 1).ToList();
+                        distributionList = conn.Table<DistributionList>().Where(x => x.Showname == showdata.ShowName && x.Flag == (int)FalgEnum.Added).ToList();
                     }
 
                     //post  the list of data if the list gets result from the where clause.
@@ -118,7 +118,7 @@ namespace SydeNex.Droid.Helper
                                     // request was in flight, so the server's answer replaces the
                                     // rows it covers; this must run before the inserts below or the
                                     // old entries would remain next to the new ones.
-                                    conn.Query<DistributionList>("delete from DistributionList WHERE Showname = ? AND Flag = ?", showdata.ShowName, 0);
+                                    conn.Query<DistributionList>("delete from DistributionList WHERE Showname = ? AND Flag = ?", showdata.ShowName, (int)FalgEnum.NoAction);
                                     foreach (DistributionList ld in distributionList)
                                     {
                                         conn.Delete(ld);
@@ -139,7 +139,7 @@ namespace SydeNex.Droid.Helper
                                     // Rows taken from the server start with Flag 0, so the query
                                     // for Flag == 1 skips them on the next run until they are
                                     // changed locally again.
-                                    dl.Flag = 0;
+                                    dl.Flag = (int)FalgEnum.NoAction;
                                     // The show name from the local row is used, not a value from
                                     // the response.
                                     dl.Showname = showdata.ShowName;

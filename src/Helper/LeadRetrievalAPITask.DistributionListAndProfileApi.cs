@@ -93,7 +93,7 @@ namespace SydeNex.Droid.Helper
                                         item.Email = (string) tokens["email"];
                                         // Server rows are stored with Flag 0, so they are not
                                         // picked up as Added on the next upload.
-                                        item.Flag = 0;
+                                        item.Flag = (int) FalgEnum.NoAction;
                                         item.Showname = showdata.ShowName;
                                         item.ActivationCode = string.Empty;
                                         // Each insert opens its own connection and is committed on
