@@ -47,12 +47,12 @@ namespace SydeNex.Droid.Helpers
                             return;
 
                         Console.WriteLine("Timer Elapsed : "+ DateTime.Now.ToString());
-                         LeadRetrievalAPITask objLeadRetrivalAPITask = new LeadRetrievalAPITask();
+                         LeadRetrievalAPITask objLeadRetrievalAPITask = new LeadRetrievalAPITask();
                         // The three posts run in this order. An exception that escapes one skips
                         // the rest and the timestamp, because the catch is outside.
-                        await objLeadRetrivalAPITask.PostLeadScannedJson();
-                        await objLeadRetrivalAPITask.UploadDeviceProfileDataAPI();
-                        await objLeadRetrivalAPITask.LeadRetrievalTask();
+                        await objLeadRetrievalAPITask.PostLeadScannedJson();
+                        await objLeadRetrievalAPITask.UploadDeviceProfileDataAPI();
+                        await objLeadRetrievalAPITask.LeadRetrievalTask();
 
                         // The text is month name, day, year, the TimeFormatAt text, then a 12-hour
                         // hour, minutes and the AM/PM marker. Parsing drops the hour's leading
@@ -69,10 +69,10 @@ namespace SydeNex.Droid.Helpers
                         if (!CheckInternet())
                             return;
 
-                         LeadRetrievalAPITask objLeadRetrivalAPITask = new LeadRetrievalAPITask();
+                         LeadRetrievalAPITask objLeadRetrievalAPITask = new LeadRetrievalAPITask();
                         // PostSessionPendingLeadDataToServer catches its own errors, so the last-sync time below
                         // is written even when that upload failed.
-                        await objLeadRetrivalAPITask.PostSessionPendingLeadDataToServer();
+                        await objLeadRetrievalAPITask.PostSessionPendingLeadDataToServer();
 
                         lastSyncDateTime = ToMonthName() + " " + DateTime.Now.Day.ToString() + ", " + DateTime.Now.Year.ToString() + AppResource.TimeFormatAt + (int.Parse(DateTime.Now.ToString("hh"))).ToString() + ":" + DateTime.Now.ToString("mm") + DateTime.Now.ToString("tt");
                         ActivationActivity.sharedPreferences.Edit().PutString("EP_LastSyncDateTime", lastSyncDateTime).Commit();
@@ -86,8 +86,8 @@ namespace SydeNex.Droid.Helpers
                         if (!CheckInternet())
                             return;
 
-                         LeadRetrievalAPITask objLeadRetrivalAPITask = new LeadRetrievalAPITask();
-                        await objLeadRetrivalAPITask.PostAccessPendingLeadDataToServer();
+                         LeadRetrievalAPITask objLeadRetrievalAPITask = new LeadRetrievalAPITask();
+                        await objLeadRetrievalAPITask.PostAccessPendingLeadDataToServer();
 
                         lastSyncDateTime = ToMonthName() + " " + DateTime.Now.Day.ToString() + ", " + DateTime.Now.Year.ToString() + AppResource.TimeFormatAt + (int.Parse(DateTime.Now.ToString("hh"))).ToString() + ":" + DateTime.Now.ToString("mm") + DateTime.Now.ToString("tt");
                         ActivationActivity.sharedPreferences.Edit().PutString("EP_LastSyncDateTime", lastSyncDateTime).Commit();
