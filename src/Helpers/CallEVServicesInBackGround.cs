@@ -106,8 +106,7 @@ namespace SydeNex.Droid.Helpers
         public string ToMonthName()
         {
             System.Globalization.CultureInfo ci = System.Globalization.CultureInfo.CurrentCulture;
-            string monthName = ci.DateTimeFormat.GetMonthName(DateTime.Now.Month);
-            return monthName;
+            return ci.DateTimeFormat.GetMonthName(DateTime.Now.Month);
         }
 
         /// <summary>
