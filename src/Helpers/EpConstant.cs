@@ -7,7 +7,7 @@ namespace SydeNex.Droid.Helpers
         /// <summary>
         /// As a .NET format string this gives minutes, 00 to 59.
         /// </summary>
-        public const string Month = "mm";
+        public const string Minutes = "mm";
         public const string Time = "tt";
         /// <summary>
         /// Example: 03:07 PM. The hour keeps its leading zero here.
