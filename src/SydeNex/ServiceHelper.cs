@@ -22,11 +22,11 @@ namespace SydeNex
                 {
                     request.ContentType = "application/json";
                 }
-                string plainTextBytes = Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes(ConfigEntity.username + ":" + ConfigEntity.password));
+                string base64Credentials = Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes(ConfigEntity.username + ":" + ConfigEntity.password));
                 if (isHeader)
                 {
                     request.Headers.Add("ContentType", "application/json");
-                    request.Headers.Add("Authorization", "Basic " + plainTextBytes);
+                    request.Headers.Add("Authorization", "Basic " + base64Credentials);
                 }
                 System.Net.ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(
                      (sender, certificate, chain, sslPolicyErrors) => { return sslPolicyErrors == System.Net.Security.SslPolicyErrors.None; });
@@ -86,10 +86,10 @@ namespace SydeNex
                 request.Method = "GET";
                 request.Timeout = 30000;//30 seconds time out
                 request.ContentType = "application/json";
-                string plainTextBytes = Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes(ConfigEntity.username + ":" + ConfigEntity.password));
+                string base64Credentials = Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes(ConfigEntity.username + ":" + ConfigEntity.password));
                 if (isHeader)
                 {
-                    request.Headers.Add("Authorization", "Basic " + plainTextBytes);
+                    request.Headers.Add("Authorization", "Basic " + base64Credentials);
                 }
 
                 using (WebResponse webResponse = await request.GetResponseAsync())
