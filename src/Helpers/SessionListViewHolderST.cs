@@ -32,7 +32,6 @@ namespace SydeNex.Droid.Helpers
         readonly Utility util = new Utility();    
         /// <summary>
         /// Initializes a new instance of the <see cref="SessionListViewHolderST"/> class.
-        /// /// Initializes a new instance of the <see cref="SessionListViewHolderST"/> class.
         /// </summary>
         /// <param name="itemView">The item view.</param>
         public SessionListViewHolderST(View itemView) : base(itemView)
