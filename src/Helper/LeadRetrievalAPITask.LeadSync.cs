@@ -352,10 +352,9 @@ namespace SydeNex.Droid.Helper
                     ex);
             }
 
-            Android.Content.Context context = Android.App.Application.Context;
             // Sent after success, after a skipped show and after a caught error alike, so
             // listeners learn only that the attempt ended, not that it succeeded.
-            context.SendBroadcast(broadcastIntentLeadSyncd);
+            Android.App.Application.Context.SendBroadcast(broadcastIntentLeadSyncd);
         }
 
 
