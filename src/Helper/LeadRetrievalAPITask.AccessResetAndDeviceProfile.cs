@@ -19,15 +19,15 @@ namespace SydeNex.Droid.Helper
         /// returns true only when the server answers with "success": true. Any exception is logged
         /// and reported as false.
         /// </summary>
-        public async Task<bool> AddDeviceDataAPI()
+        public async Task<bool> ResetAccessControlDevice()
         {
-            bool isSucess = false;
+            bool isSuccess = false;
             try
             {
-                var dummy = new ResetDeviceRootObject();
+                var rootObj = new ResetDeviceRootObject();
 
                 List<AccessControl> accessControlData = new List<AccessControl>();
-                if (CheckTableExistorNot("AccessControl"))
+                if (CheckTableExistsOrNot("AccessControl"))
                 {
                     using (var conn = new SQLiteConnection(GetDBPath(databaseName), true))
                     {
@@ -120,18 +120,18 @@ namespace SydeNex.Droid.Helper
 
                     devices.Add(device);
                 }
-                dummy.devices = devices;
-                var dummyjson = JsonConvert.SerializeObject(dummy);
+                rootObj.devices = devices;
+                var requestJson = JsonConvert.SerializeObject(rootObj);
 
                 bool boolsuccess = false;
                 ServiceHelper sh = new ServiceHelper();
                 JObject json = null;
-                string ApiResponce = await sh.PostRequest(dummyjson, "reset_device", true);
+                string ApiResponse = await sh.PostRequest(requestJson, "reset_device", true);
                 // Error pages returned as text are filtered out before parsing, because
                 // JObject.Parse would throw on HTML.
-                if (ApiResponce != null && ApiResponce != string.Empty && !ApiResponce.Contains(AppResource.ErrorPageNotFound) && !ApiResponce.Contains(AppResource.ErrorInternalServerError))
+                if (ApiResponse != null && ApiResponse != string.Empty && !ApiResponse.Contains(AppResource.ErrorPageNotFound) && !ApiResponse.Contains(AppResource.ErrorInternalServerError))
                 {
-                    json = JObject.Parse(ApiResponce);
+                    json = JObject.Parse(ApiResponse);
 
                     // A missing "success" key counts as failure, and so does a false value.
                     if (json["success"] != null)
@@ -147,7 +147,7 @@ namespace SydeNex.Droid.Helper
                     }
                 }
 
-                isSucess = boolsuccess;
+                isSuccess = boolsuccess;
 
             }
             catch (Exception ex)
@@ -155,7 +155,7 @@ namespace SydeNex.Droid.Helper
                 utility.LogError(DateTime.Now.ToString(), ex.Message.ToString(), this.ToString() + " " + ex.TargetSite.ToString(), ex);
             }
 
-            return isSucess;
+            return isSuccess;
         }
 
         /// <summary>
@@ -170,7 +170,7 @@ namespace SydeNex.Droid.Helper
                 // ConfigEntity.LstEvMode; any other mode uploads nothing.
                 if ((!string.IsNullOrEmpty(ActivationActivity.sharedPreferences.GetString("APIResponseEntity_EPMode", null))) && ActivationActivity.sharedPreferences.GetString("APIResponseEntity_EPMode", null) == ConfigEntity.LstEvMode.ElementAt(0).ToString())
                 {
-                    if (CheckTableExistorNot("LeadRetrieval"))
+                    if (CheckTableExistsOrNot("LeadRetrieval"))
                     {
                         List<LeadRetrieval> ShowTable = null;
 
@@ -190,13 +190,13 @@ namespace SydeNex.Droid.Helper
                                 // Takes the highest ProfileId among pending profiles for the show;
                                 // older pending rows for that show are neither sent nor cleared
                                 // here.
-                                profileMaster = conn.Table<ProfileMaster>().OrderByDescending(y => y.ProfileId).Where(b => b.Flag == 1 && b.ShowName == showdata.ShowName).FirstOrDefault();
+                                profileMaster = conn.Table<ProfileMaster>().OrderByDescending(y => y.ProfileId).Where(b => b.Flag == (int)FalgEnum.Added && b.ShowName == showdata.ShowName).FirstOrDefault();
                             }
 
                             if (profileMaster != null)
                             {
-                                var dummy = new DeviceProfileRootObject();
-                                dummy.device_key = showdata.DeviceKey;
+                                var profile = new DeviceProfileRootObject();
+                                profile.device_key = showdata.DeviceKey;
                                 var deviceInfo = new DeviceInfo();
                                 deviceInfo.device_name = profileMaster.DeviceName;
                                 deviceInfo.fname = profileMaster.FirstName;
@@ -205,16 +205,16 @@ namespace SydeNex.Droid.Helper
                                 deviceInfo.email = profileMaster.Email;
                                 deviceInfo.mobile = profileMaster.Phone;
                                 deviceInfo.device_number = profileMaster.DeviceNumber;
-                                dummy.device_info = deviceInfo;
+                                profile.device_info = deviceInfo;
 
-                                var dummyjson = JsonConvert.SerializeObject(dummy);
+                                var requestJson = JsonConvert.SerializeObject(profile);
 
                                 ServiceHelper sh = new ServiceHelper();
                                 JObject json = null;
-                                string ApiResponce = await sh.PostRequest(dummyjson, "device_profile", true);
-                                if (ApiResponce != null && ApiResponce != string.Empty && !ApiResponce.Contains(AppResource.ErrorPageNotFound) && !ApiResponce.Contains(AppResource.ErrorInternalServerError))
+                                string ApiResponse = await sh.PostRequest(requestJson, "device_profile", true);
+                                if (ApiResponse != null && ApiResponse != string.Empty && !ApiResponse.Contains(AppResource.ErrorPageNotFound) && !ApiResponse.Contains(AppResource.ErrorInternalServerError))
                                 {
-                                    json = JObject.Parse(ApiResponce);
+                                    json = JObject.Parse(ApiResponse);
 
                                     if (json["success"] != null)
                                     {
@@ -228,7 +228,7 @@ namespace SydeNex.Droid.Helper
                                             {
                                                 // Sets Flag to 0 only for the profile that was sent,
                                                 // keyed by ProfileId.
-                                                conn.Query<ProfileMaster>("update ProfileMaster set Flag = ? WHERE ProfileId = ?", 0, profileMaster.ProfileId);
+                                                conn.Query<ProfileMaster>("update ProfileMaster set Flag = ? WHERE ProfileId = ?", (int)FalgEnum.NoAction, profileMaster.ProfileId);
                                             }
                                         }
                                     }

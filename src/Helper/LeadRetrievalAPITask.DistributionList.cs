@@ -27,7 +27,7 @@ namespace SydeNex.Droid.Helper
                 List<LeadRetrieval> lst = new List<LeadRetrieval>();
                 //It checks whether the LeadRetrieval table exist.
 
-                if (CheckTableExistorNot("LeadRetrieval"))
+                if (CheckTableExistsOrNot("LeadRetrieval"))
                 {
 
                     using (var conn = new SQLite.SQLiteConnection(utility.GetDBPath(databaseName), true))
@@ -59,7 +59,7 @@ namespace SydeNex.Droid.Helper
                     {
                         // Only rows with Flag == 1 are sent, so a show with no local changes makes
                         // no request at all.
-                        distributionList = conn.Table<DistributionList>().Where(x => x.Showname == showdata.ShowName && x.Flag == 1).ToList();
+                        distributionList = conn.Table<DistributionList>().Where(x => x.Showname == showdata.ShowName && x.Flag == (int)FalgEnum.Added).ToList();
                     }
 
                     //post  the list of data if the list gets result from the where clause.
@@ -84,9 +84,9 @@ namespace SydeNex.Droid.Helper
                         string jsonData = JsonConvert.SerializeObject(objDist);
 
 
-                        ServiceHelper serviceHep = new ServiceHelper();
+                        ServiceHelper serviceHelper = new ServiceHelper();
                         JObject responseParseO = null;
-                        var data = await serviceHep.PostRequest(jsonData, "update_distribution_list", true);
+                        var data = await serviceHelper.PostRequest(jsonData, "update_distribution_list", true);
 
                         // Error pages can come back as a normal string, so the known not-found and
                         // server-error texts are filtered out here before JObject.Parse would
@@ -118,7 +118,7 @@ namespace SydeNex.Droid.Helper
                                     // request was in flight, so the server's answer replaces the
                                     // rows it covers; this must run before the inserts below or the
                                     // old entries would remain next to the new ones.
-                                    conn.Query<DistributionList>("delete from DistributionList WHERE Showname = ? AND Flag = ?", showdata.ShowName, 0);
+                                    conn.Query<DistributionList>("delete from DistributionList WHERE Showname = ? AND Flag = ?", showdata.ShowName, (int)FalgEnum.NoAction);
                                     foreach (DistributionList ld in distributionList)
                                     {
                                         conn.Delete(ld);
@@ -139,7 +139,7 @@ namespace SydeNex.Droid.Helper
                                     // Rows taken from the server start with Flag 0, so the query
                                     // for Flag == 1 skips them on the next run until they are
                                     // changed locally again.
-                                    dl.Flag = 0;
+                                    dl.Flag = (int)FalgEnum.NoAction;
                                     // The show name from the local row is used, not a value from
                                     // the response.
                                     dl.Showname = showdata.ShowName;

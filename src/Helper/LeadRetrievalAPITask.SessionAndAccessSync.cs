@@ -17,18 +17,18 @@ namespace SydeNex.Droid.Helper
         {
             try
             {
-                List<SessionTracking> lstLeadRetrieval = new List<SessionTracking>();
-                if (CheckTableExistorNot("SessionTracking"))
+                List<SessionTracking> lstSessions = new List<SessionTracking>();
+                if (CheckTableExistsOrNot("SessionTracking"))
                 {
                     using (var db = new SQLite.SQLiteConnection(GetDBPath(databaseName)))
                     {
                         // This reads one row per SessionId: the one whose SessionName sorts first.
                         // Its DeviceKey and SessionName then stand for the whole session in the
                         // request and in any rows written back.
-                        lstLeadRetrieval = db.Table<SessionTracking>().GroupBy(lr => lr.SessionId).Select(x => x.OrderBy(y => y.SessionName).First()).ToList();
+                        lstSessions = db.Table<SessionTracking>().GroupBy(lr => lr.SessionId).Select(x => x.OrderBy(y => y.SessionName).First()).ToList();
                     }
                 }
-                foreach (var ev in lstLeadRetrieval)
+                foreach (var ev in lstSessions)
                 {
                     var strsessionid = ev.SessionId.ToString();
                     List<AttendeeScanMaster> lstAtt_Scan;
@@ -133,21 +133,21 @@ namespace SydeNex.Droid.Helper
         {
             try
             {
-                List<AccessControl> lstLeadRetrieval = new List<AccessControl>();
-                if (CheckTableExistorNot("AccessControl"))
+                List<AccessControl> lstSessions = new List<AccessControl>();
+                if (CheckTableExistsOrNot("AccessControl"))
                 {
                     using (var db = new SQLite.SQLiteConnection(GetDBPath(databaseName)))
                     {
                         // This reads one row per SessionId, as in the session sync. The chosen row
                         // also supplies ShowName, which is copied into each row stored from the
                         // reply.
-                        lstLeadRetrieval = db.Table<AccessControl>().GroupBy(lr => lr.SessionId).Select(x => x.OrderBy(y => y.SessionName).First()).ToList();
+                        lstSessions = db.Table<AccessControl>().GroupBy(lr => lr.SessionId).Select(x => x.OrderBy(y => y.SessionName).First()).ToList();
                     }
                 }
-                foreach (var ev in lstLeadRetrieval)
+                foreach (var ev in lstSessions)
                 {
                     var strsessionid = ev.SessionId.ToString();
-                    var mainAccessKey = ev.ShowName;
+                    var showName = ev.ShowName;
                     List<AccessAttendeeScanMaster> lstAtt_Scan;
                     using (var db = new SQLite.SQLiteConnection(GetDBPath(databaseName)))
                     {
@@ -201,7 +201,7 @@ namespace SydeNex.Droid.Helper
                             }
                             else if (result["leads"] != null)
                             {
-                                foreach (var jToken in (IEnumerable<JToken>)result["leads"])
+                                foreach (var jToken in result["leads"])
                                 {
                                     // The reply may list leads for other sessions. Only those
                                     // whose session_id text equals this session's id are applied,
@@ -236,7 +236,7 @@ namespace SydeNex.Droid.Helper
                                         // AttendeeCreatedOn may hold a different text format than
                                         // locally created rows.
                                         objAtt.AttendeeCreatedOn = (string)jToken["scan_time"];
-                                        objAtt.AttendeeShowName = mainAccessKey;
+                                        objAtt.AttendeeShowName = showName;
                                         objAtt.AttendeeEntryType = "Authorized";
                                         objAtt.Flag = 0;
                                         // If the server returns a lead the device does not hold,

@@ -28,7 +28,7 @@ namespace SydeNex.Droid.Helper
 
 
                 List<LeadRetrieval> lstShows = new List<LeadRetrieval>();
-                if (CheckTableExistorNot("LeadRetrieval"))
+                if (CheckTableExistsOrNot("LeadRetrieval"))
                 {
                     using (var database = new SQLite.SQLiteConnection(GetDBPath(databaseName), true))
                     {
@@ -151,15 +151,15 @@ namespace SydeNex.Droid.Helper
                             "/Android/data/" + Application.Context.PackageName + "/files/LeadPhoto/";
                         string strLeadPhotoFileName = strLeadPhotoDirectory + ld.LeadId.ToString() +
                                                       AppResource.pngExtension;
-                        string pngBase64FileNameWithPrifex = null;
+                        string pngBase64FileNameWithPrefix = null;
                         if (System.IO.File.Exists(strLeadPhotoFileName))
                         {
                             byte[] pngfileAsBytes = System.IO.File.ReadAllBytes(strLeadPhotoFileName);
                             string pngBase64File = System.Convert.ToBase64String(pngfileAsBytes);
-                            pngBase64FileNameWithPrifex = AppResource.MineTypePng + pngBase64File;
+                            pngBase64FileNameWithPrefix = AppResource.MineTypePng + pngBase64File;
                         }
 
-                        leadObj.photo = pngBase64FileNameWithPrifex;
+                        leadObj.photo = pngBase64FileNameWithPrefix;
                         // Format "s" gives a sortable local time without offset, e.g.
                         // 2020-03-05T14:07:09.
                         leadObj.scan_time = string.Format("{0:s}", ld.LeadCreatedOn);
@@ -197,11 +197,11 @@ namespace SydeNex.Droid.Helper
                                 {
                                     using (var database = new SQLite.SQLiteConnection(GetDBPath(databaseName), true))
                                     {
-                                        var guidnt = (string) jsonobj["leads"][i]["guid"];
+                                        var guid = (string) jsonobj["leads"][i]["guid"];
                                         // Returned leads whose GUID is not stored locally are
                                         // skipped silently.
                                         var scanquerySql =
-                                            database.Table<LeadScanMaster>().Where(x => x.LeadGUId == guidnt).ToList();
+                                            database.Table<LeadScanMaster>().Where(x => x.LeadGUId == guid).ToList();
 
                                         if (scanquerySql.Count > 0)
                                         {
@@ -225,7 +225,7 @@ namespace SydeNex.Droid.Helper
                                                 (string) jsonobj["leads"][i]["contact_info"]["state"],
                                                 (string) jsonobj["leads"][i]["contact_info"]["zip"],
                                                 (string) jsonobj["leads"][i]["contact_info"]["country"],
-                                                guidnt);
+                                                guid);
                                         }
                                     }
                                 }
@@ -352,10 +352,9 @@ namespace SydeNex.Droid.Helper
                     ex);
             }
 
-            Android.Content.Context context = Android.App.Application.Context;
             // Sent after success, after a skipped show and after a caught error alike, so
             // listeners learn only that the attempt ended, not that it succeeded.
-            context.SendBroadcast(broadcastIntentLeadSyncd);
+            Android.App.Application.Context.SendBroadcast(broadcastIntentLeadSyncd);
         }
 
 

@@ -21,7 +21,7 @@ namespace SydeNex.Droid.Helper
         {
             try
             {
-                if (CheckTableExistorNot("LeadRetrieval"))
+                if (CheckTableExistsOrNot("LeadRetrieval"))
                 {
                     List<LeadRetrieval> dataList;
                     using (SQLiteConnection database = new SQLiteConnection(GetDBPath(databaseName), true))
@@ -93,7 +93,7 @@ namespace SydeNex.Droid.Helper
                                         item.Email = (string) tokens["email"];
                                         // Server rows are stored with Flag 0, so they are not
                                         // picked up as Added on the next upload.
-                                        item.Flag = 0;
+                                        item.Flag = (int) FalgEnum.NoAction;
                                         item.Showname = showdata.ShowName;
                                         item.ActivationCode = string.Empty;
                                         // Each insert opens its own connection and is committed on
@@ -123,7 +123,7 @@ namespace SydeNex.Droid.Helper
         /// Uploads the newest pending profile of each show and marks it synced once the server
         /// reports success.
         /// </summary>
-        public async Task LeadRetrievalLeadTypeAndCommentApi()
+        public async Task UploadDeviceProfileApi()
         {
             try
             {
@@ -131,7 +131,7 @@ namespace SydeNex.Droid.Helper
                 // missing or empty preference skips the whole upload.
                 if (!string.IsNullOrEmpty(ActivationActivity.sharedPreferences.GetString("APIResponseEntity_EPMode", null)) && ActivationActivity.sharedPreferences.GetString("APIResponseEntity_EPMode", null) == ConfigEntity.LstEvMode.ElementAt(0).ToString())
                 {
-                    if (CheckTableExistorNot("LeadRetrieval"))
+                    if (CheckTableExistsOrNot("LeadRetrieval"))
                     {
                         List<LeadRetrieval> dataList;
 

@@ -38,7 +38,7 @@ namespace SydeNex.Droid.Helper
                 List<LeadRetrieval> deviceKeys = new List<LeadRetrieval>();
                 // When the LeadRetrieval table is absent, no device is loaded and an empty device
                 // list is posted.
-                if (CheckTableExistorNot("LeadRetrieval"))
+                if (CheckTableExistsOrNot("LeadRetrieval"))
                 {
                     using (SQLiteConnection database = new SQLiteConnection(GetDBPath(databaseName)))
                     {
@@ -229,12 +229,12 @@ namespace SydeNex.Droid.Helper
         #endregion
 
 
-        #region Reset Device KLM
+        #region Reset Session Tracking Device
         /// <summary>
         /// Session variant: collects attendee scans from every session tracked per device and posts
         /// them to the same reset_device endpoint.
         /// </summary>
-        async public Task<bool> ResetDeviceAterKLM()
+        async public Task<bool> ResetSessionTrackingDevice()
         {
             bool IsSuccess = false;
             try
@@ -243,7 +243,7 @@ namespace SydeNex.Droid.Helper
                 
                 //get device keys
                 List<SessionTracking> deviceKeys = new List<SessionTracking>();
-                if (CheckTableExistorNot("SessionTracking"))
+                if (CheckTableExistsOrNot("SessionTracking"))
                 {
                     using (SQLiteConnection database = new SQLiteConnection(GetDBPath(databaseName)))
                     {
@@ -270,9 +270,9 @@ namespace SydeNex.Droid.Helper
                         lstData = database1.Table<SessionTracking>().Where(st => st.DeviceKey == deviceKeyData.DeviceKey).ToList();
                     }
                     List<Lead> lstLeads = new List<Lead>();
-                    foreach (var strsessionnumber in lstData)
+                    foreach (var sessionData in lstData)
                     {
-                        var strsessionid = strsessionnumber.SessionId.ToString();
+                        var strsessionid = sessionData.SessionId.ToString();
                         using (SQLiteConnection con = new SQLiteConnection(GetDBPath(databaseName)))
                         {
                             // The count adds up across every SessionTracking row of this device,
