@@ -738,21 +738,21 @@ namespace SydeNex.Droid
 			}
 		}
 		
-		internal static string MineTypeAac {
+		internal static string MimeTypeAac {
 			get {
-				return ResourceManager.GetString("MineTypeAac", resourceCulture);
+				return ResourceManager.GetString("MimeTypeAac", resourceCulture);
 			}
 		}
 		
-		internal static string MineTypeJpg {
+		internal static string MimeTypeJpg {
 			get {
-				return ResourceManager.GetString("MineTypeJpg", resourceCulture);
+				return ResourceManager.GetString("MimeTypeJpg", resourceCulture);
 			}
 		}
 		
-		internal static string MineTypePng {
+		internal static string MimeTypePng {
 			get {
-				return ResourceManager.GetString("MineTypePng", resourceCulture);
+				return ResourceManager.GetString("MimeTypePng", resourceCulture);
 			}
 		}
 		

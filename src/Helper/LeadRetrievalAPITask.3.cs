@@ -120,7 +120,7 @@ namespace SydeNex.Droid.Helper
                             string audioBase64File = System.Convert.ToBase64String(audiofileAsBytes);
                             // The MIME prefix from AppResource is concatenated directly ahead of
                             // the base64 text.
-                            audioBase64filenameWithPrefix = AppResource.MineTypeAac + audioBase64File;
+                            audioBase64filenameWithPrefix = AppResource.MimeTypeAac + audioBase64File;
                         }
 
                         notesObject.voice_note = audioBase64filenameWithPrefix;
@@ -156,7 +156,7 @@ namespace SydeNex.Droid.Helper
                         {
                             byte[] pngfileAsBytes = System.IO.File.ReadAllBytes(strLeadPhotoFileName);
                             string pngBase64File = System.Convert.ToBase64String(pngfileAsBytes);
-                            pngBase64FileNameWithPrifex = AppResource.MineTypePng + pngBase64File;
+                            pngBase64FileNameWithPrifex = AppResource.MimeTypePng + pngBase64File;
                         }
 
                         leadObj.photo = pngBase64FileNameWithPrifex;

@@ -123,7 +123,7 @@ namespace SydeNex.Droid.Helper
                             // The MIME prefix is put in front of the Base64 text so the server
                             // receives a data-style string. When there is no file, voice_note
                             // stays null.
-                            voicenote = AppResource.MineTypeAac + voicenote;
+                            voicenote = AppResource.MimeTypeAac + voicenote;
                         }
                         no.voice_note = voicenote;
 
@@ -161,7 +161,7 @@ namespace SydeNex.Droid.Helper
                         if (File.Exists(imagefilepath))
                         {
                             leadImage = Convert.ToBase64String(File.ReadAllBytes(imagefilepath));
-                            leadImage = AppResource.MineTypePng + leadImage;
+                            leadImage = AppResource.MimeTypePng + leadImage;
                         }
 
                         //add lead image with lead

@@ -110,7 +110,7 @@ namespace SydeNex.Droid.Helper
                             base64VoiceNote = Convert.ToBase64String(File.ReadAllBytes(path));
                             // The prefix from AppResource is put in front of the Base64 text; a
                             // missing file leaves voice_note null instead of failing the lead.
-                            base64VoiceNote = AppResource.MineTypeAac + base64VoiceNote;
+                            base64VoiceNote = AppResource.MimeTypeAac + base64VoiceNote;
                         }
 
                         notes.voice_note = base64VoiceNote;
@@ -140,7 +140,7 @@ namespace SydeNex.Droid.Helper
                         if (File.Exists(ph_path))
                         {
                             base64String = Convert.ToBase64String(File.ReadAllBytes(ph_path));
-                            base64String = AppResource.MineTypePng + base64String;
+                            base64String = AppResource.MimeTypePng + base64String;
                         }
 
                         lead.photo = base64String;

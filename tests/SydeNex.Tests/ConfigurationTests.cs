@@ -103,7 +103,7 @@ namespace SydeNex.Tests
             var sent = ServerScan(lead.LeadGUId);
             Assert.Equal("reset_device", sent.source);
             Assert.Equal("A1004", sent.access_key);
-            Assert.StartsWith(AppResource.MineTypePng, sent.photo);
+            Assert.StartsWith(AppResource.MimeTypePng, sent.photo);
             Assert.Empty(Tables().Intersect(new[] { "LeadRetrieval", "LeadScanMaster", "ProfileMaster", "DistributionList", "QualifierEntity", "QualifierResponseEntity" }));
             Assert.Empty(Prefs());
             Assert.False(File.Exists(photo));

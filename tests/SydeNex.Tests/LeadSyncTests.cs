@@ -48,8 +48,8 @@ namespace SydeNex.Tests
             var posted = ServerScan(lead.LeadGUId);
             Assert.Equal("A1001", posted.access_key);
             Assert.Equal("Wants a demo", posted.note);
-            Assert.StartsWith(AppResource.MineTypeAac, posted.voice_note);
-            Assert.StartsWith(AppResource.MineTypePng, posted.photo);
+            Assert.StartsWith(AppResource.MimeTypeAac, posted.voice_note);
+            Assert.StartsWith(AppResource.MimeTypePng, posted.photo);
             Assert.Contains(posted.answers, a => a.question_id == 101 && a.answer == "true");
             Assert.Contains(posted.answers, a => a.question_id == 104 && a.answer == "Call back");
             Assert.Equal(AppResource.Synced, Text("txtViewSyncingStatus"));
