@@ -240,21 +240,21 @@ namespace SydeNex.Droid
 			}
 		}
 		
-		internal static string AlertRetApplicatonHeading {
+		internal static string AlertResetApplicationHeading {
 			get {
-				return ResourceManager.GetString("AlertRetApplicatonHeading", resourceCulture);
+				return ResourceManager.GetString("AlertResetApplicationHeading", resourceCulture);
 			}
 		}
 		
-		internal static string AlertRetApplicatonNo {
+		internal static string AlertResetApplicationNo {
 			get {
-				return ResourceManager.GetString("AlertRetApplicatonNo", resourceCulture);
+				return ResourceManager.GetString("AlertResetApplicationNo", resourceCulture);
 			}
 		}
 		
-		internal static string AlertRetApplicatonYes {
+		internal static string AlertResetApplicationYes {
 			get {
-				return ResourceManager.GetString("AlertRetApplicatonYes", resourceCulture);
+				return ResourceManager.GetString("AlertResetApplicationYes", resourceCulture);
 			}
 		}
 		

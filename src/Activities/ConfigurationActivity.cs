@@ -336,7 +336,7 @@ namespace SydeNex.Droid.Activities
             {
                 Android.Support.V7.App.AlertDialog.Builder alert = new Android.Support.V7.App.AlertDialog.Builder(this, Resource.Style.AlertDialogTheme);
 
-                alert.SetTitle(AppResource.AlertRetApplicatonHeading);
+                alert.SetTitle(AppResource.AlertResetApplicationHeading);
                 alert.SetMessage(AppResource.Confirmresetting);
 
                 // The positive button carries the cancel label and simply closes the dialog. Only
