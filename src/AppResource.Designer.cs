@@ -402,9 +402,9 @@ namespace SydeNex.Droid
 			}
 		}
 		
-		internal static string ClosingCofirm {
+		internal static string ClosingConfirm {
 			get {
-				return ResourceManager.GetString("ClosingCofirm", resourceCulture);
+				return ResourceManager.GetString("ClosingConfirm", resourceCulture);
 			}
 		}
 		

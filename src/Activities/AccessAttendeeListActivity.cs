@@ -425,7 +425,7 @@ namespace SydeNex.Droid.Activities
                 //do nothing
             });
 
-            alert.SetNegativeButton(AppResource.ClosingCofirm, (senderAlert, args) =>
+            alert.SetNegativeButton(AppResource.ClosingConfirm, (senderAlert, args) =>
             {
                 // This ends the whole process, not just this screen.
                 System.Environment.Exit(0);   //close the app

@@ -209,7 +209,7 @@ namespace SydeNex.Droid.Activities
             // The positive button is labelled as cancel and only dismisses the dialog.
             alert.SetPositiveButton(AppResource.ClosingCancel, (senderAlert, args) => { return; });
             // Environment.Exit ends the whole process immediately, not just this activity.
-            alert.SetNegativeButton(AppResource.ClosingCofirm, (senderAlert, args) => { System.Environment.Exit(0); return; });
+            alert.SetNegativeButton(AppResource.ClosingConfirm, (senderAlert, args) => { System.Environment.Exit(0); return; });
             alert.Create().Show();
         }
     }

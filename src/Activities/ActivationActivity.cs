@@ -1097,7 +1097,7 @@ namespace SydeNex.Droid.Activities
             );
 
             // Confirming ends the whole process, not just this activity.
-            alertDialog.SetNegativeButton(AppResource.ClosingCofirm, (senderAlert, args) =>
+            alertDialog.SetNegativeButton(AppResource.ClosingConfirm, (senderAlert, args) =>
             {
                 System.Environment.Exit(0);
             }
@@ -1157,7 +1157,7 @@ namespace SydeNex.Droid.Activities
                             }
                             );
 
-                            alertDialog.SetNegativeButton(AppResource.ClosingCofirm, (senderAlert, args) =>
+                            alertDialog.SetNegativeButton(AppResource.ClosingConfirm, (senderAlert, args) =>
                             {
                                 Android.Net.Uri uri = Android.Net.Uri.Parse(redirectionURL);
                                 Intent intent = new Intent(Intent.ActionView, uri);

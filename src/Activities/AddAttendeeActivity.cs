@@ -399,7 +399,7 @@ namespace SydeNex.Droid.Activities
             // The positive button keeps the user on this screen; the negative one is the one that
             // exits.
             AddAlert.SetPositiveButton(AppResource.ClosingCancel, (senderAlert, args) => { });
-            AddAlert.SetNegativeButton(AppResource.ClosingCofirm, (senderAlert, args) =>
+            AddAlert.SetNegativeButton(AppResource.ClosingConfirm, (senderAlert, args) =>
             {
                 System.Environment.Exit(0);
             });

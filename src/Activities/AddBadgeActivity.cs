@@ -362,7 +362,7 @@ namespace SydeNex.Droid.Activities
                 return;
             });
 
-            dialog.SetNegativeButton(AppResource.ClosingCofirm, delegate
+            dialog.SetNegativeButton(AppResource.ClosingConfirm, delegate
             {
                 System.Environment.Exit(0);
             });

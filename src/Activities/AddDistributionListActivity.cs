@@ -221,7 +221,7 @@ namespace SydeNex.Droid.Activities
                 return;
             });
 
-            dialog.SetNegativeButton(AppResource.ClosingCofirm, delegate
+            dialog.SetNegativeButton(AppResource.ClosingConfirm, delegate
             {
                 System.Environment.Exit(0);
             });

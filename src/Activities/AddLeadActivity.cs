@@ -200,7 +200,7 @@ namespace SydeNex.Droid.Activities
             {
 
             });
-            alert.SetNegativeButton(AppResource.ClosingCofirm, (senderAlert, args) =>
+            alert.SetNegativeButton(AppResource.ClosingConfirm, (senderAlert, args) =>
             {
                 // Ends the whole process, not just this activity.
                 System.Environment.Exit(0);

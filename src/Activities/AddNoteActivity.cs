@@ -238,7 +238,7 @@ namespace SydeNex.Droid.Activities
             {
 
             });
-            alert.SetNegativeButton(AppResource.ClosingCofirm, (senderAlert, args) =>
+            alert.SetNegativeButton(AppResource.ClosingConfirm, (senderAlert, args) =>
             {
                 // Exit(0) ends the whole process rather than finishing this activity, so the back
                 // stack is not returned to.

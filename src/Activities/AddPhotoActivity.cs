@@ -253,7 +253,7 @@ namespace SydeNex.Droid.Activities
             {
 
             });
-            alert.SetNegativeButton(AppResource.ClosingCofirm, (senderAlert, args) =>
+            alert.SetNegativeButton(AppResource.ClosingConfirm, (senderAlert, args) =>
             {
                 System.Environment.Exit(0);
             });

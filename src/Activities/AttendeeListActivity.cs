@@ -293,7 +293,7 @@ namespace SydeNex.Droid.Activities
             return;
             });
 
-            builder.SetNegativeButton(AppResource.ClosingCofirm, (senderAlert, args)
+            builder.SetNegativeButton(AppResource.ClosingConfirm, (senderAlert, args)
                                        =>
             {
                 // Exit(0) ends the whole process immediately, so no activity lifecycle callbacks

@@ -346,7 +346,7 @@ namespace SydeNex.Droid.Activities
                     return;
                 });
 
-                alert.SetNegativeButton(AppResource.ClosingCofirm, (senderAlert, args) =>
+                alert.SetNegativeButton(AppResource.ClosingConfirm, (senderAlert, args) =>
                 {
                     ResetDeviceTask();
                 });
@@ -791,7 +791,7 @@ namespace SydeNex.Droid.Activities
                 return;
             });
 
-            alert.SetNegativeButton(AppResource.ClosingCofirm, (senderAlert, args) =>
+            alert.SetNegativeButton(AppResource.ClosingConfirm, (senderAlert, args) =>
             {
                 // Ends the whole process, not just this activity, so no other activity is resumed.
                 System.Environment.Exit(0);

@@ -330,7 +330,7 @@ namespace SydeNex.Droid.Activities
                 //When click on cancel, do nothing
             });
 
-            alert.SetNegativeButton(AppResource.ClosingCofirm, (senderAlert, args) =>
+            alert.SetNegativeButton(AppResource.ClosingConfirm, (senderAlert, args) =>
             {
                 // Confirming ends the whole process, not just this activity.
                 System.Environment.Exit(0);

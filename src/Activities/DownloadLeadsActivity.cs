@@ -381,7 +381,7 @@ namespace SydeNex.Droid.Activities
 
             });
 
-            alertclose.SetNegativeButton(AppResource.ClosingCofirm, (senderAlert, args) =>
+            alertclose.SetNegativeButton(AppResource.ClosingConfirm, (senderAlert, args) =>
             {
                 // Exit ends the whole process, not just this activity.
                 System.Environment.Exit(0);

@@ -437,7 +437,7 @@ namespace SydeNex.Droid.Activities
                 return;
             });
 
-            builder.SetNegativeButton(AppResource.ClosingCofirm, delegate
+            builder.SetNegativeButton(AppResource.ClosingConfirm, delegate
             {
                 System.Environment.Exit(0);//Close the application
             });

@@ -117,7 +117,7 @@ namespace SydeNex.Droid.Activities
             {
                 return;
             });
-            alert.SetNegativeButton(AppResource.ClosingCofirm, (senderAlert, args) =>
+            alert.SetNegativeButton(AppResource.ClosingConfirm, (senderAlert, args) =>
             {
                 // Exits the process outright rather than finishing the activity.
                 System.Environment.Exit(0);

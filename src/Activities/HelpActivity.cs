@@ -161,7 +161,7 @@ namespace SydeNex.Droid.Activities
             {
                 return;
             });
-            alert.SetNegativeButton(AppResource.ClosingCofirm, (senderAlert, args) =>
+            alert.SetNegativeButton(AppResource.ClosingConfirm, (senderAlert, args) =>
             {
                 // Confirming ends the whole process, not just this screen.
                 System.Environment.Exit(0);

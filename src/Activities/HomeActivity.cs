@@ -604,7 +604,7 @@ namespace SydeNex.Droid.Activities
             {
             });
 
-            alert.SetNegativeButton(AppResource.ClosingCofirm, (senderAlert, args) =>
+            alert.SetNegativeButton(AppResource.ClosingConfirm, (senderAlert, args) =>
             {
                 // Exits the whole process with status 0, not just this activity. The positive
                 // button only dismisses the dialog.

@@ -267,7 +267,7 @@ namespace SydeNex.Droid.Activities
             // negative button carries the confirm text and exits.
             builder.SetPositiveButton(AppResource.ClosingCancel, (senderAlert, args) => { return; });
             // Environment.Exit ends the process immediately; no activity lifecycle callbacks run.
-            builder.SetNegativeButton(AppResource.ClosingCofirm, (senderAlert, args) => { System.Environment.Exit(0); });
+            builder.SetNegativeButton(AppResource.ClosingConfirm, (senderAlert, args) => { System.Environment.Exit(0); });
             Dialog dialog = builder.Create();
             dialog.Show();
         }

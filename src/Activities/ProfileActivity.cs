@@ -603,7 +603,7 @@ namespace SydeNex.Droid.Activities
             alertDialog.SetPositiveButton(AppResource.ClosingCancel, (senderAlert, args) =>
             {
             });
-            alertDialog.SetNegativeButton(AppResource.ClosingCofirm, (senderAlert, args) =>
+            alertDialog.SetNegativeButton(AppResource.ClosingConfirm, (senderAlert, args) =>
             {
                 // Confirming ends the whole process, not only this activity; the positive button,
                 // labelled cancel, just dismisses the dialog.

@@ -289,7 +289,7 @@ namespace SydeNex.Droid.Activities
             {
 
             });
-            alertDialog.SetNegativeButton(AppResource.ClosingCofirm, (senderAlert, args) => {
+            alertDialog.SetNegativeButton(AppResource.ClosingConfirm, (senderAlert, args) => {
                 // Confirming ends the whole process, not just this activity.
                 System.Environment.Exit(0);
             });

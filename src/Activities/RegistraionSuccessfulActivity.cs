@@ -132,7 +132,7 @@ namespace SydeNex.Droid.Activities
             builder.SetMessage(AppResource.ConfirmClosing);
             // The positive button is the one that cancels; the negative button confirms closing.
             builder.SetPositiveButton(AppResource.ClosingCancel, (senderAlert, args) => { });
-            builder.SetNegativeButton(AppResource.ClosingCofirm, (senderAlert, args) =>
+            builder.SetNegativeButton(AppResource.ClosingConfirm, (senderAlert, args) =>
             {
                 // Ends the whole process at once, not just this activity.
                 System.Environment.Exit(0);

@@ -175,7 +175,7 @@ namespace SydeNex.Droid.Activities
 
             // The negative button ends the whole process, not just this activity; the positive
             // button only dismisses the dialog.
-            alert.SetNegativeButton(AppResource.ClosingCofirm, (senderAlert, args) =>
+            alert.SetNegativeButton(AppResource.ClosingConfirm, (senderAlert, args) =>
             {
                 System.Environment.Exit(0);
             });

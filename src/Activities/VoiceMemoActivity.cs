@@ -695,7 +695,7 @@ namespace SydeNex.Droid.Activities
                 return;
             });
 
-            builder.SetNegativeButton(AppResource.ClosingCofirm, (senderAlert, args) =>
+            builder.SetNegativeButton(AppResource.ClosingConfirm, (senderAlert, args) =>
             {
                 //Close
                 System.Environment.Exit(0);

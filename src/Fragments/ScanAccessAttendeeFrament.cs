@@ -613,7 +613,7 @@ namespace SydeNex.Droid.Fragments
                 return;
             });
             // The negative button admits the unknown badge as a guest.
-            alert.SetNegativeButton(AppResource.ClosingCofirm, (senderAlert, args) =>
+            alert.SetNegativeButton(AppResource.ClosingConfirm, (senderAlert, args) =>
             {
                 //Insert Into Database
                 // An empty table (no list downloaded yet) still takes the guest, so no row count

@@ -72,7 +72,7 @@ namespace SydeNex.Tests
 
             Host.Wait(1.1);
             ScanBadge("A1007");
-            Host.Dialog(AppResource.ClosingCofirm);
+            Host.Dialog(AppResource.ClosingConfirm);
             var guest = Row("A1007");
             Assert.Equal("UnAuthorized", guest.AttendeeEntryType);
             Assert.Equal(1, guest.Flag);
@@ -129,7 +129,7 @@ namespace SydeNex.Tests
             Activate(Code);
             ScanBadge("A1001");
             ScanBadge("A1007");
-            Host.Dialog(AppResource.ClosingCofirm);
+            Host.Dialog(AppResource.ClosingConfirm);
             OpenAttendeeList();
             Assert.Equal(new[] { "Aisha Khan", "Jane Doe", "John Smith", "Maria Garcia", "Sara Novak" }, ListNames());
             Assert.Equal(new[] { "scan_pending", "scan_auth_img", "scan_pending", "scan_pending", "scan_err" }, ListIcons());
@@ -175,7 +175,7 @@ namespace SydeNex.Tests
             Activate(Code);
             ScanBadge("A1001");
             ScanBadge("A1007");
-            Host.Dialog(AppResource.ClosingCofirm);
+            Host.Dialog(AppResource.ClosingConfirm);
             string deviceKey = DeviceKey();
             TimerTick();
             Assert.All(Rows(), r => Assert.Equal(0, r.Flag));
@@ -247,7 +247,7 @@ namespace SydeNex.Tests
 
             ScanBadge("A1002");
             ScanBadge("A1008");
-            Host.Dialog(AppResource.ClosingCofirm);
+            Host.Dialog(AppResource.ClosingConfirm);
             ScanBadge("A1008");
             Assert.Contains(AppResource.DuplicateScanned, Host.Screen());
             Host.Dialog(AppResource.OkMessage);
@@ -339,7 +339,7 @@ namespace SydeNex.Tests
             using (var db = Db())
                 db.Execute("delete from AccessAttendeeScanMaster");
             ScanBadge("A1007");
-            Host.Dialog(AppResource.ClosingCofirm);
+            Host.Dialog(AppResource.ClosingConfirm);
             Assert.Equal("UnAuthorized", Row("A1007").AttendeeEntryType);
         }
 

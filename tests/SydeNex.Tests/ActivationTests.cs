@@ -151,7 +151,7 @@ namespace SydeNex.Tests
                 var screen = Host.Screen();
                 Assert.Contains(AppResource.UpdateDialogHeader, screen);
                 Assert.Contains(AppResource.UpdateDialogMessage, screen);
-                Host.Dialog(AppResource.ClosingCofirm);
+                Host.Dialog(AppResource.ClosingConfirm);
                 Assert.Equal(Server.Store.AppVersion("Android").url, Host.OutsideIntents.Single().Data.ToString());
             }
             finally

@@ -96,7 +96,7 @@ namespace SydeNex.Tests
             Assert.True(ServerDevice(key).IsActive);
 
             Host.Tap("txtresetDevice");
-            Host.Dialog(AppResource.ClosingCofirm);
+            Host.Dialog(AppResource.ClosingConfirm);
 
             Assert.Contains("txtViewResetSuccessful", Host.Screen());
             Assert.False(ServerDevice(key).IsActive);
@@ -208,7 +208,7 @@ namespace SydeNex.Tests
             var accessKey = Rows<AccessControl>().First().DeviceKey;
             Menu(1);
             Host.Tap("txtresetDevice");
-            Host.Dialog(AppResource.ClosingCofirm);
+            Host.Dialog(AppResource.ClosingConfirm);
 
             var sent = ServerScan(access.AttendeeGUId);
             Assert.Equal("reset_device", sent.source);
@@ -261,7 +261,7 @@ namespace SydeNex.Tests
             var mode = Pref("APIResponseEntity_EPMode");
             Menu(mode == ConfigEntity.LstEvMode[0] ? 5 : mode == ConfigEntity.LstEvMode[1] ? 2 : 1);
             Host.Tap("txtresetDevice");
-            Host.Dialog(AppResource.ClosingCofirm);
+            Host.Dialog(AppResource.ClosingConfirm);
             Host.Tap("txtViewClose");
             Activate(code);
         }

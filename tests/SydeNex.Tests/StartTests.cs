@@ -48,7 +48,7 @@ namespace SydeNex.Tests
         [Fact]
         public void ConfirmingTheClosingDialogEndsTheProcess()
         {
-            var (code, output) = RunDevice("back\ndialog " + AppResource.ClosingCofirm + "\nscreen\n");
+            var (code, output) = RunDevice("back\ndialog " + AppResource.ClosingConfirm + "\nscreen\n");
             Assert.Equal(0, code);
             Assert.Contains(AppResource.ConfirmClosing, output);
             Assert.DoesNotContain("> screen", output);
