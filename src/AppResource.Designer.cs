@@ -996,9 +996,9 @@ namespace SydeNex.Droid
 			}
 		}
 		
-		internal static string SyncDataManualllyMessage {
+		internal static string SyncDataManuallyMessage {
 			get {
-				return ResourceManager.GetString("SyncDataManualllyMessage", resourceCulture);
+				return ResourceManager.GetString("SyncDataManuallyMessage", resourceCulture);
 			}
 		}
 		

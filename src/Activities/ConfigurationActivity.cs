@@ -730,7 +730,7 @@ namespace SydeNex.Droid.Activities
             try
             {
                 progressDialogConfiguration = new ProgressDialog(this);
-                progressDialogConfiguration.SetMessage(AppResource.SyncDataManualllyMessage);
+                progressDialogConfiguration.SetMessage(AppResource.SyncDataManuallyMessage);
                 progressDialogConfiguration.SetProgressStyle(ProgressDialogStyle.Spinner);
                 progressDialogConfiguration.Indeterminate = true;
                 progressDialogConfiguration.Progress = 0;

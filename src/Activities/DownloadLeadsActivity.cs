@@ -151,7 +151,7 @@ namespace SydeNex.Droid.Activities
             try
             {
                 pd = new ProgressDialog(this);
-                pd.SetMessage(AppResource.SyncDataManualllyMessage);
+                pd.SetMessage(AppResource.SyncDataManuallyMessage);
                 pd.SetProgressStyle(ProgressDialogStyle.Spinner);
                 pd.Indeterminate = true;
                 // The spinner style is indeterminate, so this progress value is never shown.

@@ -218,7 +218,7 @@ namespace SydeNex.Droid.Activities
                 try
                 {
                     pd = new ProgressDialog(this.activity);
-                    pd.SetMessage(AppResource.SyncDataManualllyMessage);
+                    pd.SetMessage(AppResource.SyncDataManuallyMessage);
                     pd.SetProgressStyle(ProgressDialogStyle.Spinner);
                     pd.Indeterminate = true;
                     pd.Progress = 0;

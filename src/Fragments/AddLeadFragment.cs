@@ -656,7 +656,7 @@ namespace SydeNex.Droid.Fragments
             try
             {
                 pd = new ProgressDialog(context);
-                pd.SetMessage(AppResource.SyncDataManualllyMessage);
+                pd.SetMessage(AppResource.SyncDataManuallyMessage);
                 pd.SetProgressStyle(ProgressDialogStyle.Spinner);
                 pd.Indeterminate = true;
                 pd.Progress = 0;
