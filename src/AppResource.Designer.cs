@@ -630,9 +630,9 @@ namespace SydeNex.Droid
 			}
 		}
 		
-		internal static string InvalidActivaitonCodeMessage {
+		internal static string InvalidActivationCodeMessage {
 			get {
-				return ResourceManager.GetString("InvalidActivaitonCodeMessage", resourceCulture);
+				return ResourceManager.GetString("InvalidActivationCodeMessage", resourceCulture);
 			}
 		}
 		
