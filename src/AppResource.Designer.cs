@@ -240,21 +240,21 @@ namespace SydeNex.Droid
 			}
 		}
 		
-		internal static string AlertRetApplicatonHeading {
+		internal static string AlertResetApplicationHeading {
 			get {
-				return ResourceManager.GetString("AlertRetApplicatonHeading", resourceCulture);
+				return ResourceManager.GetString("AlertResetApplicationHeading", resourceCulture);
 			}
 		}
 		
-		internal static string AlertRetApplicatonNo {
+		internal static string AlertResetApplicationNo {
 			get {
-				return ResourceManager.GetString("AlertRetApplicatonNo", resourceCulture);
+				return ResourceManager.GetString("AlertResetApplicationNo", resourceCulture);
 			}
 		}
 		
-		internal static string AlertRetApplicatonYes {
+		internal static string AlertResetApplicationYes {
 			get {
-				return ResourceManager.GetString("AlertRetApplicatonYes", resourceCulture);
+				return ResourceManager.GetString("AlertResetApplicationYes", resourceCulture);
 			}
 		}
 		
@@ -402,9 +402,9 @@ namespace SydeNex.Droid
 			}
 		}
 		
-		internal static string ClosingCofirm {
+		internal static string ClosingConfirm {
 			get {
-				return ResourceManager.GetString("ClosingCofirm", resourceCulture);
+				return ResourceManager.GetString("ClosingConfirm", resourceCulture);
 			}
 		}
 		
@@ -630,9 +630,9 @@ namespace SydeNex.Droid
 			}
 		}
 		
-		internal static string InvalidActivaitonCodeMessage {
+		internal static string InvalidActivationCodeMessage {
 			get {
-				return ResourceManager.GetString("InvalidActivaitonCodeMessage", resourceCulture);
+				return ResourceManager.GetString("InvalidActivationCodeMessage", resourceCulture);
 			}
 		}
 		
@@ -738,21 +738,21 @@ namespace SydeNex.Droid
 			}
 		}
 		
-		internal static string MineTypeAac {
+		internal static string MimeTypeAac {
 			get {
-				return ResourceManager.GetString("MineTypeAac", resourceCulture);
+				return ResourceManager.GetString("MimeTypeAac", resourceCulture);
 			}
 		}
 		
-		internal static string MineTypeJpg {
+		internal static string MimeTypeJpg {
 			get {
-				return ResourceManager.GetString("MineTypeJpg", resourceCulture);
+				return ResourceManager.GetString("MimeTypeJpg", resourceCulture);
 			}
 		}
 		
-		internal static string MineTypePng {
+		internal static string MimeTypePng {
 			get {
-				return ResourceManager.GetString("MineTypePng", resourceCulture);
+				return ResourceManager.GetString("MimeTypePng", resourceCulture);
 			}
 		}
 		
@@ -996,9 +996,9 @@ namespace SydeNex.Droid
 			}
 		}
 		
-		internal static string SyncDataManualllyMessage {
+		internal static string SyncDataManuallyMessage {
 			get {
-				return ResourceManager.GetString("SyncDataManualllyMessage", resourceCulture);
+				return ResourceManager.GetString("SyncDataManuallyMessage", resourceCulture);
 			}
 		}
 		

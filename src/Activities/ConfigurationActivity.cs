@@ -336,7 +336,7 @@ namespace SydeNex.Droid.Activities
             {
                 Android.Support.V7.App.AlertDialog.Builder alert = new Android.Support.V7.App.AlertDialog.Builder(this, Resource.Style.AlertDialogTheme);
 
-                alert.SetTitle(AppResource.AlertRetApplicatonHeading);
+                alert.SetTitle(AppResource.AlertResetApplicationHeading);
                 alert.SetMessage(AppResource.Confirmresetting);
 
                 // The positive button carries the cancel label and simply closes the dialog. Only
@@ -346,7 +346,7 @@ namespace SydeNex.Droid.Activities
                     return;
                 });
 
-                alert.SetNegativeButton(AppResource.ClosingCofirm, (senderAlert, args) =>
+                alert.SetNegativeButton(AppResource.ClosingConfirm, (senderAlert, args) =>
                 {
                     ResetDeviceTask();
                 });
@@ -730,7 +730,7 @@ namespace SydeNex.Droid.Activities
             try
             {
                 progressDialogConfiguration = new ProgressDialog(this);
-                progressDialogConfiguration.SetMessage(AppResource.SyncDataManualllyMessage);
+                progressDialogConfiguration.SetMessage(AppResource.SyncDataManuallyMessage);
                 progressDialogConfiguration.SetProgressStyle(ProgressDialogStyle.Spinner);
                 progressDialogConfiguration.Indeterminate = true;
                 progressDialogConfiguration.Progress = 0;
@@ -791,7 +791,7 @@ namespace SydeNex.Droid.Activities
                 return;
             });
 
-            alert.SetNegativeButton(AppResource.ClosingCofirm, (senderAlert, args) =>
+            alert.SetNegativeButton(AppResource.ClosingConfirm, (senderAlert, args) =>
             {
                 // Ends the whole process, not just this activity, so no other activity is resumed.
                 System.Environment.Exit(0);

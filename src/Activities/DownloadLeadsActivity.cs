@@ -151,7 +151,7 @@ namespace SydeNex.Droid.Activities
             try
             {
                 pd = new ProgressDialog(this);
-                pd.SetMessage(AppResource.SyncDataManualllyMessage);
+                pd.SetMessage(AppResource.SyncDataManuallyMessage);
                 pd.SetProgressStyle(ProgressDialogStyle.Spinner);
                 pd.Indeterminate = true;
                 // The spinner style is indeterminate, so this progress value is never shown.
@@ -381,7 +381,7 @@ namespace SydeNex.Droid.Activities
 
             });
 
-            alertclose.SetNegativeButton(AppResource.ClosingCofirm, (senderAlert, args) =>
+            alertclose.SetNegativeButton(AppResource.ClosingConfirm, (senderAlert, args) =>
             {
                 // Exit ends the whole process, not just this activity.
                 System.Environment.Exit(0);

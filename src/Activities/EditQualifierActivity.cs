@@ -117,7 +117,7 @@ namespace SydeNex.Droid.Activities
             {
                 return;
             });
-            alert.SetNegativeButton(AppResource.ClosingCofirm, (senderAlert, args) =>
+            alert.SetNegativeButton(AppResource.ClosingConfirm, (senderAlert, args) =>
             {
                 // Exits the process outright rather than finishing the activity.
                 System.Environment.Exit(0);
@@ -218,7 +218,7 @@ namespace SydeNex.Droid.Activities
                 try
                 {
                     pd = new ProgressDialog(this.activity);
-                    pd.SetMessage(AppResource.SyncDataManualllyMessage);
+                    pd.SetMessage(AppResource.SyncDataManuallyMessage);
                     pd.SetProgressStyle(ProgressDialogStyle.Spinner);
                     pd.Indeterminate = true;
                     pd.Progress = 0;
