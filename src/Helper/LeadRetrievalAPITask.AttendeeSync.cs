@@ -43,7 +43,7 @@ namespace SydeNex.Droid.Helper
                     {
                         // The session id is compared as text because AttendeeSessionId is stored
                         // as a string. Flag 1 marks scans not yet uploaded.
-                        lstTemp = db.Table<AttendeeScanMaster>().Where(x => x.AttendeeSessionId == strSessionId && x.Flag == 1).ToList();
+                        lstTemp = db.Table<AttendeeScanMaster>().Where(x => x.AttendeeSessionId == strSessionId && x.Flag == (int)FalgEnum.Added).ToList();
                     }
 
                     if (lstTemp.Count > 0)

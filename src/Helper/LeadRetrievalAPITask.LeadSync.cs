@@ -59,7 +59,7 @@ namespace SydeNex.Droid.Helper
                         // cleared on these leads alone, so a lead scanned while a request is in
                         // flight stays flagged for the next upload.
                         allLeadForTheShow = database.Table<LeadScanMaster>().Where(x =>
-                            x.LeadShowName == showdata.ShowName && x.Flag == 1).ToList();
+                            x.LeadShowName == showdata.ShowName && x.Flag == (int)FalgEnum.Added).ToList();
                     }
 
                     // A show with no pending leads sends no request and leaves the stored
@@ -308,7 +308,7 @@ namespace SydeNex.Droid.Helper
 
                                             qualifierEntity.ActivationCode = showdata.ActivationCode;
                                             qualifierEntity.ShowName = showdata.ShowName;
-                                            qualifierEntity.Flag = 0;
+                                            qualifierEntity.Flag = (int)FalgEnum.NoAction;
 
 
                                             // Matching is by QuestionId alone, across all shows,

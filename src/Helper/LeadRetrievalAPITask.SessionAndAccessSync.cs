@@ -36,7 +36,7 @@ namespace SydeNex.Droid.Helper
                     {
                         // Flag 1 marks a scan not yet accepted by the server. Only those rows are
                         // sent.
-                        lstAtt_Scan = db.Table<AttendeeScanMaster>().Where(x => x.AttendeeSessionId == strsessionid && x.Flag == 1).ToList();
+                        lstAtt_Scan = db.Table<AttendeeScanMaster>().Where(x => x.AttendeeSessionId == strsessionid && x.Flag == (int)FalgEnum.Added).ToList();
                     }
                     // A session with nothing pending makes no request.
                     if (lstAtt_Scan.Count > 0)
@@ -151,7 +151,7 @@ namespace SydeNex.Droid.Helper
                     List<AccessAttendeeScanMaster> lstAtt_Scan;
                     using (var db = new SQLite.SQLiteConnection(GetDBPath(databaseName)))
                     {
-                        lstAtt_Scan = db.Table<AccessAttendeeScanMaster>().Where(x => x.AttendeeSessionId == strsessionid && x.Flag == 1).ToList();
+                        lstAtt_Scan = db.Table<AccessAttendeeScanMaster>().Where(x => x.AttendeeSessionId == strsessionid && x.Flag == (int)FalgEnum.Added).ToList();
                     }
                     if (lstAtt_Scan.Count > 0)
                     {
@@ -238,7 +238,7 @@ namespace SydeNex.Droid.Helper
                                         objAtt.AttendeeCreatedOn = (string)jToken["scan_time"];
                                         objAtt.AttendeeShowName = showName;
                                         objAtt.AttendeeEntryType = "Authorized";
-                                        objAtt.Flag = 0;
+                                        objAtt.Flag = (int)FalgEnum.NoAction;
                                         // If the server returns a lead the device does not hold,
                                         // it is stored locally as an already-synced "Authorized"
                                         // entry.

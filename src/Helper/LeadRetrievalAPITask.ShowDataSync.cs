@@ -55,7 +55,7 @@ namespace SydeNex.Droid.Helper
                     {
                         // Flag 1 marks leads not yet uploaded; a show with none is skipped and
                         // makes no request.
-                        ls = conn.Table<LeadScanMaster>().Where(x => x.LeadShowName == showdatum.ShowName && x.Flag == 1).ToList();
+                        ls = conn.Table<LeadScanMaster>().Where(x => x.LeadShowName == showdatum.ShowName && x.Flag == (int)FalgEnum.Added).ToList();
                     }
 
                     if (ls.Count == 0)
@@ -256,7 +256,7 @@ namespace SydeNex.Droid.Helper
                                         qualifierEntity.Options = options;
                                         qualifierEntity.ActivationCode = showdatum.ActivationCode;
                                         qualifierEntity.ShowName = showdatum.ShowName;
-                                        qualifierEntity.Flag = 0;
+                                        qualifierEntity.Flag = (int)FalgEnum.NoAction;
 
 
                                         //if this qualifier id exists in local db --- update else --- insert
