@@ -106,7 +106,7 @@ namespace SydeNex.Droid.Helper
                                 {
                                     foreach (var item in lstTemp)
                                     {
-                                        db.Query<AttendeeScanMaster>("update AttendeeScanMaster set Flag = ? WHERE AttendeeId = ?", 0, item.AttendeeId);
+                                        db.Query<AttendeeScanMaster>("update AttendeeScanMaster set Flag = ? WHERE AttendeeId = ?", (int)FalgEnum.NoAction, item.AttendeeId);
                                     }
                                 }
                             }

@@ -237,7 +237,7 @@ namespace SydeNex.Droid.Helper
                                     // are still marked synced.
                                     foreach (LeadScanMaster ld in allLeadForTheShow)
                                     {
-                                        database.Query<LeadScanMaster>("update LeadScanMaster set Flag = ? WHERE LeadId = ?" , 0 , ld.LeadId);
+                                        database.Query<LeadScanMaster>("update LeadScanMaster set Flag = ? WHERE LeadId = ?" , (int)FalgEnum.NoAction , ld.LeadId);
                                     }
                                 }
                             }

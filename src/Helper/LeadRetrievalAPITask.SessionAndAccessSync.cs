@@ -106,7 +106,7 @@ namespace SydeNex.Droid.Helper
                                     // update keeps its flag.
                                     foreach (var ld in lstAtt_Scan)
                                     {
-                                        db.Query<AttendeeScanMaster>("update AttendeeScanMaster set Flag = ? WHERE AttendeeId = ?", 0, ld.AttendeeId);
+                                        db.Query<AttendeeScanMaster>("update AttendeeScanMaster set Flag = ? WHERE AttendeeId = ?", (int)FalgEnum.NoAction, ld.AttendeeId);
                                     }
                                 }
                             }
@@ -272,7 +272,7 @@ namespace SydeNex.Droid.Helper
                                             // server echoes back is then not sent again. Rows
                                             // whose keys are absent from the reply keep Flag 1 and
                                             // go out on the next sync.
-                                            db.Query<AccessAttendeeScanMaster>("update AccessAttendeeScanMaster set Flag = ? WHERE AttendeeSessionId = ? and AttendeeKey = ?", 0, strsessionid, accessKeyFromDevice);
+                                            db.Query<AccessAttendeeScanMaster>("update AccessAttendeeScanMaster set Flag = ? WHERE AttendeeSessionId = ? and AttendeeKey = ?", (int)FalgEnum.NoAction, strsessionid, accessKeyFromDevice);
                                         }
                                     }
                                 }

@@ -198,7 +198,7 @@ namespace SydeNex.Droid.Helper
                                 // for resending, and a lead flagged meanwhile stays flagged.
                                 foreach (var ld in ls)
                                 {
-                                    conn.Query<LeadScanMaster>("update LeadScanMaster set Flag = ? WHERE LeadId = ?", 0, ld.LeadId);
+                                    conn.Query<LeadScanMaster>("update LeadScanMaster set Flag = ? WHERE LeadId = ?", (int)FalgEnum.NoAction, ld.LeadId);
                                 }
                             }
                         }
