@@ -129,8 +129,8 @@ namespace SydeNex.Droid.Activities
             {
                 if (utility.CheckInternetConnection(this))
                 {
-                    // The overlay cannot be cancelled. It is dismissed after the list is rebuilt,
-                    // or by the finally below when an exception is thrown before that.
+                    // The overlay cannot be cancelled. The finally below dismisses it once the list
+                    // is rebuilt or an exception is thrown.
                     Show_Overlay();
                     AccessControl accessController = db.Table<AccessControl>().Where(t => t.SessionId == sessionID).FirstOrDefault();
                     // If no AccessControl row exists for this session, accessController is null
@@ -214,7 +214,6 @@ namespace SydeNex.Droid.Activities
 
                     adapterListingItem = new AccessAttendeeAdaptor(this, lstAccessAttendeeScanMaster);
                     lstAccessAttendees.Adapter = adapterListingItem;
-                    pd.Dismiss();
                     accessController = null;
                     activationCode = null;
                 }

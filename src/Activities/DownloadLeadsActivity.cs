@@ -185,7 +185,6 @@ namespace SydeNex.Droid.Activities
                 // This refreshes status and time after the sync, which hides Sync Now when nothing
                 // is left pending.
                 GetSyncingData();
-                pd.Dismiss();
             }
             catch (Exception ex)
             {

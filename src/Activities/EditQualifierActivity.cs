@@ -242,9 +242,6 @@ namespace SydeNex.Droid.Activities
                     
                     activity.StartActivity(typeof(HomeActivity));
                     activity.Finish();
-                    // If a sync fails, the catch only logs the error and the finally below closes
-                    // the progress dialog.
-                    pd.Dismiss();
                 }
                 catch (Exception ex)
                 {
